@@ -1,0 +1,39 @@
+/*
+ * Holds assembly version and strong-name values as compile-time string constants for use in
+ * assembly-level attributes.
+ */
+using System;
+using System.Security.Permissions;
+using System.Runtime.CompilerServices;
+using System.Diagnostics.CodeAnalysis;
+
+internal static class _XceedVersionInfoCommon
+{
+  internal
+  // Constants
+  const string Build = "24152";
+  internal const string Revision = "1233";
+  internal const string BuildRevision = ".24152.12330";
+
+  internal
+  // Fields
+  const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010071E9D3E8FB4B521B04EA8F76D94C5FE657793FF51E88DD9DD1AD6D056525454770A74B63478A1B63ED2AD979E65BEE25DE44BA686242CE430F0C7DF1475C18BEB5467555F740961A969E5E411CA4567C73B471F32815041356C9A106309D46EF9F232CB4BB0B0746475B5DB8CE1D4FCF17D99A80A0F7205DFD03D43B109583C2";
+}
+
+
+internal static class _XceedVersionInfo
+{
+  // Constants
+  internal const string BaseVersion = "2.0";
+  /// <summary>
+  /// Concatenated at compile time, this gives "2.0.24152.12330".
+  /// </summary>
+  internal const string Version = "2.0" + _XceedVersionInfoCommon.BuildRevision;
+
+  // Fields
+  internal const string PublicKeyToken = "ba83ff368b7563c6";
+  /// <summary>
+  /// Reuses the shared key string, so both classes expose the same value.
+  /// </summary>
+  internal const string PublicKey = _XceedVersionInfoCommon.PublicKey;
+}

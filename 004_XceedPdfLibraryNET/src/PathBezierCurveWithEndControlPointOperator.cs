@@ -1,0 +1,53 @@
+/*
+ * Represents a cubic Bézier segment whose first control point is the current point, so only the
+ * second control point and the end point are stored. It is built from four numeric tokens or from
+ * two points, and ToString writes them followed by v.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+
+namespace Xceed.PdfLibrary.NET
+{
+  internal sealed class PathBezierCurveWithEndControlPointOperator : PageContentOperator
+  {
+    internal PathBezierCurveWithEndControlPointOperator( IList<IToken> parameters )
+    {
+      // A null list or any count other than four throws InvalidDataException; tokens 0 and 1 give
+      // Point2, tokens 2 and 3 give Point3.
+      if( ( parameters == null ) || ( parameters.Count != 4 ) )
+        throw new InvalidDataException( String.Format( "A {0} PathQuadraticBezierCurveWithEndControlPointOperator must have 4 parameters, ex : 100 200 300 400 {0}.", "v" ) );
+
+      this.Point2 = new Point( NumberToken.ReadNumber( parameters[ 0 ] ), NumberToken.ReadNumber( parameters[ 1 ] ) );
+      this.Point3 = new Point( NumberToken.ReadNumber( parameters[ 2 ] ), NumberToken.ReadNumber( parameters[ 3 ] ) );
+    }
+
+    internal PathBezierCurveWithEndControlPointOperator( Point point2, Point point3 )
+    {
+      this.Point2 = point2;
+      this.Point3 = point3;
+    }
+
+    internal Point Point2
+    {
+      get;
+    }
+
+    internal Point Point3
+    {
+      get;
+    }
+
+    public override String ToString()
+    {
+      return String.Format( "{0} {1} {2}", this.Point2, this.Point3, "v" );
+    }
+
+    [DebuggerStepThrough]
+    internal override void Accept( IPageContentOperatorVisitor visitor )
+    {
+      visitor.VisitPathBezierCurveWithEndControlPointOperator( this );
+    }
+  }
+}

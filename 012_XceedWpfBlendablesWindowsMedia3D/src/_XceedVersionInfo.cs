@@ -1,0 +1,27 @@
+/// <summary>
+/// Holds version and strong-name values as compile-time string constants, so they can be used where
+/// only constants are allowed, such as attribute arguments.
+/// </summary>
+internal static class _XceedVersionInfo
+{
+  public const string BaseVersion = "2.0";
+  /// <summary>
+  /// Equals BaseVersion "2.0" followed by BuildRevision ".24152.12330", giving "2.0.24152.12330",
+  /// so all three must be edited together.
+  /// </summary>
+  public const string Version = "2.0.24152.12330";
+  public const string PublicKeyToken = "ba83ff368b7563c6";
+  public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010071E9D3E8FB4B521B04EA8F76D94C5FE657793FF51E88DD9DD1AD6D056525454770A74B63478A1B63ED2AD979E65BEE25DE44BA686242CE430F0C7DF1475C18BEB5467555F740961A969E5E411CA4567C73B471F32815041356C9A106309D46EF9F232CB4BB0B0746475B5DB8CE1D4FCF17D99A80A0F7205DFD03D43B109583C2";
+}
+
+internal static class _XceedVersionInfoCommon
+{
+  public const string Build = "24152";
+  public const string Revision = "1233";
+  public const string BuildRevision = ".24152.12330";
+  /// <summary>
+  /// Same key text as _XceedVersionInfo.PublicKey, so a change to one must be mirrored in the
+  /// other.
+  /// </summary>
+  public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010071E9D3E8FB4B521B04EA8F76D94C5FE657793FF51E88DD9DD1AD6D056525454770A74B63478A1B63ED2AD979E65BEE25DE44BA686242CE430F0C7DF1475C18BEB5467555F740961A969E5E411CA4567C73B471F32815041356C9A106309D46EF9F232CB4BB0B0746475B5DB8CE1D4FCF17D99A80A0F7205DFD03D43B109583C2";
+}

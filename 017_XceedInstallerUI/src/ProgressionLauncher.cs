@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Navigation;
+using Xceed.Installer.Common;
+
+namespace Xceed.Installer.UI
+{
+  public class ProgressionLauncher : LauncherBase
+  {
+    public ProgressionLauncher( Window owner, InstallerContext installerContext )
+      : base( owner, installerContext )
+    {
+    }
+
+    #region Base class overrides
+
+    protected override void Start()
+    {
+      base.Start();
+
+      InstallationProgressionPage confirmationPage = new InstallationProgressionPage( this.Owner, this.InstallerContext );
+      confirmationPage.Return += this.Page_Return;
+      this.NavigationService.Navigate( confirmationPage );
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,14 @@
+namespace Xceed.Grid.Samples
+{
+  public class MainEntry
+  {
+    [System.MTAThread]
+    [System.LoaderOptimizationAttribute (System.LoaderOptimization.SingleDomain)]
+    private static void Main ()
+    {
+      // Set before StartDemo, so the key is applied before any grid exists.
+      Licenser.LicenseKey = "XXXXX-XXXXX-XXXXX-XXXX";
+      DemoStarter.StartDemo();
+    }
+  }
+}

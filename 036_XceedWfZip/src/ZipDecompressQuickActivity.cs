@@ -1,0 +1,44 @@
+using Ccs = System.ComponentModel.Design;
+using System.Drawing;
+using System.Security.Permissions;
+using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Design;
+using Xceed.Zip.QuickZip;
+
+namespace Xceed.Wf.Zip
+{
+  /// <summary>
+  /// Designer for the decompress activity. The colours are the same as the other zip designers;
+  /// only the function caption differs.
+  /// </summary>
+  [ActivityDesignerTheme( typeof( ZipDecompressQuickActivityDesignerTheme ) )]
+  internal class ZipDecompressQuickActivityDesigner : AbstractQuickActivityDesigner
+  {
+    public ZipDecompressQuickActivityDesigner()
+      : base()
+    {
+      this.ProductMessage = "Zip";
+      this.FunctionMessage = "Decompress";
+
+      this.ProductMessageColor = Color.FromArgb( 1, 151, 2 );
+      this.FunctionMessageColor = Color.FromArgb( 0, 0, 0 );
+
+      this.StartColor = Color.FromArgb( 255, 255, 255 );
+      this.MiddleColor = Color.FromArgb( 237, 241, 231 );
+      this.EndColor = Color.FromArgb( 255, 255, 255 );
+
+      this.BorderColor = Color.FromArgb( 213, 222, 199 );
+    }
+  }
+
+  /// <summary>
+  /// Adds nothing to its base; it exists so the ActivityDesignerTheme attribute has a type to name.
+  /// </summary>
+  internal class ZipDecompressQuickActivityDesignerTheme : AbstractQuickActivityDesignerTheme
+  {
+    public ZipDecompressQuickActivityDesignerTheme( WorkflowTheme theme )
+      : base( theme )
+    {
+    }
+  }
+}
