@@ -1,6 +1,6 @@
 /*
  * STAND-IN for the maker's chart render server (Xceed.Chart.Server.Service), which cannot be had here.
- * ChartRendererServiceManager reads its settings (host, port, output folder) from ChartRendererService.xml
+ * ChartRendererServiceManager reads its settings (port, output folder) from ChartRendererService.xml
  * beside the program; ChartRendererServiceManagerRC is the object served over .NET Remoting: a render
  * request draws a plain image into the output folder and answers with the name of the file written.
  */
@@ -18,10 +18,8 @@ namespace Xceed.Chart.Server.Service
 
     internal static ChartRendererServiceManager Current;
 
-    public string Host { get; private set; } = "localhost";
     public int Port { get; private set; }
     public string OutputFolder { get; private set; } = Path.GetTempPath();
-    public bool IsStarted { get; private set; }
 
     public void InitFromXML()
     {
@@ -34,13 +32,9 @@ namespace Xceed.Chart.Server.Service
       document.Load( fileName );
 
       XmlElement root = document.DocumentElement;
-      string host = root.SelectSingleNode( "Host" )?.InnerText.Trim();
       string folder = root.SelectSingleNode( "OutputFolder" )?.InnerText.Trim();
 
       this.Port = int.Parse( root.SelectSingleNode( "Port" ).InnerText.Trim() );
-
-      if( !string.IsNullOrEmpty( host ) )
-        this.Host = host;
 
       if( !string.IsNullOrEmpty( folder ) )
         this.OutputFolder = folder;
@@ -52,14 +46,11 @@ namespace Xceed.Chart.Server.Service
         throw new InvalidOperationException( "The server port is not set; call InitFromXML first." );
 
       Directory.CreateDirectory( this.OutputFolder );
-      this.IsStarted = true;
       Current = this;
     }
 
     public void Stop()
     {
-      this.IsStarted = false;
-
       if( Current == this )
         Current = null;
     }
@@ -71,7 +62,7 @@ namespace Xceed.Chart.Server.Service
 
     internal string Render( string title, int width, int height )
     {
-      if( !this.IsStarted )
+      if( Current != this )
         throw new InvalidOperationException( "The chart renderer service is not started." );
 
       if( width <= 0 || height <= 0 )
