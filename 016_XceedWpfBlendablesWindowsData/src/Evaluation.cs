@@ -25,9 +25,9 @@ namespace Xceed.Wpf.Blendables.Windows.Data
     private static readonly DependencyPropertyKey ErrorsPropertyKey = DependencyProperty.RegisterAttachedReadOnly(
       "Errors", typeof( ReadOnlyObservableCollection<EvaluationError> ), typeof( Evaluation ), new FrameworkPropertyMetadata( EvaluationErrorCollection.Empty, FrameworkPropertyMetadataOptions.NotDataBindable ) );
     public static readonly DependencyProperty ErrorsProperty = ErrorsPropertyKey.DependencyProperty;
-    public static bool GetErrors( DependencyObject d )
+    public static ReadOnlyObservableCollection<EvaluationError> GetErrors( DependencyObject d )
     {
-      return ( bool )d.GetValue( ErrorsProperty );
+      return ( ReadOnlyObservableCollection<EvaluationError> )d.GetValue( ErrorsProperty );
     }
 
     #endregion

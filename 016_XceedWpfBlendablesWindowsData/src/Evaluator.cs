@@ -2,7 +2,6 @@
  * Forwards each evaluation, with the values array and the unrestricted flag, to one static
  * ExpressionEvaluator shared by all instances, so every EvalBinding uses the same evaluator.
  */
-using Xceed.Wpf.Blendables.Evaluators;
 using Xceed.Wpf.Blendables.Windows.StringResources;
 
 namespace Xceed.Wpf.Blendables.Windows.Data

@@ -42,13 +42,13 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 			if( value == null )
 				throw new ArgumentNullException( "value" );
 
-			Grid3DLengthType lengthType = Grid3DLengthType.Absolute;
+			Grid3DLengthType lengthType = Grid3DLengthType.Pixel;
 			double val = 0;
 			if( value is string )
 			{
 				string strValue = ( ( string )value );
 
-				// A plain number such as "2.5" becomes Absolute 2.5. Otherwise the text must
+				// A plain number such as "2.5" becomes Pixel 2.5. Otherwise the text must
 				// contain '*'; every star is removed and the rest is parsed as a star value, so
 				// "3*" becomes 3 star. This double.TryParse overload uses the current culture's
 				// number format.

@@ -24,7 +24,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     /// <summary>
     /// The standalone form: _hasItemsSource stays false, so the editing members are allowed.
     /// </summary>
-    internal ContainedItemCollection( ItemsContainer3D ownerContainer )
+    internal ContainedItemCollection( DependencyObject ownerContainer )
     {
       _ownerContainer = ownerContainer;
 
@@ -36,7 +36,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     /// made. Sources that do not implement INotifyCollectionChanged are copied once and never
     /// followed afterwards.
     /// </summary>
-    internal ContainedItemCollection( ItemsContainer3D ownerContainer, IEnumerable itemsSource )
+    internal ContainedItemCollection( DependencyObject ownerContainer, IEnumerable itemsSource )
       : this( ownerContainer )
     {
       _ownerContainer = ownerContainer;
@@ -406,7 +406,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     /// _hasItemsSource is set only by the source constructor, and _internalList holds the items
     /// that every member reads and changes.
     /// </summary>
-    private readonly ItemsContainer3D _ownerContainer;
+    private readonly DependencyObject _ownerContainer;
     private readonly bool _hasItemsSource;
     private readonly IList _internalList;
     private readonly IEnumerable _itemsSource;

@@ -274,7 +274,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     }
 
     /// <summary>
-    /// AnimateNoItems, or AnimateItemsAfterInitialize before initialization, releases removed items
+    /// NeverAnimate, or AnimateItemsAfterInitialize before initialization, releases removed items
     /// at once in RefreshLayout.
     /// </summary>
     public static readonly DependencyProperty RemovedItemAnimationModeProperty = DependencyProperty.Register( "RemovedItemAnimationMode", typeof( ItemAnimationMode ), typeof( ItemsContainer3D ), new UIPropertyMetadata( ItemAnimationMode.AnimateItemsAfterInitialize, OnRemovedItemAnimationModeChanged ) );
@@ -651,7 +651,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 
       // Immediate release walks backward, so releasing an item does not shift the ones still to
       // visit.
-      if( this.RemovedItemAnimationMode == ItemAnimationMode.AnimateNoItems || ( this.RemovedItemAnimationMode == ItemAnimationMode.AnimateItemsAfterInitialize && !_isInitialized ) )
+      if( this.RemovedItemAnimationMode == ItemAnimationMode.NeverAnimate || ( this.RemovedItemAnimationMode == ItemAnimationMode.AnimateItemsAfterInitialize && !_isInitialized ) )
       {
         //remove the items right away
         for( int i = _itemModelManager.RemovedItemCount - 1; i >= 0; i-- )
@@ -953,7 +953,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 
       //check if "AddedItemAnimationMode" can force an animation
 
-      if( this.AddedItemAnimationMode == ItemAnimationMode.AnimateNoItems || itemModelInfo._isNew == false )
+      if( this.AddedItemAnimationMode == ItemAnimationMode.NeverAnimate || itemModelInfo._isNew == false )
         return false;
 
       if( this.AddedItemAnimationMode == ItemAnimationMode.AnimateAllItems && itemModelInfo._isNew )

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
-using Xceed.Wpf.Blendables.Windows.Media3D.Utils;
 
 #pragma warning disable 1591   // Missing XML comment for publicly visible type or member
 

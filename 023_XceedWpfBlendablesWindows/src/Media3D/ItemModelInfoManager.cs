@@ -66,7 +66,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
         /// <summary>
         /// The index sent is the container's position in the visible list after the insertion.
         /// </summary>
-        private void RaiseAddContainerToVisualChildren( ModelVisual3D containerModelVisual3D, int visualChildIndex )
+        private void RaiseAddContainerToVisualChildren( Visual3D containerModelVisual3D, int visualChildIndex )
         {
             if( this.AddContainerToVisualChildren != null )
             {
@@ -78,7 +78,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
         /// <summary>
         /// Removal always sends -1 as the index.
         /// </summary>
-        private void RaiseRemoveContainerFromVisualChildren( ModelVisual3D containerModelVisual3D )
+        private void RaiseRemoveContainerFromVisualChildren( Visual3D containerModelVisual3D )
         {
             if( this.RemoveContainerFromVisualChildren != null )
             {

@@ -10,9 +10,9 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
 {
     internal class ItemModelManagerChildrenChangeEventArgs : EventArgs
     {
-        public ItemModelManagerChildrenChangeEventArgs( ModelVisual3D containerModelVisual3D, int visualChildIndex )
+        public ItemModelManagerChildrenChangeEventArgs( Visual3D containerModelVisual3D, int visualChildIndex )
         {
-            this._containerModelVisual3D = containerModelVisual3D;
+            this._containerModelVisual3D = ( ModelVisual3D )containerModelVisual3D;
             this._visualChildIndex = visualChildIndex;
         }
 
