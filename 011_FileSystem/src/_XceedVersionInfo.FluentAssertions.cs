@@ -14,7 +14,7 @@ using System.Reflection;
 [assembly: AssemblyFileVersion(_XceedVersionInfo.Version)]
 [assembly: AssemblyInformationalVersion(_XceedVersionInfo.Version)]
 
-[assembly: AssemblyKeyFile("XceedCommercial.snk")]
+// [assembly: AssemblyKeyFile("XceedCommercial.snk")] -- key file not in repo
 [assembly: AssemblyDescription("Xceed FileSystem Library for FluentAssertions")]
 
 internal class _XceedVersionInfo

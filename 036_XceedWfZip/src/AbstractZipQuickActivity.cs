@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Security.Permissions;
 using System.Workflow.ComponentModel;
-using Xceed.Zip.QuickZip;
+using static Xceed.Zip.QuickZip;
 
 namespace Xceed.Wf.Zip
 {

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Security.Permissions;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Design;
-using Xceed.Zip.QuickZip;
+using static Xceed.Zip.QuickZip;
 
 namespace Xceed.Wf.Zip
 {

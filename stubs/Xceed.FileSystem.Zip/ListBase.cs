@@ -71,6 +71,9 @@ namespace Xceed.Utils.Collections
         m_list.Clear();
     }
 
+    /// <summary>Fills a list, fixed-size ones included, without running the hooks.</summary>
+    protected void InternalAdd( object value ) => m_list.Add( value );
+
     protected object ListGetItem( int index ) => m_list[ index ];
 
     protected void ListSetItem( int index, object value )

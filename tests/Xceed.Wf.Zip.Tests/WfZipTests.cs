@@ -1,0 +1,120 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Compiler;
+using Xceed.Wf.Zip;
+using Xceed.Wf.Zip.Sfx;
+using Xceed.Zip;
+using Xceed.Zip.Sfx;
+using Xunit;
+
+public class WfZipTests : IDisposable
+{
+  private readonly string m_folder = Path.Combine( Path.GetTempPath(), "wfzip" + Guid.NewGuid().ToString( "N" ) );
+
+  public WfZipTests() { Directory.CreateDirectory( m_folder ); }
+  public void Dispose() { Directory.Delete( m_folder, true ); }
+
+  private static string[] Errors( Activity activity )
+  {
+    new CompositeActivity().Add( activity );
+    return ActivityValidator.ValidateActivity( activity ).Select( e => e.PropertyName ).ToArray();
+  }
+
+  [Fact]
+  public void ExecuteIsRefusedByTheLicence()
+  {
+    Assert.Throws<LicenseException>( () => new ZipCompressQuickActivity { FileName = "a.zip", FileFilters = new[] { "*" } }.RunExecute() );
+    Assert.Throws<LicenseException>( () => new ZipDecompressQuickActivity { FileName = "a.zip" }.RunExecute() );
+    Assert.Throws<LicenseException>( () => new ZipGetContentsQuickActivity { FileName = "a.zip" }.RunExecute() );
+    Assert.Throws<LicenseException>( () => new ZipRemoveFilesQuickActivity { FileName = "a.zip" }.RunExecute() );
+  }
+
+  [Fact]
+  public void ValidatorsReportMissingSettings()
+  {
+    Assert.Equal( new[] { "FileName", "FileFilters" }, Errors( new ZipCompressQuickActivity() ) );
+    Assert.Equal( new[] { "FileName", "DestinationFolder" }, Errors( new ZipDecompressQuickActivity() ) );
+    Assert.Equal( new[] { "FileName", "FileFilters" }, Errors( new ZipRemoveFilesQuickActivity() ) );
+    Assert.Empty( Errors( new ZipCompressQuickActivity { FileName = "a.zip", FileFilters = new[] { "*" } } ) );
+    Assert.Empty( Errors( new ZipDecompressQuickActivity { FileName = "a.zip", DestinationFolder = "out" } ) );
+  }
+
+  [Fact]
+  public void CompressValidatorChecksTheSfxModule()
+  {
+    var activity = new ZipCompressQuickActivity { FileName = "a.zip", FileFilters = new[] { "*" }, UseSfx = true };
+    activity.SfxConfiguration.SourceModulePath = Path.Combine( m_folder, "missing.bin" );
+    Assert.Equal( new[] { "SourceModulePath" }, Errors( activity ) );
+
+    activity = new ZipCompressQuickActivity { FileName = "a.zip", FileFilters = new[] { "*" }, UseSfx = true };
+    activity.SfxConfiguration.SourceModulePath = this.Write( "sfx.bin", "MZ" );
+    Assert.Empty( Errors( activity ) );
+  }
+
+  [Fact]
+  public void SfxConfigurationBuildsItsPrefix()
+  {
+    var configuration = new SfxConfiguration { SourceModulePath = this.Write( "sfx.bin", "MZ" ), DefaultDestinationFolderPath = @"D:\out" };
+    configuration.ButtonCaptionsConfiguration.Ok = "Go";
+    configuration.FilesToCopy.Add( new FileCopyConfiguration { SourceFileName = "a", DestinationFileName = "b" } );
+    configuration.ProgramGroupConfiguration.Title = "Group";
+
+    XceedSfxPrefix prefix = configuration.CreateSfxPrefix();
+
+    Assert.Equal( "Go", prefix.ButtonCaptions[ Buttons.Ok ] );
+    Assert.Equal( @"D:\out", prefix.DefaultDestinationFolder );
+    Assert.Equal( "b", prefix.FilesToCopy[ 0 ].DestinationFileName );
+    Assert.Equal( "Group", prefix.ProgramGroup.Title );
+
+    configuration.SourceModulePath = Path.Combine( m_folder, "missing.bin" );
+    var error = Assert.Throws<ArgumentException>( () => configuration.CreateSfxPrefix() );
+    Assert.Equal( "Source module file does not exist (" + configuration.SourceModulePath + ")", error.Message );
+  }
+
+  [Fact]
+  public void DiskRequiredCallbackRaisesItsEvent()
+  {
+    var activity = new ZipDecompressQuickActivity();
+    activity.QuickDiskRequired += ( s, e ) => e.UserParams = "first";
+    QuickDiskRequiredEventArgs seen = null;
+    activity.QuickDiskRequired += ( s, e ) => seen = e;
+
+    Assert.True( activity.DiskRequiredCallback( "a.zip", 2, null ) );
+    Assert.Equal( 2, seen.DiskNumber );
+    Assert.Equal( "first", seen.UserParams );
+  }
+
+  [Fact]
+  public void QuickZipRunsWithTheActivitiesArguments()
+  {
+    this.Write( "a.txt", "alpha" );
+    this.Write( "b.log", "beta" );
+    var compress = new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, "out.zip" ), FileFilters = new[] { Path.Combine( m_folder, "*.txt" ) } };
+    string items = null;
+    QuickZip.ItemProgressionCallback itemProgression = ( string name, long done, long total, byte percent, ref bool abort, object user ) => items += Path.GetFileName( name );
+
+    QuickZip.Zip( compress.FileName, compress.Password, compress.EncryptionMethod, compress.CompressionMethod, compress.ReplaceExistingFiles,
+      compress.Recursive, compress.PreservePaths, compress.SplitSize, compress.SplitNameFormat, null, null, null, itemProgression,
+      compress.UserParams, compress.FileFilters );
+
+    var decompress = new ZipDecompressQuickActivity { FileName = compress.FileName, DestinationFolder = Path.Combine( m_folder, "out" ), FileFilters = new[] { "*.*" } };
+    QuickZip.Unzip( decompress.FileName, decompress.DestinationFolder, decompress.Password, decompress.ReplaceExistingFiles, decompress.Recursive,
+      decompress.PreservePaths, null, null, null, null, decompress.FileFilters );
+
+    Assert.Equal( "a.txt", items );
+    Assert.Equal( "alpha", File.ReadAllText( Path.Combine( decompress.DestinationFolder, "a.txt" ) ) );
+    Assert.Equal( new[] { "a.txt" }, QuickZip.GetZipContents( compress.FileName, true, "*" ).Select( i => i.FullName ) );
+    QuickZip.Remove( compress.FileName, true, "a.txt" );
+    Assert.Empty( QuickZip.GetZipContents( compress.FileName, true, "*" ) );
+  }
+
+  private string Write( string name, string text )
+  {
+    string path = Path.Combine( m_folder, name );
+    File.WriteAllText( path, text );
+    return path;
+  }
+}
