@@ -117,4 +117,20 @@ public class WfZipTests : IDisposable
     File.WriteAllText( path, text );
     return path;
   }
+
+  [Fact]
+  public void SfxListsRelayTheirItemsChanges()
+  {
+    var group = new ProgramGroup( "Tools" );
+    int changes = 0;
+    ( ( INotifyChanges )group ).Changed += ( sender, e ) => changes++;
+    var item = new ProgramGroupItem( "Read me", "readme.txt" );
+    group.Items.Add( item );
+    item.Description = "Read me first";
+    Assert.Equal( 2, changes );
+
+    group.Items.Remove( item );
+    item.Description = "gone";
+    Assert.Equal( 3, changes );
+  }
 }
