@@ -19,9 +19,13 @@ namespace Xceed.UI
 namespace Xceed.Editors
 {
   public enum ColumnSortDirection { None, Ascending, Descending }
-  public enum ButtonBackgroundImageType { Full }
-  public enum ButtonImageType { ComboBox }
-  public enum ImagePosition { Near, Far }
+  public enum ButtonBackgroundImageType { Full, SpinUp, SpinDown }
+  public enum ButtonImageType { ComboBox, SpinUp, SpinDown }
+  public enum EnhancedBorderStyle { None, Fixed3D, FixedSingle }
+  public enum SearchMode { StartsWith, Contains }
+  public enum NumericInputModes { Normal, Calculator }
+  public enum FormulaBoxPositions { None, Top, Bottom }
+  public enum ImagePosition { Near, Far, Above, Below }
 
   public class ButtonType
   {
@@ -53,11 +57,16 @@ namespace Xceed.Editors
 
   public class WinButton : Button
   {
+    public WinButton() { }
+    public WinButton( string text ) { this.Text = text; }
+    public WinButton( ButtonType buttonType ) { this.ButtonType = buttonType; this.Text = buttonType.Image == ButtonImageType.SpinUp ? "+" : buttonType.Image == ButtonImageType.SpinDown ? "-" : string.Empty; }
     public new bool CanSelect { get; set; }
     public ButtonType ButtonType { get; set; }
   }
 
-  public class WinTextBoxArea : TextBox
+  public class TextBoxArea : TextBox { }
+
+  public class WinTextBoxArea : TextBoxArea
   {
     public bool HideCaret { get; set; }
     public bool SelectOnFocus { get; set; }
@@ -65,6 +74,8 @@ namespace Xceed.Editors
 
   public class DropDownControl : Control, ISupportInitialize
   {
+    // The columns of the list shown in the drop-down (one per field of a combo box's table).
+    public Xceed.Grid.ColumnList Columns { get; } = new Xceed.Grid.ColumnList( null );
     public void BeginInit() { }
     public void EndInit() { }
   }
@@ -92,6 +103,7 @@ namespace Xceed.Editors
     public object DataSource { get { return m_list.DataSource; } set { m_list.DataSource = value; } }
     public string DisplayFormat { get; set; }
     public System.Drawing.Size DropDownSize { get; set; }
+    public SearchMode SearchMode { get; set; }
 
     public int SelectedIndex
     {
@@ -105,6 +117,72 @@ namespace Xceed.Editors
     {
       if( this.SelectedIndexChanged != null )
         this.SelectedIndexChanged( this, e );
+    }
+
+    public void BeginInit() { }
+    public void EndInit() { }
+  }
+
+  public class WinCheckBox : CheckBox
+  {
+    public WinCheckBox() { }
+    public WinCheckBox( string text ) { this.Text = text; }
+  }
+
+  public class WinPanel : Panel { }
+
+  // A text box holding a number of DataType; text that does not parse gives NullValue.
+  public class WinNumericTextBox : UserControl, ISupportInitialize
+  {
+    private object m_value;
+    private bool m_settingText;
+
+    public WinNumericTextBox() : this( false ) { }
+
+    // The text area and the (hidden) drop-down are its first two child controls.
+    public WinNumericTextBox( bool showDropDownButton )
+    {
+      this.Controls.Add( this.TextBoxArea );
+      this.DropDownControl.Visible = false;
+      this.Controls.Add( this.DropDownControl );
+      this.AllowDropDown = showDropDownButton;
+      this.TextBoxArea.Dock = DockStyle.Fill;
+      this.TextBoxArea.TextChanged += ( s, e ) => this.OnTextBoxAreaTextChanged();
+      this.Size = new System.Drawing.Size( 100, 20 );
+    }
+
+    public bool AllowDropDown { get; set; }
+    public new EnhancedBorderStyle BorderStyle { get; set; }
+    public NumericInputModes InputMode { get; set; }
+    public Type DataType { get; set; } = typeof( double );
+    public object NullValue { get; set; }
+    public WinTextBoxArea TextBoxArea { get; } = new WinTextBoxArea();
+    public WinButton DropDownButton { get; set; }
+    public DropDownControl DropDownControl { get; } = new DropDownControl();
+    public event EventHandler ValueChanged;
+
+    public object Value
+    {
+      get { return m_value ?? this.NullValue; }
+      set
+      {
+        m_value = value;
+        m_settingText = true;
+        this.TextBoxArea.Text = m_value == null ? string.Empty : Convert.ToString( m_value );
+        m_settingText = false;
+        if( this.ValueChanged != null ) this.ValueChanged( this, EventArgs.Empty );
+      }
+    }
+
+    private void OnTextBoxAreaTextChanged()
+    {
+      if( m_settingText ) return;
+      object value;
+      try { value = Convert.ChangeType( this.TextBoxArea.Text, this.DataType ); }
+      catch( FormatException ) { value = null; }
+      catch( OverflowException ) { value = null; }
+      m_value = value;
+      if( this.ValueChanged != null ) this.ValueChanged( this, EventArgs.Empty );
     }
 
     public void BeginInit() { }

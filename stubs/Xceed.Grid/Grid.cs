@@ -38,9 +38,67 @@ namespace Xceed.Grid
     public Column ParentColumn { get; private set; }
     public bool Visible { get; set; } = true;
     public string FieldName { get { return this.ParentColumn.FieldName; } }
-    public Editors.CellEditorManager CellEditorManager { get; protected set; }
+    private Editors.CellEditorManager m_editor;
+    private Viewers.CellViewerManager m_viewer;
+    // A cell's own editor and viewer; without one, the column's.
+    public Editors.CellEditorManager CellEditorManager { get { return m_editor ?? this.ParentColumn.CellEditorManager; } set { m_editor = value; } }
+    public Viewers.CellViewerManager CellViewerManager { get { return m_viewer ?? this.ParentColumn.CellViewerManager; } set { m_viewer = value; } }
+    public string FormatSpecifier { get; set; }
+    public HorizontalAlignment HorizontalAlignment { get; set; }
+    public VerticalAlignment VerticalAlignment { get; set; }
+    public bool ReadOnly { get; set; }
+    public virtual Borders Borders { get { return this.ParentRow.Borders; } }
+    public Control CellEditorControl { get; private set; }
+    public bool IsBeingEdited { get { return this.CellEditorControl != null; } }
+
+    // The text shown for the cell's value: its viewer's, else its format, else the column's.
+    internal string GetText()
+    {
+      if( m_viewer != null )
+      {
+        string text = m_viewer.GetText( this.Value );
+        if( text != null ) return text;
+      }
+      if( !string.IsNullOrEmpty( this.FormatSpecifier ) && this.Value is IFormattable )
+        return ( ( IFormattable )this.Value ).ToString( this.FormatSpecifier, null );
+      return this.ParentColumn.GetText( this.Value );
+    }
+
+    // Starts editing with the cell's editor; read-only cells and cells without one stay as they are.
+    public void EnterEdit()
+    {
+      if( this.IsBeingEdited || this.ReadOnly || this.ParentColumn.ReadOnly || this.CellEditorManager == null || this.CellEditorManager.TemplateControl == null ) return;
+      this.CellEditorControl = this.CellEditorManager.Activate( this );
+    }
+
+    // Ends editing; when committed the editor's value goes through LeavingEdit, which may cancel it.
+    public void LeaveEdit( bool commit )
+    {
+      if( !this.IsBeingEdited ) return;
+      bool canceled = !commit;
+      if( commit )
+      {
+        object newValue = this.CellEditorManager.GetValue( this );
+        LeavingEditEventArgs leaving = new LeavingEditEventArgs( newValue );
+        LeavingEditEventHandler handler = this.LeavingEdit ?? this.TemplateCell( c => c.LeavingEdit );
+        if( handler != null ) handler( this, leaving );
+        if( leaving.Cancel )
+          return;
+        this.Value = newValue;
+      }
+      this.CellEditorManager.Deactivate( this );
+      this.CellEditorControl = null;
+      EditLeftEventHandler left = this.EditLeft ?? this.TemplateCell( c => c.EditLeft );
+      if( left != null ) left( this, new EditLeftEventArgs( canceled ) );
+    }
     public event EventHandler ValueChanged;
+    public event LeavingEditEventHandler LeavingEdit;
+    public event EditLeftEventHandler EditLeft;
     private object m_value;
+
+    // The error shown on the cell (and its row) as the grid's ErrorBehaviors say; null when none.
+    public string ErrorDescription { get; set; }
+    public void ResetErrorDescription() { this.ErrorDescription = null; }
 
     public object Value
     {
@@ -51,6 +109,8 @@ namespace Xceed.Grid
         DataRow dataRow = this.ParentRow as DataRow;
         if( dataRow != null && dataRow.SourceRow != null && dataRow.SourceRow.Table.Columns.Contains( this.ParentColumn.FieldName ) )
           dataRow.SourceRow[ this.ParentColumn.FieldName ] = value ?? DBNull.Value;
+        if( dataRow != null && dataRow.SourceObject != null )
+          dataRow.SourceObject.GetType().GetProperty( this.ParentColumn.FieldName ).SetValue( dataRow.SourceObject, value );
         EventHandler handler = this.ValueChanged ?? this.TemplateHandler();
         if( handler != null ) handler( this, EventArgs.Empty );
       }
@@ -60,6 +120,14 @@ namespace Xceed.Grid
   public partial class Cell
   {
     // Rows made from a grid's data row template share the handlers hooked on the template's cells.
+    private T TemplateCell<T>( Func<Cell, T> handler ) where T : class
+    {
+      DataRow dataRow = this.ParentRow as DataRow;
+      if( dataRow == null || dataRow.ParentGrid == null || dataRow.ParentGrid.DataRowTemplate == dataRow ) return null;
+      Cell cell = dataRow.ParentGrid.DataRowTemplate.Cells[ this.FieldName ];
+      return cell == null ? null : handler( cell );
+    }
+
     private EventHandler TemplateHandler()
     {
       DataRow dataRow = this.ParentRow as DataRow;
@@ -109,28 +177,73 @@ namespace Xceed.Grid
 
   public abstract class Row : ISupportInitialize
   {
+    private static readonly Borders DefaultBorders = new Borders( 0, 0, 1, 1 );
+    private bool? m_canBeSelected;
+    private bool? m_canBeCurrent;
+
     protected Row() { this.Cells = new CellList( this ); }
+    public GridControl GridControl { get { return this.ParentGrid == null ? null : this.ParentGrid.RootGrid; } }
+    public virtual Borders Borders { get { return DefaultBorders; } }
+    protected virtual Color DefaultBackColor { get { return SystemColors.Window; } }
+    public virtual bool IsBackColorAmbient { get { return true; } }
+    public Color BackColor { get { return this.DefaultBackColor; } }
+    protected virtual bool DefaultCanBeCurrent { get { return true; } }
+    protected virtual bool DefaultCanBeSelected { get { return true; } }
+    public bool CanBeCurrent { get { return m_canBeCurrent ?? this.DefaultCanBeCurrent; } set { m_canBeCurrent = value; } }
+    public bool CanBeSelected { get { return m_canBeSelected ?? this.DefaultCanBeSelected; } set { m_canBeSelected = value; } }
+    // The row a grid makes from this template.
+    protected virtual Row CreateInstance() { return ( Row )Activator.CreateInstance( this.GetType(), true ); }
+    internal Row NewInstance() { return this.CreateInstance(); }
     public CellList Cells { get; private set; }
     public Grid ParentGrid { get; internal set; }
     public bool Visible { get; set; } = true;
     public int Height { get; set; }
     public System.Drawing.Font Font { get; set; } = Control.DefaultFont;
+    public Reporting.RowReportStyle ReportStyle { get; private set; } = new Reporting.RowReportStyle();
+    public void ResetReportStyle() { this.ReportStyle = new Reporting.RowReportStyle(); }
     protected internal virtual Cell CreateCell( Column column ) { return new Cell( this, column ); }
     public void BeginInit() { }
     public void EndInit() { }
   }
 
   public class GroupByRow : Row { }
-  public class ColumnManagerRow : Row { }
+  public class ColumnManagerRow : Row
+  {
+    public bool AllowSort { get; set; } = true;
+    public bool AllowColumnReorder { get; set; } = true;
+    public bool AllowColumnResize { get; set; } = true;
+  }
   public class SpacerRow : Row { }
 
-  public class DataRow : Row
+  // A row made of one cell per column, whose edition can be canceled.
+  public abstract class CellRow : Row
   {
+    public event EventHandler EditCanceled;
+    public bool FitHeightToEditors { get; set; }
+  }
+
+  public class DataRow : CellRow
+  {
+    public DataRow() { }
+    public DataRow( RowSelector rowSelector ) { this.RowSelector = rowSelector; }
+
+    // A row made from a template takes its settings and its own row selector.
+    protected DataRow( DataRow template )
+    {
+      this.ShowPlusMinus = template.ShowPlusMinus;
+      this.AutoHeightMode = template.AutoHeightMode;
+      this.FitHeightToEditors = template.FitHeightToEditors;
+      this.Height = template.Height;
+      if( template.RowSelector != null ) this.RowSelector = template.RowSelector.InstanceFor( this );
+    }
+
+    protected override Row CreateInstance() { return new DataRow( this ); }
+    public RowSelector RowSelector { get; private set; }
+    internal object SourceObject { get; set; }
     public System.Data.DataRow SourceRow { get; internal set; }
     public DetailGridList DetailGrids { get; } = new DetailGridList();
     public ShowPlusMinus ShowPlusMinus { get; set; } = ShowPlusMinus.Always;
     public AutoHeightMode AutoHeightMode { get; set; } = AutoHeightMode.AllContent;
-    public bool FitHeightToEditors { get; set; }
     internal bool IsNew { get; set; }
 
     // Ends the addition of a new row: its detail grids are made once its values are in.
@@ -166,7 +279,7 @@ namespace Xceed.Grid
 
     public DataRow AddNew()
     {
-      DataRow row = new DataRow();
+      DataRow row = ( DataRow )m_grid.DataRowTemplate.NewInstance();
       row.ParentGrid = m_grid;
       row.IsNew = true;
       m_rows.Add( row );
@@ -198,6 +311,8 @@ namespace Xceed.Grid
     public HorizontalAlignment HorizontalAlignment { get; set; }
     public Viewers.CellViewerManager CellViewerManager { get; set; } = new Viewers.CellViewerManager();
     public Editors.CellEditorManager CellEditorManager { get; set; }
+    public Reporting.ColumnReportStyle ReportStyle { get; private set; } = new Reporting.ColumnReportStyle();
+    public void ResetReportStyle() { this.ReportStyle = new Reporting.ColumnReportStyle(); }
     internal Grid ParentGrid { get; set; }
 
     internal string GetText( object value )
@@ -274,6 +389,22 @@ namespace Xceed.Grid
 
   public delegate void InitializingDetailGridEventHandler( object sender, InitializingDetailGridEventArgs e );
 
+  public class LeavingEditEventArgs : EventArgs
+  {
+    public LeavingEditEventArgs( object newValue ) { this.NewValue = newValue; }
+    public object NewValue { get; private set; }
+    public bool Cancel { get; set; }
+  }
+
+  public class EditLeftEventArgs : EventArgs
+  {
+    public EditLeftEventArgs( bool canceled ) { this.Canceled = canceled; }
+    public bool Canceled { get; private set; }
+  }
+
+  public delegate void LeavingEditEventHandler( object sender, LeavingEditEventArgs e );
+  public delegate void EditLeftEventHandler( object sender, EditLeftEventArgs e );
+
   // What the master grid and its detail grids share.
   public abstract class Grid
   {
@@ -306,6 +437,7 @@ namespace Xceed.Grid
       this.DataSource = dataSet;
       this.DataMember = dataMember;
       this.Columns.Clear();
+      if( dataSet == null ) return;
       foreach( DataColumn dataColumn in GetBoundTable( dataSet, dataMember ).Columns )
         this.Columns.Add( new Column( dataColumn.ColumnName, dataColumn.DataType ) );
     }
