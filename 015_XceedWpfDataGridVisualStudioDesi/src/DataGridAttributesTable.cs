@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Windows.Design.Interaction;
 using Microsoft.Windows.Design.Features;
-using Xceed.Wpf.DataGrid.Designer;
 using Xceed.Wpf.DataGrid.Views;
 using Xceed.Wpf.DataGrid.Views.Card;
 using Xceed.Wpf.DataGrid.FilterCriteria;

@@ -31,6 +31,7 @@ using Xceed.Utils.Math;
 using Xceed.Utils.Wpf;
 using Xceed.Wpf.DataGrid.Views;
 using Xceed.Wpf.DataGrid.Views.Surfaces;
+using ViewBase = Xceed.Wpf.DataGrid.Views.ViewBase;
 
 namespace Xceed.Wpf.DataGrid.VisualStudio.Design
 {

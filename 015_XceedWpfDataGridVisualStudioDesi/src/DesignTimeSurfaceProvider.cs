@@ -13,6 +13,7 @@ using Microsoft.Windows.Design;
 using Microsoft.Windows.Design.Model;
 using Microsoft.Windows.Design.Interaction;
 using Microsoft.Windows.Design.Policies;
+using Microsoft.Windows.Design.Features;
 using Microsoft11 = Microsoft.Windows.Design;
 using Microsoft.Windows.Design.Services;
 

@@ -41,8 +41,38 @@ namespace Microsoft.Windows.Design
     public ServiceManager Services { get; private set; }
   }
 
+  /// <summary>
+  /// Context item listing the assemblies the designed project references.
+  /// </summary>
+  public sealed class AssemblyReferences : ContextItem
+  {
+    public AssemblyReferences()
+      : this( new System.Reflection.AssemblyName[ 0 ] )
+    {
+    }
+
+    public AssemblyReferences( IEnumerable<System.Reflection.AssemblyName> referencedAssemblies )
+    {
+      this.ReferencedAssemblies = new List<System.Reflection.AssemblyName>( referencedAssemblies );
+    }
+
+    public IEnumerable<System.Reflection.AssemblyName> ReferencedAssemblies { get; private set; }
+  }
+
   public class ContextItemManager
   {
+    /// <summary>
+    /// The item of the given type that was set, or a new default one when none was.
+    /// </summary>
+    public ContextItem GetValue( Type itemType )
+    {
+      ContextItem item;
+      if( !m_items.TryGetValue( itemType, out item ) )
+        return ( ContextItem )Activator.CreateInstance( itemType );
+
+      return item;
+    }
+
     public TItemType GetValue<TItemType>() where TItemType : ContextItem, new()
     {
       ContextItem item;

@@ -179,7 +179,7 @@ namespace Microsoft.Windows.Design.Model
     }
   }
 
-  public class ModelItemDictionary : ModelItem
+  public class ModelItemDictionary : ModelItem, IEnumerable<KeyValuePair<ModelItem, ModelItem>>
   {
     internal ModelItemDictionary( EditingContext context, object dictionary )
       : base( context, dictionary )
@@ -198,26 +198,48 @@ namespace Microsoft.Windows.Design.Model
 
     public ModelItem this[ object key ]
     {
-      get { return ModelItem.Wrap( this.Context, this.Dictionary[ key ], this ); }
-      set { this.Dictionary[ key ] = ( value != null ) ? value.GetCurrentValue() : null; }
+      get { return ModelItem.Wrap( this.Context, this.Dictionary[ ModelItemDictionary.Unwrap( key ) ], this ); }
+      set { this.Dictionary[ ModelItemDictionary.Unwrap( key ) ] = ( value != null ) ? value.GetCurrentValue() : null; }
     }
 
-    public void Add( object key, object value )
+    /// <summary>
+    /// Adds the pair and returns the key's model item, through which the value can be fetched.
+    /// </summary>
+    public ModelItem Add( object key, object value )
     {
-      ModelItem item = value as ModelItem;
-      this.Dictionary.Add( key, ( item != null ) ? item.GetCurrentValue() : value );
+      object rawKey = ModelItemDictionary.Unwrap( key );
+      this.Dictionary.Add( rawKey, ModelItemDictionary.Unwrap( value ) );
+      return ModelItem.Wrap( this.Context, rawKey, this );
     }
 
     public bool ContainsKey( object key )
     {
-      return this.Dictionary.Contains( key );
+      return this.Dictionary.Contains( ModelItemDictionary.Unwrap( key ) );
     }
 
     public bool Remove( object key )
     {
-      bool contained = this.Dictionary.Contains( key );
-      this.Dictionary.Remove( key );
+      object rawKey = ModelItemDictionary.Unwrap( key );
+      bool contained = this.Dictionary.Contains( rawKey );
+      this.Dictionary.Remove( rawKey );
       return contained;
+    }
+
+    public IEnumerator<KeyValuePair<ModelItem, ModelItem>> GetEnumerator()
+    {
+      foreach( DictionaryEntry entry in this.Dictionary )
+        yield return new KeyValuePair<ModelItem, ModelItem>( ModelItem.Wrap( this.Context, entry.Key, this ), ModelItem.Wrap( this.Context, entry.Value, this ) );
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+      return this.GetEnumerator();
+    }
+
+    private static object Unwrap( object value )
+    {
+      ModelItem item = value as ModelItem;
+      return ( item != null ) ? item.GetCurrentValue() : value;
     }
   }
 
@@ -241,6 +263,11 @@ namespace Microsoft.Windows.Design.Model
     public ModelProperty this[ DependencyProperty value ]
     {
       get { return this.Find( value.Name ); }
+    }
+
+    public ModelProperty Find( PropertyIdentifier identifier )
+    {
+      return this.Find( identifier.Name );
     }
 
     public ModelProperty Find( string propertyName )
@@ -283,6 +310,23 @@ namespace Microsoft.Windows.Design.Model
       get { return m_descriptor.PropertyType; }
     }
 
+    /// <summary>
+    /// The value the property has when it is not set: the dependency property's metadata default
+    /// where there is one, else the DefaultValueAttribute's value, else null.
+    /// </summary>
+    public object DefaultValue
+    {
+      get
+      {
+        DependencyPropertyDescriptor dpDescriptor = DependencyPropertyDescriptor.FromProperty( m_descriptor );
+        if( dpDescriptor != null )
+          return dpDescriptor.Metadata.DefaultValue;
+
+        DefaultValueAttribute attribute = ( DefaultValueAttribute )m_descriptor.Attributes[ typeof( DefaultValueAttribute ) ];
+        return ( attribute != null ) ? attribute.Value : null;
+      }
+    }
+
     public bool IsSet
     {
       get { return m_descriptor.ShouldSerializeValue( this.Parent.GetCurrentValue() ); }
@@ -297,6 +341,16 @@ namespace Microsoft.Windows.Design.Model
     public ModelItem Value
     {
       get { return ModelItem.Wrap( this.Parent.Context, this.ComputedValue, this.Parent ); }
+    }
+
+    public bool IsCollection
+    {
+      get { return typeof( IList ).IsAssignableFrom( this.PropertyType ) && ( this.PropertyType != typeof( string ) ); }
+    }
+
+    public bool IsDictionary
+    {
+      get { return typeof( IDictionary ).IsAssignableFrom( this.PropertyType ); }
     }
 
     public ModelItemCollection Collection
@@ -322,6 +376,16 @@ namespace Microsoft.Windows.Design.Model
     }
 
     private readonly PropertyDescriptor m_descriptor;
+  }
+
+  /// <summary>
+  /// Feature that the designer runs on an item when it is created from the toolbox.
+  /// </summary>
+  public class DefaultInitializer : Microsoft.Windows.Design.Features.FeatureProvider
+  {
+    public virtual void InitializeDefaults( ModelItem item )
+    {
+    }
   }
 
   public class ModelEditingScope : IDisposable

@@ -348,9 +348,30 @@ namespace Xceed.Wpf.DataGrid
     public static readonly DependencyProperty ValuePathProperty = DependencyProperty.Register( "ValuePath", typeof( object ), typeof( DataGridForeignKeyDescription ) );
   }
 
-  public class DataGridGroupDescription : DependencyObject { }
+  public class DataGridGroupDescription : System.Windows.Data.PropertyGroupDescription
+  {
+    public DataGridGroupDescription()
+    {
+    }
 
-  public class DataGridItemProperty : DependencyObject { }
+    public DataGridGroupDescription( string propertyName )
+      : base( propertyName )
+    {
+    }
+  }
+
+  public class DataGridItemProperty : DependencyObject
+  {
+    public DataGridItemProperty( string name )
+    {
+      this.Name = name;
+      this.CalculateDistinctValues = true;
+    }
+
+    public string Name { get; private set; }
+
+    public bool CalculateDistinctValues { get; set; }
+  }
 
   public class DataGridItemPropertyBase : DependencyObject { }
 
@@ -927,8 +948,6 @@ namespace Xceed.Wpf.DataGrid.Views
     public static readonly DependencyProperty SeparatorLinePenProperty = DependencyProperty.Register( "SeparatorLinePen", typeof( object ), typeof( CardViewItemsHost ) );
   }
 
-  public class DataGridCollectionView : DependencyObject { }
-
   public class DataGridVirtualizingPanel : DependencyObject
   {
     public static readonly DependencyProperty ItemIndexProperty = DependencyProperty.Register( "ItemIndex", typeof( object ), typeof( DataGridVirtualizingPanel ) );
@@ -1073,7 +1092,7 @@ namespace Xceed.Wpf.DataGrid.Views
     public static readonly DependencyProperty ValidationErrorGlyphProperty = DependencyProperty.Register( "ValidationErrorGlyph", typeof( object ), typeof( UIViewBase ) );
   }
 
-  public class ViewBase : DependencyObject
+  public partial class ViewBase : DependencyObject
   {
     public static readonly DependencyProperty AscendingSortGlyphProperty = DependencyProperty.Register( "AscendingSortGlyph", typeof( object ), typeof( ViewBase ) );
     public static readonly DependencyProperty AutoFilterGlyphProperty = DependencyProperty.Register( "AutoFilterGlyph", typeof( object ), typeof( ViewBase ) );
