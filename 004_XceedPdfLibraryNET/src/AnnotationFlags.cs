@@ -7,6 +7,7 @@ namespace Xceed.PdfLibrary.NET
   // See section 8.4.2, in "PDF Reference, fifth edition, version 1.6".
   public enum AnnotationFlags
   {
+    None = 0,
     Invisible = 1,
     Hidden = 2,
     Print = 4,

@@ -40,7 +40,7 @@ namespace Xceed.PdfLibrary.NET
       this.Data = File.ReadAllBytes( path );
       this.CreationDate = File.GetCreationTime( path );
       this.ModifiedDate = File.GetLastWriteTime( path );
-      m_name = Path.GetFileName( path );
+      m_name = System.IO.Path.GetFileName( path );
     }
 
     /// <summary>

@@ -128,7 +128,7 @@ namespace Xceed.PdfLibrary.NET
         /// True if any char falls in the Hebrew or Arabic ranges of IsRtlChar; Enumerable.Any
         /// throws on null text.
         /// </summary>
-        internal static bool HasRtlCharacters(string text)
+        internal static bool HasRtlCharacters(this string text)
         {
             return text.Any(c => IsRtlChar(c));
         }

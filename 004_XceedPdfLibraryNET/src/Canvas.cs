@@ -121,7 +121,7 @@ namespace Xceed.PdfLibrary.NET
       // The Image keeps the caller's bounds exactly as given, together with the placement matrix
       // converted back to page space.
       var image = new Image(imageDefinition, bounds,
-        imageTransformationMatrix.ToPageSpace(this.PageSpace));
+        imageTransformationMatrix.ToPageSpace(this.PageSpace), null);
 
       // The image is queued on the accumulator before it is returned, so the returned object
       // describes content that is already on the canvas.

@@ -75,7 +75,7 @@ namespace Xceed.PdfLibrary.NET
         var segments = new SegmentObject[] { new RectangleSegmentObject( remainingArea ) };
         // Each leftover rectangle becomes its own closed one-segment subpath, and all of them are
         // appended as a single shape using the non-zero winding rule.
-        result.Add( new SubpathObject( closed: true, segments: System.Array.AsReadOnly( segments ) ) );
+        result.Add( new SubpathObject( isClosed: true, segments: System.Array.AsReadOnly( segments ) ) );
       }
 
       return this.Intersect( FillingRule.NonZeroWindingNumber, result.AsReadOnly() );

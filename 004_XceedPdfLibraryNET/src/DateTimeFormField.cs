@@ -150,7 +150,7 @@ namespace Xceed.PdfLibrary.NET
 							IndirectObjectReferenceToken formattingIndirectObject = formatting as IndirectObjectReferenceToken;
 							if (formattingIndirectObject != null)
 							{
-								PdfIndirectObject pdfIndirectObject = pdfDoc.ObjectFinder.GetIndirectObject(formattingIndirectObject.Data);
+								ObjectToken pdfIndirectObject = pdfDoc.ObjectFinder.GetIndirectObject(formattingIndirectObject.Data);
 								DictionaryToken tmpFormatting = pdfIndirectObject.Data as DictionaryToken;
 								if( tmpFormatting == null )
 									throw new InvalidDataException( "AdditionalActions Formatting must be a DictionaryToken." );

@@ -19,6 +19,14 @@ namespace Xceed.PdfLibrary.NET
       this.Data = data;
     }
 
+    /// <summary>
+    /// A Dictionary is wrapped as is; any other dictionary is copied first.
+    /// </summary>
+    internal DictionaryToken( IDictionary<NameToken, IToken> data )
+      : this( ( data as Dictionary<NameToken, IToken> ) ?? new Dictionary<NameToken, IToken>( data ?? throw new ArgumentNullException( nameof( data ) ) ) )
+    {
+    }
+
     public Dictionary<NameToken, IToken> Data { get; }
 
     /// <summary>

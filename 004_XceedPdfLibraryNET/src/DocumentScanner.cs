@@ -111,7 +111,7 @@ namespace Xceed.PdfLibrary.NET
           this.Seek( m_inputBytesPosition - "stream".Length );
           var streamDictionary = tokens.Last() as DictionaryToken ?? throw new InvalidDataException( "Can't find StreamDictionary for StreamToken." );
           long? streamLength = this.ResolveIndirectStreamLength( streamDictionary.Data );
-          var streamToken = StreamTokenizer.GetNextToken( this.InputBytes, ref m_inputBytesPosition, streamDictionary.Data, streamLength )
+          var streamToken = StreamTokenizer.GetNextToken( this.InputBytes, ref m_inputBytesPosition, streamDictionary.Data, streamLength, null )
                             ?? throw new InvalidDataException( string.Format( "Can't read the stream of object {0}.", objectReference ) );
 
           // The stream token replaces everything collected so far, so the dictionary does not

@@ -1155,7 +1155,7 @@ namespace Xceed.PdfLibrary.NET
     {
       // Lays out the characters where the item would be written, so they can be tested against the
       // area.
-      PageCharacter[] characters = HeaderFooterTextWriter.GetCharacters(
+      List<PageCharacter> characters = HeaderFooterTextWriter.GetCharacters(
         context,
         content,
         text,
@@ -1287,7 +1287,7 @@ namespace Xceed.PdfLibrary.NET
         area,
         partialElementHandling,
         true );
-      if( action == ContentRemovalAction.Keep )
+      if( action == ContentRemovalAction.None )
         return false;
 
       if( action == ContentRemovalAction.Remove )

@@ -59,7 +59,7 @@ namespace Xceed.PdfLibrary.NET
         {
           // A segment whose marked content is not view accessible breaks any match in progress, so
           // a phrase never joins text on both sides of hidden content.
-          if( !textSegment.MarkedContentScope.IsViewAccessible() )
+          if( !MarkedContentVisibility.IsViewAccessible( textSegment.MarkedContentScope ) )
           {
             matchIndex = 0;
             matchPageCharacters.Clear();

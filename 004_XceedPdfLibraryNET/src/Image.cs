@@ -178,11 +178,11 @@ namespace Xceed.PdfLibrary.NET
 
       GetExportData( out XObject xObject, out ImageObjectDictionary imageDictionary );
 
-      var currentExtension = Path.GetExtension( path );
+      var currentExtension = System.IO.Path.GetExtension( path );
       var expectedExtension = ImageExporter.GetExportExtension( xObject, imageDictionary, currentExtension );
 
       if( string.IsNullOrEmpty( currentExtension ) )
-        path = Path.ChangeExtension( path, expectedExtension );
+        path = System.IO.Path.ChangeExtension( path, expectedExtension );
 
       // File.Create overwrites any existing file at that path.
       using( FileStream file = File.Create( path ) )

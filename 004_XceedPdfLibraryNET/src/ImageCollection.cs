@@ -91,7 +91,7 @@ namespace Xceed.PdfLibrary.NET
       {
         // Files are named image-1, image-2 and so on without an extension; Image.Export appends
         // the right one, and the returned paths follow the collection order.
-        var path = Path.Combine( folderPath, string.Format( "image-{0}", i + 1 ) );
+        var path = System.IO.Path.Combine( folderPath, string.Format( "image-{0}", i + 1 ) );
         var extractedPath = m_images[ i ].Export( path );
         result.Add( extractedPath );
       }

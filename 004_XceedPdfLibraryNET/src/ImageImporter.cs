@@ -210,7 +210,7 @@ namespace Xceed.PdfLibrary.NET
           .SetHeight( imageHeight )
           .SetBitsPerComponent( 8 )
           .SetColorSpace( NameToken.DeviceGray.Data )
-          .SetDecode( 0, 1 )
+          .SetDecode( new double[] { 0, 1 } )
           .SetFilter( NameToken.FlateDecode.Data );
 
         // Unlike the JPEG paths, which hand already compressed bytes to the StreamToken

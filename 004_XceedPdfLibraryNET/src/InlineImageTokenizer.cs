@@ -52,7 +52,7 @@ namespace Xceed.PdfLibrary.NET
                 inputBytes,
                 ref inputBytesPosition,
                 out IToken token,
-                isInsideFormContent: true,
+                ignoreEndOfLines: true,
                 depth: depth))
             {
                 // Every token other than a comment or the data-start operator, including other

@@ -12,6 +12,7 @@ namespace Xceed.PdfLibrary.NET
   {
     All,
     Include,
-    Exclude
+    Exclude,
+    None
   }
 }

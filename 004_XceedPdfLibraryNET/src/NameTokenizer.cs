@@ -20,7 +20,7 @@ namespace Xceed.PdfLibrary.NET
                 throw new ArgumentOutOfRangeException(nameof(inputBytesPosition), inputBytesPosition, "inputBytesPosition must be within the input bytes.");
 
             // A position that is not on '/' gives null with the position unchanged.
-            if (inputBytes[inputBytesPosition] != ScannerHelper.Solidus)
+            if (inputBytes[inputBytesPosition] != ScannerHelper.Slash)
                 return null;
 
             inputBytesPosition++;

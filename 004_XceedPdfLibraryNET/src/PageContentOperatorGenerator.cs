@@ -15,7 +15,6 @@ namespace Xceed.PdfLibrary.NET
   using System.Collections.Generic;
   using System.Collections.ObjectModel;
   using System.Linq;
-  using Xceed.PdfLibrary.NET.Tokens;
 
   internal sealed class PageContentOperatorGenerator : IPageContentOperatorVisitor
   {

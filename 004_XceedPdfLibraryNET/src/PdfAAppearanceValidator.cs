@@ -11,6 +11,7 @@
  */
 using System;
 using System.Collections.Generic;
+using PdfAnnotationFlags = Xceed.PdfLibrary.NET.AnnotationFlags;
 
 namespace Xceed.PdfLibrary.NET
 {

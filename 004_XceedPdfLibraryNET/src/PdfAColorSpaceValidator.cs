@@ -613,7 +613,7 @@ namespace Xceed.PdfLibrary.NET
       {
         // Only an explicit ImageMask true excuses a missing color space. An absent or false
         // ImageMask entry adds the error.
-        bool? isMask = op.Dictionary.GetBooleanOrNull( NameToken.ImageMask );
+        bool? isMask = ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, NameToken.ImageMask );
         if( isMask == true )
           return PdfAColorFamily.None;
 

@@ -291,7 +291,7 @@ namespace Xceed.PdfLibrary.NET
       {
         doc.m_filename = ValidateFileName( filename, PDFExtension );
 
-        doc.Name = Path.GetFileName( doc.m_filename );
+        doc.Name = System.IO.Path.GetFileName( doc.m_filename );
         doc.CreateBlankDocument();
       }
 
@@ -606,7 +606,7 @@ namespace Xceed.PdfLibrary.NET
       if( string.IsNullOrEmpty( expectedExtension ) )
         throw new ArgumentNullException( "expectedExtension" );
 
-      string currentExtension = Path.GetExtension( filename );
+      string currentExtension = System.IO.Path.GetExtension( filename );
       if( currentExtension == null )
         throw new ArgumentNullException( "filename" );
 
@@ -803,7 +803,7 @@ namespace Xceed.PdfLibrary.NET
     private void LoadCore( string filename, LoadOptions loadOptions = null )
     {
       string finalFilename = ValidateFileName( filename, PDFExtension );
-      Name = Path.GetFileName( finalFilename );
+      Name = System.IO.Path.GetFileName( finalFilename );
       if( !File.Exists( finalFilename ) )
         throw new FileNotFoundException( finalFilename );
 
@@ -1486,7 +1486,7 @@ namespace Xceed.PdfLibrary.NET
       string filename,
       PdfStandardConversionOptions conversionOptions )
     {
-      string temporaryFilename = Path.Combine( Path.GetDirectoryName( filename ), Path.GetRandomFileName() );
+      string temporaryFilename = System.IO.Path.Combine( System.IO.Path.GetDirectoryName( filename ), System.IO.Path.GetRandomFileName() );
       PdfStandardConversionResult result = null;
 
       try

@@ -37,7 +37,7 @@ namespace Xceed.PdfLibrary.NET
 		private static MemoryStream DecompressStream(Stream stream, PngCompressionMethod compressionType, long maxLength)
 		{
 			// Only "zlib/deflate" is recognized by now
-			if (compressionType != PngCompressionMethod.Standard)
+			if (compressionType != PngCompressionMethod.DeflateWithSlidingWindow)
 				throw new NotSupportedException("Unknown compression method.");
 
 			stream.Flush();
@@ -91,8 +91,8 @@ namespace Xceed.PdfLibrary.NET
 			// Bytes per pixel rounds up to whole bytes, for example 1 for any depth below 8 and 8
 			// for 16-bit RGBA.
 			PngPredictor.DecodeRow(
-				encodedRow: currentScanLine.Data, encodedRowStartAt: currentScanLine.StartAt, encodedRowLength: currentScanLine.Length,
-				aboveRow: aboveScanLine, aboveRowStartAt: aboveScanLineStartAt,
+				data: currentScanLine.Data, offset: currentScanLine.StartAt, length: currentScanLine.Length,
+				previousData: aboveScanLine, previousOffset: aboveScanLineStartAt,
 				bytesPerPixel: PngPixelLine.GetBytesPerPixel(header.BitDepth, header.ColorType),
 				filterType: filterType);
 		}

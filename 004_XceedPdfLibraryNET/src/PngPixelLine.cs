@@ -167,14 +167,14 @@ namespace Xceed.PdfLibrary.NET
 				{
 					int pixelOffset = index * 2;
 					byte black = m_scanLine[pixelOffset + 0];
-					return new PngColor(alpha: m_scanLine[pixelOffset + 1], r: black, g: black, b: black);
+					return new PngColor(a: m_scanLine[pixelOffset + 1], r: black, g: black, b: black);
 				}
 				case 16:
 				{
 					int pixelOffset = index * 4;
 					byte black = ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 0], m_scanLine[pixelOffset + 1]), maxOutSample: 255);
 					return new PngColor(
-						alpha: ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 2], m_scanLine[pixelOffset + 3]), maxOutSample: 255),
+						a: ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 2], m_scanLine[pixelOffset + 3]), maxOutSample: 255),
 						r: black, g: black, b: black
 					);
 				}
@@ -218,7 +218,7 @@ namespace Xceed.PdfLibrary.NET
 					// takes alpha first.
 					int pixelOffset = index * 4;
 					return new PngColor(
-						alpha: m_scanLine[pixelOffset + 3],
+						a: m_scanLine[pixelOffset + 3],
 						r: m_scanLine[pixelOffset + 0],
 						g: m_scanLine[pixelOffset + 1],
 						b: m_scanLine[pixelOffset + 2]
@@ -231,7 +231,7 @@ namespace Xceed.PdfLibrary.NET
 					byte g = ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 2], m_scanLine[pixelOffset + 3]));
 					byte b = ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 4], m_scanLine[pixelOffset + 5]));
 					return new PngColor(
-						alpha: ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 6], m_scanLine[pixelOffset + 7])),
+						a: ToSingleByte(ReadUInt16BigEndian(m_scanLine[pixelOffset + 6], m_scanLine[pixelOffset + 7])),
 						r: r, g: g, b: b
 					);
 				}

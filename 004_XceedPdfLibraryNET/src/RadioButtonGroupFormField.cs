@@ -32,7 +32,7 @@ namespace Xceed.PdfLibrary.NET
         /// <summary>
         /// Initializes a new instance of the <see cref="RadioButtonGroupFormField" /> class.
         /// </summary>
-        public RadioButtonGroupFormField() : base(pageParent: null)
+        public RadioButtonGroupFormField() : base(parentPage: null)
         {
             m_options = new RadioButtonFormFieldCollection();
             Init();
@@ -42,7 +42,7 @@ namespace Xceed.PdfLibrary.NET
         /// Initializes a new instance of the <see cref="RadioButtonGroupFormField" /> class with the specified options.
         /// </summary>
         /// <param name="radioButtons">The radio buttons.</param>
-        public RadioButtonGroupFormField( IList<RadioButtonFormField> radioButtons)  : base(pageParent : null)
+        public RadioButtonGroupFormField( IList<RadioButtonFormField> radioButtons)  : base(parentPage : null)
         {
             m_options = new RadioButtonFormFieldCollection( radioButtons );
             Init();

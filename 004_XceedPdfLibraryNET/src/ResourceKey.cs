@@ -12,6 +12,13 @@ namespace Xceed.PdfLibrary.NET
   {
     private readonly int m_hash;
 
+    internal ResourceKey( string name, long contextObjectNumber )
+    {
+      this.Name = name;
+      this.ContextObjectNumber = contextObjectNumber;
+      m_hash = unchecked( ( ( name == null ) ? 0 : StringComparer.Ordinal.GetHashCode( name ) ) * 31 + contextObjectNumber.GetHashCode() );
+    }
+
     internal string Name
     {
       get;

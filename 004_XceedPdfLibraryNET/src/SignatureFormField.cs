@@ -201,7 +201,7 @@ namespace Xceed.PdfLibrary.NET
 				{
 					switch (result.Field.SignatureInfo.DocumentPermissions)
 					{
-						case DocumentPermissions.NoChangesAllowed:
+						case DocumentSignaturePermissions.NoChange:
 						{
 							result.Status = SignatureValidationStatus.InvalidDocumentModified;
 							break;

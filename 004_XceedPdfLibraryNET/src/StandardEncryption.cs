@@ -339,7 +339,7 @@ namespace Xceed.PdfLibrary.NET
         /// InvalidDataException. A literal string is converted with ISO-8859-1, mapping each
         /// character code 0-255 to the same byte value. A hexadecimal token returns its raw bytes.
         /// </summary>
-        private static byte[] ReadRequiredBytes( System.Collections.Generic.Dictionary<NameToken, IToken> encryptionDictionary, NameToken key, string missingMessage )
+        protected static byte[] ReadRequiredBytes( System.Collections.Generic.Dictionary<NameToken, IToken> encryptionDictionary, NameToken key, string missingMessage )
         {
             IToken token;
 

@@ -140,6 +140,9 @@ namespace Xceed.PdfLibrary.NET
       return filters;
     }
 
+    internal static readonly String BeginTag = "stream";
+    internal static readonly String EndTag = "endstream";
+
     internal static readonly String FlateDecode = "FlateDecode";
     internal static readonly String DCTDecode = "DCTDecode";
     internal static readonly String JPXDecode = "JPXDecode";

@@ -25,7 +25,7 @@ namespace Xceed.PdfLibrary.NET
             if (inputBytesPosition < 0 || inputBytesPosition >= inputBytes.Length)
                 throw new ArgumentOutOfRangeException(nameof(inputBytesPosition), inputBytesPosition, "inputBytesPosition must be within the input bytes.");
 
-            if (inputBytes[inputBytesPosition] != ScannerHelper.OpeningBracket)
+            if (inputBytes[inputBytesPosition] != ScannerHelper.OpeningParenthesis)
                 return null;
 
             inputBytesPosition++;
@@ -41,13 +41,13 @@ namespace Xceed.PdfLibrary.NET
 
                 switch (currentByte)
                 {
-                    case ScannerHelper.OpeningBracket:
+                    case ScannerHelper.OpeningParenthesis:
                         // The opening bracket is part of the string.
                         tokenValue.Append((char)currentByte);
                         bracketDepth++;
                         inputBytesPosition++;
                         break;
-                    case ScannerHelper.ClosingBracket:
+                    case ScannerHelper.ClosingParenthesis:
                         bracketDepth--;
                         // The closing bracket is part of the string.
                         if (bracketDepth > 0)
@@ -55,7 +55,7 @@ namespace Xceed.PdfLibrary.NET
 
                         inputBytesPosition++;
                         break;
-                    case ScannerHelper.Backslash:
+                    case ScannerHelper.BackSlash:
                         // Escaped parentheses are handled in ReadEscape and leave bracketDepth
                         // unchanged, so "(a\)b)" gives "a)b".
                         ReadEscape(inputBytes, ref inputBytesPosition, tokenValue);

@@ -60,6 +60,22 @@ namespace Xceed.PdfLibrary.NET
     }
 
     #region constructors
+    /// <summary>
+    /// Used for markups added by code: the match bounds are both the annotation rectangle and its
+    /// single quad; Page is set when the collection adds the markup.
+    /// </summary>
+    internal TextMarkup( TextMatch textMatch, TextMarkupType type, Color? color )
+        : base( null, null, color )
+    {
+      Type = type;
+
+      Bounds = textMatch.Bounds;
+
+      m_quadBounds = new List<Rectangle> { textMatch.Bounds };
+
+      m_markedText = new Lazy<string>( () => TextMarkupExtractor.ExtractMarkedTextFromQuadBounds( Page, m_quadBounds ) );
+    }
+
     internal TextMarkup( TextMarkupType type, string author, Color color, double opacity, Rectangle rect, IList<Rectangle> quadBounds, string subject, string message, DateTime? modifiedDate, IndirectObjectReference objReference, Page page )
         : base( author, color, opacity, subject, message, modifiedDate, objReference, page )
     {

@@ -741,7 +741,7 @@ namespace Xceed.PdfLibrary.NET
                     }
 
                     ContentRemovalAction action = Page.GetContentRemovalAction(imageBounds, area, options.PartialElementHandling, true);
-                    if (action == ContentRemovalAction.Preserve)
+                    if (action == ContentRemovalAction.None)
                     {
                         continue;
                     }

@@ -150,7 +150,7 @@ public sealed class Page : IGraphicsObjectAccumulator, IResourceCreator, IFontCr
 			// Uses characters in reading order and keeps that order. Text uses extraction order
 			// without preserving it. Both keep only characters whose marked content is
 			// view-accessible.
-			return TextExtractor.GetTextWithSpacings(PageOrderedCharacters, preserveOrder: true);
+			return TextExtractor.GetTextWithSpacings(PageOrderedCharacters, isLocationX_InOrder: true);
 		}
 	}
 
@@ -197,7 +197,7 @@ public sealed class Page : IGraphicsObjectAccumulator, IResourceCreator, IFontCr
 		get
 		{
 			Document.EnsurePermission(Permissions.CopyContent, "Extract page text");
-			return TextExtractor.GetTextWithSpacings(PageCharacters, preserveOrder: false);
+			return TextExtractor.GetTextWithSpacings(PageCharacters, isLocationX_InOrder: false);
 		}
 	}
 
@@ -440,7 +440,7 @@ public sealed class Page : IGraphicsObjectAccumulator, IResourceCreator, IFontCr
 			select c;
 		// The characters come in reading order, but preserveOrder is false here, the same as for
 		// Text.
-		return TextExtractor.GetTextWithSpacings(characters, preserveOrder: false);
+		return TextExtractor.GetTextWithSpacings(characters, isLocationX_InOrder: false);
 	}
 
 	public LayoutResult AddText(string newText, Point position, TextStyle textStyle = null)
@@ -2462,7 +2462,7 @@ public sealed class Page : IGraphicsObjectAccumulator, IResourceCreator, IFontCr
 		{
 			throw new global::System.ArgumentNullException("processor");
 		}
-		List<HeaderFooter> list = processor.HeaderFragments.ToList();
+		List<HeaderFooter> list = processor.HeaderFragments.ToList<HeaderFooter>();
 		// No header in the content means the page inherits the document header.
 		if (list.Count == 0)
 		{
@@ -2494,7 +2494,7 @@ public sealed class Page : IGraphicsObjectAccumulator, IResourceCreator, IFontCr
 		{
 			throw new global::System.ArgumentNullException("processor");
 		}
-		List<HeaderFooter> list = processor.FooterFragments.ToList();
+		List<HeaderFooter> list = processor.FooterFragments.ToList<HeaderFooter>();
 		// Same rules as LoadHeaders: none inherits, one is kept, several are merged and their
 		// XObjects removed.
 		if (list.Count == 0)
