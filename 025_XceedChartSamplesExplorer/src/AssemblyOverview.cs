@@ -6,7 +6,7 @@ using System.Windows.Forms;
 [assembly: AssemblyVersion("4.2" + _XceedVersionInfoCommon.Build)]
 [assembly: CLSCompliant(false)]
 
-[assembly: AssemblyKeyFile(@"..\..\..\AssemblyKey.snk")]
+//[assembly: AssemblyKeyFile(@"..\..\..\AssemblyKey.snk")] // key file not in repo
 
 /// <summary>
 /// Shared build suffix appended to the assembly version.
