@@ -219,15 +219,18 @@ namespace Xceed.PdfLibrary.NET
       // Lock Fields works only for not certified signatures
       else if( this.LockFieldsMethod != LockFieldsMethod.None )
       {
-        // Action comes from the lock method; Fields may be null when LockFields is null or empty,
-        // and that null is stored as the value.
+        // Action comes from the lock method; Fields is left out when LockFields is null or empty,
+        // since the writer cannot write a null value.
         var transformParamsDict = new Dictionary<NameToken, IToken>
         {
           {NameToken.Type, NameToken.TransformParams},
           {NameToken.V, new NameToken( "1.2" )},
-          {NameToken.Action, GetActionNameTokenFromLockFieldsMethod( this.LockFieldsMethod )},
-          {NameToken.Fields, GetFieldsTokenFromLockFields( this.LockFields )}
+          {NameToken.Action, GetActionNameTokenFromLockFieldsMethod( this.LockFieldsMethod )}
         };
+
+        ArrayToken fieldsToken = GetFieldsTokenFromLockFields( this.LockFields );
+        if( fieldsToken != null )
+          transformParamsDict[ NameToken.Fields ] = fieldsToken;
 
         var referenceDictionary = new Dictionary<NameToken, IToken>
         {
