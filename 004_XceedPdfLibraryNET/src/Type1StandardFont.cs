@@ -217,6 +217,22 @@ namespace Xceed.PdfLibrary.NET
     }
 
     /// <summary>
+    /// Code to glyph name from the font's metrics, for fonts whose built-in encoding is their own
+    /// (entries with code -1 are not encoded).
+    /// </summary>
+    internal static Dictionary<int, string> GetBuiltInEncodingTable( string fontName )
+    {
+      var table = new Dictionary<int, string>();
+      foreach( var kvp in GetFontMetrics( fontName ).Characters )
+      {
+        if( kvp.Value.Code >= 0 )
+          table[ kvp.Value.Code ] = kvp.Value.Name;
+      }
+
+      return table;
+    }
+
+    /// <summary>
     /// Lazy, thread-safe cache. The lock on the static dictionary's SyncRoot makes check, load and
     /// add one atomic step, so concurrent callers asking for the same name parse the resource once.
     /// A null from the loader means the character section never ended, and it becomes

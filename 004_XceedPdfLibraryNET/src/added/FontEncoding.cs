@@ -134,14 +134,15 @@ namespace Xceed.PdfLibrary.NET
     protected override Dictionary<int, string> Table { get { return MacRomanTable; } }
   }
 
-  // The ZapfDingbats font's built-in encoding; only the space glyph is known by name here.
+  // The ZapfDingbats font's built-in encoding: the codes and glyph names of its bundled metrics
+  // (a20, a35, ...), so the check-box marks can be measured.
   internal class ZapfDingbatsEncoding : FontEncoding
   {
     internal static readonly ZapfDingbatsEncoding Instance = new ZapfDingbatsEncoding();
-    private static readonly Dictionary<int, string> SpaceOnly = new Dictionary<int, string> { { 32, "space" } };
+    private Dictionary<int, string> m_table;
     private ZapfDingbatsEncoding() : base( null ) { }
     internal override string Name { get { return "ZapfDingbatsEncoding"; } }
-    protected override Dictionary<int, string> Table { get { return SpaceOnly; } }
+    protected override Dictionary<int, string> Table { get { return m_table ?? ( m_table = Type1StandardFont.GetBuiltInEncodingTable( "ZapfDingbats" ) ); } }
   }
 
   // Identity-H: two-byte codes equal to CIDs; text is resolved through ToUnicode, not names.
