@@ -8,7 +8,7 @@ using System.IO;
 
 namespace Xceed.Wpf.DataGrid.Workbooks
 {
-  internal static class ColorHelper
+  internal static partial class ColorHelper
   {
     /// <summary>
     /// "FF0000" gives opaque red, "80FF0000" half-transparent red.
