@@ -43,6 +43,12 @@ namespace Xceed.PdfLibrary.NET
 
     byte[] IInternalSigningCredential.CreateDetachedPkcs7( byte[] toSign )
     {
+      return CreateDetachedPkcs7( toSign, m_cert, m_digest );
+    }
+
+    // Shared with PfxSigningCredential, which signs the same way with the certificate it loads.
+    internal static byte[] CreateDetachedPkcs7( byte[] toSign, X509Certificate2 cert, Oid digest )
+    {
       if( toSign == null )
         throw new ArgumentNullException( "toSign" );
 
@@ -54,10 +60,10 @@ namespace Xceed.PdfLibrary.NET
 
       // Identifies the signer by issuer and serial number, and embeds only the signing
       // certificate, not its chain.
-      var signer = new CmsSigner( SubjectIdentifierType.IssuerAndSerialNumber, m_cert )
+      var signer = new CmsSigner( SubjectIdentifierType.IssuerAndSerialNumber, cert )
       {
         IncludeOption = X509IncludeOption.EndCertOnly,
-        DigestAlgorithm = m_digest
+        DigestAlgorithm = digest
       };
 
       // PDF normally includes signing time

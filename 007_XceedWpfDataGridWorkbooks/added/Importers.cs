@@ -30,20 +30,12 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     protected abstract IEnumerable<IList<object>> GetRows();
   }
 
-  // One row per item.
-  internal class ArrayListImporter : DataImporter
+  // One row per item, as for any collection.
+  internal class ArrayListImporter : CollectionImporter
   {
-    private readonly ArrayList m_array;
-
     internal ArrayListImporter( ArrayList array )
+      : base( array )
     {
-      m_array = array;
-    }
-
-    protected override IEnumerable<IList<object>> GetRows()
-    {
-      foreach( object item in m_array )
-        yield return new object[] { item };
     }
   }
 

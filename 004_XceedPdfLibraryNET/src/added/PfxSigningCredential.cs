@@ -6,7 +6,6 @@
  */
 using System;
 using System.Security.Cryptography;
-using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Xceed.PdfLibrary.NET
@@ -44,21 +43,7 @@ namespace Xceed.PdfLibrary.NET
 
     byte[] IInternalSigningCredential.CreateDetachedPkcs7( byte[] toSign )
     {
-      if( toSign == null )
-        throw new ArgumentNullException( "toSign" );
-
-      var cms = new SignedCms( new ContentInfo( toSign ), true );
-
-      var signer = new CmsSigner( SubjectIdentifierType.IssuerAndSerialNumber, m_cert )
-      {
-        IncludeOption = X509IncludeOption.EndCertOnly,
-        DigestAlgorithm = m_digest
-      };
-
-      signer.SignedAttributes.Add( new Pkcs9SigningTime( DateTime.UtcNow ) );
-
-      cms.ComputeSignature( signer );
-      return cms.Encode();
+      return StoreSigningCredential.CreateDetachedPkcs7( toSign, m_cert, m_digest );
     }
 
     internal static Oid ToOid( DigestAlgorithm digest )
