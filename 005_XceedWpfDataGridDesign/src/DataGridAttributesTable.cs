@@ -35,6 +35,8 @@ using Xceed.Wpf.DataGrid.Views.Surfaces;
 using ViewBase = Xceed.Wpf.DataGrid.Views.ViewBase;
 using ThicknessConverter = Xceed.Wpf.DataGrid.Converters.ThicknessConverter;
 
+[assembly: ProvideMetadata( typeof( Xceed.Wpf.DataGrid.Design.DataGridAttributesTable ) )]
+
 namespace Xceed.Wpf.DataGrid.Design
 {
   /// <summary>

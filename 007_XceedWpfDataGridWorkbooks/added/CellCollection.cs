@@ -1,6 +1,7 @@
 /*
  * The cells of a worksheet, addressed by zero-based row and column ids. A cell is created the first
- * time it is asked for, so reading an untouched address gives an empty cell (Value null).
+ * time it is asked for, so reading an untouched address gives an empty cell (Value null). Each cell
+ * belongs to a row of the sheet (created with it), since the sheet data is written row by row.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -28,7 +29,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         if( !m_cells.TryGetValue( key, out cell ) )
         {
           cell = new Cell( this.Worksheet, rowId, columnId );
-          m_cells.Add( key, cell );
+          this.Add( cell );
         }
 
         return cell;

@@ -11,6 +11,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 {
   internal class Encryption
   {
+    internal const string AlgorithmName = "SHA-512";
     internal const int DefaultIterations = 100000;
     private const int SaltLength = 16;
 

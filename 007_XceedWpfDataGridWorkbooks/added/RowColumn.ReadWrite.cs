@@ -16,6 +16,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
   {
     internal void Add( Cell cell )
     {
+      // Asking for the row creates it: the sheet data is written row by row.
+      _ = this.Worksheet.Rows[ cell.RowId ];
       m_cells[ GetKey( cell.RowId, cell.ColumnId ) ] = cell;
     }
 

@@ -6,6 +6,7 @@
  * Only the members used by the built classes are written here.
  */
 using System.IO;
+using System.Linq;
 using System.Xml;
 
 namespace Xceed.Wpf.DataGrid.Workbooks
@@ -83,7 +84,9 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     /// <summary>
     /// Writes the table part: the range, the autofilter of a table with a header row, one
     /// tableColumn per column (ids from 1) and the style. Example: a header table on A1:B3 with
-    /// style TableStyleLight9 writes ref="A1:B3", autoFilter ref="A1:B3" and two columns.
+    /// style TableStyleLight9 writes ref="A1:B3", autoFilter ref="A1:B3" and two columns. A column
+    /// with a total row function or label makes the range's last row the total row: totalsRowCount
+    /// is "1" and the autofilter stops one row above (A1:B2).
     /// </summary>
     internal void Write( Stream stream )
     {
@@ -101,11 +104,15 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           xmlWriter.WriteAttributeString( "ref", reference );
         if( !this.ShowHeaderRow )
           xmlWriter.WriteAttributeString( "headerRowCount", "0" );
+        bool hasTotalRow = this.Columns.Any( column => ( column.TotalRowFunction != TotalRowFunction.None ) || !string.IsNullOrEmpty( column.TotalRowLabel ) );
+        if( hasTotalRow )
+          xmlWriter.WriteAttributeString( "totalsRowCount", "1" );
 
         if( ( this.AutoFilter != null ) && ( reference != null ) )
         {
           xmlWriter.WriteStartElement( "autoFilter", Workbook.SpreadsheetMLNamespaceElementName );
-          xmlWriter.WriteAttributeString( "ref", reference );
+          // The filter covers the header and data rows, not the total row.
+          xmlWriter.WriteAttributeString( "ref", hasTotalRow ? this.CellRange.StartingElement.Address + ":" + HelperFunctions.CreateCellAddress( this.CellRange.EndingElement.RowId - 1, this.CellRange.EndingElement.ColumnId ) : reference );
           xmlWriter.WriteEndElement();
         }
 

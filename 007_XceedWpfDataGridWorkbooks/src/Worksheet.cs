@@ -654,6 +654,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         protection.Salt = encryption.Salt;
         protection.Hash = encryption.Hash;
         protection.SpinCount = encryption.Iterations;
+        protection.AlgorithmName = Encryption.AlgorithmName;
       }
 
       Protection = protection;

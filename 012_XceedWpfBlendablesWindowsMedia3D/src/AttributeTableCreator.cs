@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Windows.Design.Metadata;
 
+[assembly: ProvideMetadata( typeof( Xceed.Wpf.Blendables.Windows.Media3D.Design.AttributeTableCreator ) )]
+
 namespace Xceed.Wpf.Blendables.Windows.Media3D.Design
 {
 	internal sealed class AttributeTableCreator : IProvideAttributeTable

@@ -19,6 +19,8 @@ using Xceed.Wpf.DataGrid.Export;
 using Xceed.Wpf.DataGrid.Serialization;
 using Xceed.Wpf.DataGrid.Settings;
 
+[assembly: ProvideMetadata( typeof( Xceed.Wpf.DataGrid.VisualStudio.Design.DataGridAttributesTable ) )]
+
 namespace Xceed.Wpf.DataGrid.VisualStudio.Design{
 	public class DataGridAttributesTable : IProvideAttributeTable {
 		public DataGridAttributesTable() {

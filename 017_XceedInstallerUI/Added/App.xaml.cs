@@ -1,6 +1,7 @@
 /*
- * Start of the installer: shows MainWindow at the first step, or at the progression when restarted
- * with elevated privileges and handed the serialized installer context.
+ * Start of the installer: shows MainWindow at the first step with an installer context on the
+ * configuration read from InstallConfiguration.xml beside the program, or at the progression when
+ * restarted with elevated privileges and handed the serialized installer context.
  */
 using System;
 using System.Diagnostics;
@@ -16,6 +17,7 @@ namespace Xceed.Installer.UI
   {
     public const int RestartingWithElevatedPriviledges = 1;
     private const string SerializedInstallerContextArgument = "SerializedInstallerContextFilename=";
+    private const string ConfigurationFilename = "InstallConfiguration.xml";
 
     public bool IsAdmin
     {
@@ -26,8 +28,7 @@ namespace Xceed.Installer.UI
     {
       base.OnStartup( e );
 
-      InstallerContext installerContext = new InstallerContext();
-      bool startAtProgress = false;
+      InstallerContext installerContext = null;
 
       foreach( string arg in e.Args )
       {
@@ -41,9 +42,13 @@ namespace Xceed.Installer.UI
           }
 
           File.Delete( filename );
-          startAtProgress = true;
         }
       }
+
+      bool startAtProgress = ( installerContext != null );
+
+      if( !startAtProgress )
+        installerContext = new InstallerContext( InstallConfigurationData.Load( Path.Combine( AppDomain.CurrentDomain.BaseDirectory, ConfigurationFilename ) ) );
 
       new MainWindow( installerContext ).Show( startAtProgress );
     }

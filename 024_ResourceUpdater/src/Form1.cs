@@ -499,14 +499,13 @@ namespace ResourceUpdater
                 this.txtConversionStatus.AppendText(e.Status);
                 // Puts the caret at the start of the line just added, past the inserted line
                 // break, so ScrollToCaret brings it into view.
-                this.txtConversionStatus.SelectionStart = intLength + 2;
+                this.txtConversionStatus.SelectionStart = intLength + Environment.NewLine.Length;
                 this.txtConversionStatus.SelectionLength = 0;
                 this.txtConversionStatus.ScrollToCaret();
             }
             else
             {
                 string strConversionStatus = this.txtConversionStatus.Text;
-                // The +2 offsets below assume Environment.NewLine is two characters long.
                 int intLastReturn = strConversionStatus.LastIndexOf(Environment.NewLine);
 
                 if(intLastReturn == -1)
@@ -518,18 +517,18 @@ namespace ResourceUpdater
                 // line, just the new tail is appended. For example, with text "abc\r\nRead 5" the
                 // last break is at 3 and the line is "Read 5"; a status "Read 50" gives intLength
                 // 12 - 3 - 2 = 7, so only "0" is appended.
-                if(e.Status.StartsWith(strConversionStatus.Substring(intLastReturn + 2)) == true)
+                if(e.Status.StartsWith(strConversionStatus.Substring(intLastReturn + Environment.NewLine.Length)) == true)
                 {
-                    int intLength = strConversionStatus.Length - intLastReturn - 2;
+                    int intLength = strConversionStatus.Length - intLastReturn - Environment.NewLine.Length;
 
                     this.txtConversionStatus.AppendText(e.Status.Substring(intLength));
                 }
                 else
                 {
-                    this.txtConversionStatus.Text = strConversionStatus.Substring(0, intLastReturn + 2) + e.Status;
+                    this.txtConversionStatus.Text = strConversionStatus.Substring(0, intLastReturn + Environment.NewLine.Length) + e.Status;
                 }
 
-                this.txtConversionStatus.SelectionStart = intLastReturn + 2;
+                this.txtConversionStatus.SelectionStart = intLastReturn + Environment.NewLine.Length;
                 this.txtConversionStatus.SelectionLength = 0;
                 this.txtConversionStatus.ScrollToCaret();
             }            

@@ -9,6 +9,7 @@ namespace Xceed.Chart.Samples.Explorer
 	{
 		ListBox m_List = new ListBox { Dock = DockStyle.Left, Width = 220 };
 		Panel m_Host = new Panel { Dock = DockStyle.Fill };
+		TextBox m_Description = new TextBox { Dock = DockStyle.Bottom, Height = 110, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
 
 		public MainForm()
 		{
@@ -34,7 +35,9 @@ namespace Xceed.Chart.Samples.Explorer
 			page.Dock = DockStyle.Right;
 			page.GetToolbarConfig(new ToolbarConfig());
 			m_Host.Controls.Add(chart);
+			m_Host.Controls.Add(m_Description);
 			m_Host.Controls.Add(page);
+			m_Description.Text = page.GetDescription();
 			Text = "Chart Samples Explorer - " + type.Name;
 		}
 

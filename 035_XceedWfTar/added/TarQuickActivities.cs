@@ -1,5 +1,6 @@
 // The Tar quick activities named by this part's designers and validators (missing from the part),
-// written after the Zip ones: each checks the licence first, then hands its settings to QuickTar.
+// written after the Zip ones: each checks the licence first, then hands its settings to QuickTar
+// (archive and extract also hand over the base's progress callbacks, which raise its events).
 using System.ComponentModel;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Compiler;
@@ -24,7 +25,7 @@ namespace Xceed.Wf.Tar
     protected override ActivityExecutionStatus Execute( ActivityExecutionContext executionContext )
     {
       Licenser.VerifyLicense();
-      QuickTar.Tar( this.FileName, this.Recursive, this.PreservePaths, this.FileFilters );
+      QuickTar.Tar( this.FileName, this.Recursive, this.PreservePaths, this.ByteProgressionCallback, this.ItemProgressionCallback, this.UserParams, this.FileFilters );
       return ActivityExecutionStatus.Closed;
     }
   }
@@ -64,7 +65,8 @@ namespace Xceed.Wf.Tar
     protected override ActivityExecutionStatus Execute( ActivityExecutionContext executionContext )
     {
       Licenser.VerifyLicense();
-      QuickTar.Untar( this.FileName, this.DestinationFolder, this.ReplaceExistingFiles, this.PreservePaths, this.FileFilters );
+      QuickTar.Untar( this.FileName, this.DestinationFolder, this.ReplaceExistingFiles, this.PreservePaths, this.ByteProgressionCallback, this.ItemProgressionCallback,
+        this.UserParams, this.FileFilters );
       return ActivityExecutionStatus.Closed;
     }
   }

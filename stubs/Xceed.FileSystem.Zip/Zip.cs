@@ -1,17 +1,20 @@
 /*
  * STAND-IN for the maker's Xceed.Zip component (Licenser, QuickZip, QuickZipItem, ZipArchive,
  * ZippedFolder, SfxPrefix, the QuickZip callbacks and enums). Only the members the callers use;
- * archives are read and written with System.IO.Compression. Xceed.Zip.Licenser refuses every key.
- * Not done here: encryption (a password), split (spanned) archives, BZip2 / Deflated64 entries.
+ * archives are read and written with SharpZipLib: Stored or Deflated entries, Standard (ZipCrypto)
+ * or WinZipAes (AES-256) encryption. Xceed.Zip.Licenser refuses every key.
+ * Not done here: split (spanned) archives, BZip2 / Deflated64 entries, and adding AES-encrypted files
+ * to an existing archive (SharpZipLib's ZipFile refuses it).
  */
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.IO.Compression;
 using System.Text.RegularExpressions;
+using ICSharpCode.SharpZipLib.Checksum;
 using Xceed.Compression;
 using Xceed.FileSystem;
+using SharpZip = ICSharpCode.SharpZipLib.Zip;
 
 namespace Xceed.Zip
 {
@@ -76,9 +79,9 @@ namespace Xceed.Zip
           return false;
         if( m_path.Length == 0 )
           return true;
-        using( var zip = new System.IO.Compression.ZipArchive( this.Archive.ZipFile.OpenRead(), ZipArchiveMode.Read ) )
-          foreach( ZipArchiveEntry entry in zip.Entries )
-            if( entry.FullName.Replace( '\\', '/' ).StartsWith( m_path.Replace( '\\', '/' ).TrimEnd( '/' ) + "/", StringComparison.OrdinalIgnoreCase ) )
+        using( var zip = new SharpZip.ZipFile( this.Archive.ZipFile.OpenRead() ) )
+          foreach( SharpZip.ZipEntry entry in zip )
+            if( entry.Name.Replace( '\\', '/' ).StartsWith( m_path.Replace( '\\', '/' ).TrimEnd( '/' ) + "/", StringComparison.OrdinalIgnoreCase ) )
               return true;
         return false;
       }
@@ -126,18 +129,11 @@ namespace Xceed.Zip
       DiskRequiredCallback diskRequired, ByteProgressionCallback byteProgression, ItemProgressionCallback itemProgression,
       object userParams, params string[] filesToZip )
     {
-      if( !string.IsNullOrEmpty( password ) )
-        throw new NotSupportedException( "This replacement does not encrypt." );
       if( splitSize > 0 )
         throw new NotSupportedException( "This replacement does not split archives." );
-
-      System.IO.Compression.CompressionLevel level;
-      if( compressionMethod == CompressionMethod.Stored )
-        level = System.IO.Compression.CompressionLevel.NoCompression;
-      else if( compressionMethod == CompressionMethod.Deflated )
-        level = System.IO.Compression.CompressionLevel.Optimal;
-      else
+      if( compressionMethod != CompressionMethod.Stored && compressionMethod != CompressionMethod.Deflated )
         throw new NotSupportedException( "This replacement only stores or deflates." );
+      password = string.IsNullOrEmpty( password ) ? null : password;
 
       // (full path, entry name) of every file the filters select.
       var files = new List<KeyValuePair<string, string>>();
@@ -155,14 +151,21 @@ namespace Xceed.Zip
         }
       }
 
+      // An existing archive is updated in place, keeping its other entries as they are; a new one is written out whole.
       bool exists = File.Exists( zipFileName );
-      using( var stream = new FileStream( zipFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite ) )
+      byte[] prefix = null;
+      MemoryStream tail = exists ? ReadBehindPrefix( zipFileName, out prefix ) : null;
+      using( SharpZip.ZipFile update = exists ? new SharpZip.ZipFile( tail ) { Password = password, IsStreamOwner = false } : null )
+      using( var stream = exists ? null : new FileStream( zipFileName, FileMode.Create ) )
       {
         if( !exists && sfxPrefix != null )
           sfxPrefix.WriteTo( stream );
 
-        using( var zip = new System.IO.Compression.ZipArchive( stream, exists ? ZipArchiveMode.Update : ZipArchiveMode.Create ) )
+        using( var output = exists ? null : new SharpZip.ZipOutputStream( stream ) { Password = password } )
         {
+          if( exists )
+            update.BeginUpdate();
+
           long processed = 0;
           foreach( var file in files )
           {
@@ -172,54 +175,73 @@ namespace Xceed.Zip
             if( abort )
               break;
 
+            long length = new FileInfo( file.Key ).Length;
+            var entry = new SharpZip.ZipEntry( file.Value )
+            {
+              DateTime = File.GetLastWriteTime( file.Key ),
+              Size = length,
+              CompressionMethod = compressionMethod == CompressionMethod.Stored ? SharpZip.CompressionMethod.Stored : SharpZip.CompressionMethod.Deflated,
+              AESKeySize = password != null && encryptionMethod == EncryptionMethod.WinZipAes ? 256 : 0
+            };
+
             if( exists )
             {
-              ZipArchiveEntry old = zip.GetEntry( file.Value );
+              SharpZip.ZipEntry old = update.GetEntry( file.Value );
               if( old != null )
               {
                 if( !replaceExistingFiles )
                   continue;
-                old.Delete();
+                update.Delete( old );
               }
+              update.Add( new SharpZip.StaticDiskDataSource( file.Key ), entry );
+            }
+            else
+            {
+              output.PutNextEntry( entry );
+              using( var input = File.OpenRead( file.Key ) )
+                input.CopyTo( output );
             }
 
-            zip.CreateEntryFromFile( file.Key, file.Value, level );
-            long length = new FileInfo( file.Key ).Length;
             processed += length;
             if( byteProgression != null )
               byteProgression( file.Key, length, length, 100, processed, total, Percent( processed, total ), userParams );
           }
+
+          if( exists )
+            update.CommitUpdate();
         }
       }
+      if( exists )
+        PutBack( zipFileName, prefix, tail );
     }
 
     public static void Unzip( string zipFileName, string destinationFolder, string password, bool replaceExistingFiles, bool recursive,
       bool preservePaths, DiskRequiredCallback diskRequired, ByteProgressionCallback byteProgression, ItemProgressionCallback itemProgression,
       object userParams, params string[] filesToUnzip )
     {
-      using( var zip = System.IO.Compression.ZipFile.OpenRead( zipFileName ) )
+      using( var zip = new SharpZip.ZipFile( zipFileName ) { Password = string.IsNullOrEmpty( password ) ? null : password } )
       {
         var entries = Select( zip, recursive, filesToUnzip );
         long total = 0, processed = 0;
-        foreach( ZipArchiveEntry entry in entries )
-          total += entry.Length;
+        foreach( SharpZip.ZipEntry entry in entries )
+          total += entry.Size;
 
-        foreach( ZipArchiveEntry entry in entries )
+        foreach( SharpZip.ZipEntry entry in entries )
         {
           bool abort = false;
           if( itemProgression != null )
-            itemProgression( entry.FullName, processed, total, Percent( processed, total ), ref abort, userParams );
+            itemProgression( entry.Name, processed, total, Percent( processed, total ), ref abort, userParams );
           if( abort )
             break;
 
-          string target = Path.Combine( destinationFolder, preservePaths ? entry.FullName.Replace( '/', Path.DirectorySeparatorChar ) : entry.Name );
+          string target = Path.Combine( destinationFolder, preservePaths ? entry.Name.Replace( '/', Path.DirectorySeparatorChar ) : Path.GetFileName( entry.Name ) );
           if( File.Exists( target ) && !replaceExistingFiles )
             continue;
           Directory.CreateDirectory( Path.GetDirectoryName( target ) );
-          entry.ExtractToFile( target, true );
-          processed += entry.Length;
+          Extract( zip, entry, target );
+          processed += entry.Size;
           if( byteProgression != null )
-            byteProgression( entry.FullName, entry.Length, entry.Length, 100, processed, total, Percent( processed, total ), userParams );
+            byteProgression( entry.Name, entry.Size, entry.Size, 100, processed, total, Percent( processed, total ), userParams );
         }
       }
     }
@@ -227,28 +249,85 @@ namespace Xceed.Zip
     public static QuickZipItem[] GetZipContents( string zipFileName, bool recursive, params string[] filesToList )
     {
       var items = new List<QuickZipItem>();
-      using( var zip = System.IO.Compression.ZipFile.OpenRead( zipFileName ) )
-        foreach( ZipArchiveEntry entry in Select( zip, recursive, filesToList ) )
-          items.Add( new QuickZipItem( entry.FullName, entry.Length, entry.LastWriteTime.LocalDateTime ) );
+      using( var zip = new SharpZip.ZipFile( zipFileName ) )
+        foreach( SharpZip.ZipEntry entry in Select( zip, recursive, filesToList ) )
+          items.Add( new QuickZipItem( entry.Name, entry.Size, entry.DateTime ) );
       return items.ToArray();
     }
 
     public static void Remove( string zipFileName, bool recursive, params string[] filesToRemove )
     {
-      using( var zip = System.IO.Compression.ZipFile.Open( zipFileName, ZipArchiveMode.Update ) )
-        foreach( ZipArchiveEntry entry in Select( zip, recursive, filesToRemove ) )
-          entry.Delete();
+      byte[] prefix;
+      MemoryStream tail = ReadBehindPrefix( zipFileName, out prefix );
+      using( var zip = new SharpZip.ZipFile( tail ) { IsStreamOwner = false } )
+      {
+        zip.BeginUpdate();
+        foreach( SharpZip.ZipEntry entry in Select( zip, recursive, filesToRemove ) )
+          zip.Delete( entry );
+        zip.CommitUpdate();
+      }
+      PutBack( zipFileName, prefix, tail );
+    }
+
+    /// <summary>
+    /// SharpZipLib updates no self-extracting archive, so an update works on the zip behind the prefix
+    /// (whose offsets count from the prefix's end, as written here), read into memory; PutBack writes both again.
+    /// </summary>
+    private static MemoryStream ReadBehindPrefix( string zipFileName, out byte[] prefix )
+    {
+      byte[] data = File.ReadAllBytes( zipFileName );
+      int end = data.Length - 22;
+      while( end > 0 && BitConverter.ToUInt32( data, end ) != 0x06054b50 )
+        end--;
+      // The end record gives the central directory's size and offset; the directory ends where the record starts.
+      int length = end <= 0 ? 0 : Math.Max( 0, end - BitConverter.ToInt32( data, end + 12 ) - BitConverter.ToInt32( data, end + 16 ) );
+      prefix = new byte[ length ];
+      Array.Copy( data, prefix, length );
+      var tail = new MemoryStream();
+      tail.Write( data, length, data.Length - length );
+      tail.Position = 0;
+      return tail;
+    }
+
+    private static void PutBack( string zipFileName, byte[] prefix, MemoryStream tail )
+    {
+      using( var stream = new FileStream( zipFileName, FileMode.Create ) )
+      {
+        stream.Write( prefix, 0, prefix.Length );
+        tail.WriteTo( stream );
+      }
+    }
+
+    /// <summary>
+    /// Writes an entry out with its date. A wrong password fails on the entry's check value; as a
+    /// Standard one lets 1 wrong password in 256 through, the data's CRC is checked too.
+    /// </summary>
+    private static void Extract( SharpZip.ZipFile zip, SharpZip.ZipEntry entry, string target )
+    {
+      var crc = new Crc32();
+      var buffer = new byte[ 81920 ];
+      using( Stream input = zip.GetInputStream( entry ) )
+      using( var output = new FileStream( target, FileMode.Create ) )
+        for( int count; ( count = input.Read( buffer, 0, buffer.Length ) ) > 0; )
+        {
+          crc.Update( new ArraySegment<byte>( buffer, 0, count ) );
+          output.Write( buffer, 0, count );
+        }
+      // AES (AE-2) entries store no CRC; their own authentication code stands for it.
+      if( entry.AESKeySize == 0 && crc.Value != entry.Crc )
+        throw new SharpZip.ZipException( "Wrong password or damaged data in " + entry.Name + "." );
+      File.SetLastWriteTime( target, entry.DateTime );
     }
 
     /// <summary>Entries (no folder entries) whose name matches a filter; without recursion, only the root ones.</summary>
-    private static List<ZipArchiveEntry> Select( System.IO.Compression.ZipArchive zip, bool recursive, string[] filters )
+    private static List<SharpZip.ZipEntry> Select( SharpZip.ZipFile zip, bool recursive, string[] filters )
     {
-      var selected = new List<ZipArchiveEntry>();
-      foreach( ZipArchiveEntry entry in zip.Entries )
+      var selected = new List<SharpZip.ZipEntry>();
+      foreach( SharpZip.ZipEntry entry in zip )
       {
-        if( entry.Name.Length == 0 || ( !recursive && entry.FullName.IndexOf( '/' ) >= 0 ) )
+        if( !entry.IsFile || ( !recursive && entry.Name.IndexOf( '/' ) >= 0 ) )
           continue;
-        if( Matches( entry.Name, filters ) )
+        if( Matches( Path.GetFileName( entry.Name ), filters ) )
           selected.Add( entry );
       }
       return selected;

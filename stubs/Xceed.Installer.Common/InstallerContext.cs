@@ -1,14 +1,21 @@
 /*
  * Stand-in for Xceed.Installer.Common (the maker's installer engine driven by the installer UI):
- * a plain installer context holding the members the UI calls. Execution walks the prepared
- * actions on a background worker, reporting progress, honouring pause and cancel.
+ * a plain installer context holding the members the UI calls. Its configuration, read from an XML
+ * file, names the installation folder and the packages (folders of files) to install; each package
+ * marked Install becomes one install action, which copies the package's files into the
+ * installation folder. Execution runs the actions in order on a background worker, reporting
+ * progress per action and honouring pause and cancel. A run, or a cancel before any run, ends with
+ * ExecuteCompleted in the Background state, in which the wizard's window may close.
  */
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 
 namespace Xceed.Installer.Common
 {
@@ -36,7 +43,31 @@ namespace Xceed.Installer.Common
   [Serializable]
   public class InstallConfigurationData
   {
+    public InstallConfigurationData()
+    {
+      this.Packages = new List<PackageConfiguration>();
+    }
+
     public string PackageName { get; set; }
+    public string InstallationLocation { get; set; }
+    public List<PackageConfiguration> Packages { get; private set; }
+
+    public static InstallConfigurationData Load( string filename )
+    {
+      using( FileStream stream = File.OpenRead( filename ) )
+      {
+        return ( InstallConfigurationData )new XmlSerializer( typeof( InstallConfigurationData ) ).Deserialize( stream );
+      }
+    }
+  }
+
+  [Serializable]
+  public class PackageConfiguration
+  {
+    public string ProductName { get; set; }
+    public string ProductVersionComplete { get; set; }
+    public string SourceFolder { get; set; }
+    public InstallAction Action { get; set; }
   }
 
   [Serializable]
@@ -55,6 +86,28 @@ namespace Xceed.Installer.Common
   [Serializable]
   public class InstallPackageAction : InstallerActionBase
   {
+    internal InstallPackageAction( PackageConfiguration package, string installationLocation )
+    {
+      this.ProductName = package.ProductName;
+      this.ProductVersionComplete = package.ProductVersionComplete;
+      // Relative folders are taken from the program's folder.
+      m_sourceFolder = Path.Combine( AppDomain.CurrentDomain.BaseDirectory, package.SourceFolder );
+      m_installationLocation = Path.Combine( AppDomain.CurrentDomain.BaseDirectory, installationLocation );
+    }
+
+    internal void Execute()
+    {
+      foreach( string sourceFile in Directory.GetFiles( m_sourceFolder, "*", SearchOption.AllDirectories ) )
+      {
+        string targetFile = Path.Combine( m_installationLocation, sourceFile.Substring( m_sourceFolder.Length ).TrimStart( Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar ) );
+
+        Directory.CreateDirectory( Path.GetDirectoryName( targetFile ) );
+        File.Copy( sourceFile, targetFile, true );
+      }
+    }
+
+    private readonly string m_sourceFolder;
+    private readonly string m_installationLocation;
   }
 
   [Serializable]
@@ -102,9 +155,9 @@ namespace Xceed.Installer.Common
   [Serializable]
   public class InstallerContext : INotifyPropertyChanged
   {
-    public InstallerContext()
+    public InstallerContext( InstallConfigurationData installConfigurationData )
     {
-      this.InstallConfigurationData = new InstallConfigurationData();
+      this.InstallConfigurationData = installConfigurationData;
       this.InstallerActions = new ObservableCollection<InstallerActionBase>();
     }
 
@@ -177,6 +230,13 @@ namespace Xceed.Installer.Common
     {
       this.IsCancelled = false;
       this.ExecutionError = null;
+      this.InstallerActions.Clear();
+
+      foreach( PackageConfiguration package in this.InstallConfigurationData.Packages )
+      {
+        if( package.Action == InstallAction.Install )
+          this.InstallerActions.Add( new InstallPackageAction( package, this.InstallConfigurationData.InstallationLocation ) );
+      }
     }
 
     public void PrepareApplicationsToLaunchList()
@@ -198,25 +258,31 @@ namespace Xceed.Installer.Common
           if( this.IsCancelled )
             throw new UserCancelledException();
 
-          this.CurrentAction = this.InstallerActions[ i ];
-          worker.ReportProgress( ( ( i + 1 ) * 100 ) / count );
+          // The progress reported as an action starts counts the actions done; that action is
+          // made the current one on the caller's thread.
+          InstallPackageAction action = ( InstallPackageAction )this.InstallerActions[ i ];
+          worker.ReportProgress( ( i * 100 ) / count, action );
+
+          try
+          {
+            action.Execute();
+          }
+          catch( Exception exception )
+          {
+            action.ExecutionError = exception;
+          }
         }
       };
       worker.ProgressChanged += ( sender, e ) =>
       {
+        this.CurrentAction = ( InstallerActionBase )e.UserState;
+
         if( this.ProgressChanged != null )
           this.ProgressChanged( this, e );
       };
-      worker.RunWorkerCompleted += ( sender, e ) =>
-      {
-        this.CanCancel = false;
-        this.ExecutionError = e.Error;
-        this.CurrentAction = null;
+      worker.RunWorkerCompleted += ( sender, e ) => this.OnExecuteCompleted( e.Error );
 
-        if( this.ExecuteCompleted != null )
-          this.ExecuteCompleted( this, new AsyncCompletedEventArgs( e.Error, this.IsCancelled, null ) );
-      };
-
+      m_worker = worker;
       this.ExecutionState = ExecutionState.Foreground;
       this.CanCancel = true;
       worker.RunWorkerAsync();
@@ -234,8 +300,26 @@ namespace Xceed.Installer.Common
 
     public void CancelAsync()
     {
+      if( this.IsCancelled || ( this.ExecutionState == ExecutionState.Background ) )
+        return;
+
       this.IsCancelled = true;
       m_resumed.Set();
+
+      // With no run started, the cancelled completion is posted back to the caller's thread.
+      if( m_worker == null )
+        AsyncOperationManager.CreateOperation( null ).PostOperationCompleted( state => this.OnExecuteCompleted( new UserCancelledException() ), null );
+    }
+
+    private void OnExecuteCompleted( Exception error )
+    {
+      this.CanCancel = false;
+      this.ExecutionError = error;
+      this.CurrentAction = null;
+      this.ExecutionState = ExecutionState.Background;
+
+      if( this.ExecuteCompleted != null )
+        this.ExecuteCompleted( this, new AsyncCompletedEventArgs( error, this.IsCancelled, null ) );
     }
 
     [OnDeserialized]
@@ -254,7 +338,9 @@ namespace Xceed.Installer.Common
     private ExecutionState m_executionState;
     [NonSerialized]
     private InstallerActionBase m_currentAction;
-    private bool m_canCancel;
+    private bool m_canCancel = true;
+    [NonSerialized]
+    private BackgroundWorker m_worker;
     [NonSerialized]
     private ManualResetEvent m_resumed = new ManualResetEvent( true );
   }

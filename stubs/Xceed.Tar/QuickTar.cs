@@ -34,39 +34,87 @@ namespace Xceed.Tar
       return false;
     }
 
-    public static void Tar( string tarFileName, bool recursive, bool preservePaths, params string[] filesToTar )
+    public delegate void ByteProgressionCallback( string currentFileName, long currentFileBytesProcessed, long currentFileTotalBytes, byte currentFilePercent, long allFilesBytesProcessed, long allFilesTotalBytes, byte allFilesPercent, object userParams );
+    public delegate void ItemProgressionCallback( string currentFileName, long allFilesBytesProcessed, long allFilesTotalBytes, byte allFilesPercent, ref bool abort, object userParams );
+
+    private static byte Percent( long done, long total )
     {
-      using( var archive = TarArchive.CreateOutputTarArchive( File.Create( tarFileName ) ) )
-      {
-        foreach( string filter in filesToTar )
-        {
-          string folder = Path.GetDirectoryName( filter );
-          folder = string.IsNullOrEmpty( folder ) ? "." : folder;
-          foreach( string file in Directory.GetFiles( folder, Path.GetFileName( filter ), recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly ) )
-          {
-            TarEntry entry = TarEntry.CreateEntryFromFile( file );
-            entry.Name = preservePaths ? file.Substring( folder.Length ).TrimStart( Path.DirectorySeparatorChar, '/' ).Replace( '\\', '/' ) : Path.GetFileName( file );
-            archive.WriteEntry( entry, false );
-          }
-        }
-      }
+      return (byte)( total <= 0 ? 100 : Math.Min( 100, done * 100 / total ) );
     }
 
-    public static void Untar( string tarFileName, string destinationFolder, bool replaceExistingFiles, bool preservePaths, params string[] filesToUntar )
+    // Calls itemProgression before an item and byteProgression once its bytes are written; false when a handler aborts.
+    private static bool Progress( string name, long size, ref long processed, long total, Action write, ByteProgressionCallback byteProgression, ItemProgressionCallback itemProgression, object userParams )
     {
+      bool abort = false;
+      if( itemProgression != null )
+        itemProgression( name, processed, total, Percent( processed, total ), ref abort, userParams );
+      if( abort )
+        return false;
+      write();
+      processed += size;
+      if( byteProgression != null )
+        byteProgression( name, size, size, 100, processed, total, Percent( processed, total ), userParams );
+      return true;
+    }
+
+    // The archive's entries that match the filters, in order; the caller reads an entry's contents from input before asking for the next.
+    private static IEnumerable<TarEntry> Entries( TarInputStream input, string[] filters )
+    {
+      TarEntry entry;
+      while( ( entry = input.GetNextEntry() ) != null )
+        if( Matches( entry.Name, filters ) )
+          yield return entry;
+    }
+
+    public static void Tar( string tarFileName, bool recursive, bool preservePaths, ByteProgressionCallback byteProgression, ItemProgressionCallback itemProgression,
+      object userParams, params string[] filesToTar )
+    {
+      var entries = new List<TarEntry>();
+      long total = 0, processed = 0;
+      foreach( string filter in filesToTar )
+      {
+        string folder = Path.GetDirectoryName( filter );
+        folder = string.IsNullOrEmpty( folder ) ? "." : folder;
+        foreach( string file in Directory.GetFiles( folder, Path.GetFileName( filter ), recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly ) )
+        {
+          TarEntry entry = TarEntry.CreateEntryFromFile( file );
+          entry.Name = preservePaths ? file.Substring( folder.Length ).TrimStart( Path.DirectorySeparatorChar, '/' ).Replace( '\\', '/' ) : Path.GetFileName( file );
+          entries.Add( entry );
+          total += entry.Size;
+        }
+      }
+
+      using( var archive = TarArchive.CreateOutputTarArchive( File.Create( tarFileName ) ) )
+        foreach( TarEntry entry in entries )
+          if( !Progress( entry.File, entry.Size, ref processed, total, () => archive.WriteEntry( entry, false ), byteProgression, itemProgression, userParams ) )
+            break;
+    }
+
+    public static void Untar( string tarFileName, string destinationFolder, bool replaceExistingFiles, bool preservePaths, ByteProgressionCallback byteProgression,
+      ItemProgressionCallback itemProgression, object userParams, params string[] filesToUntar )
+    {
+      long total = 0, processed = 0;
+      using( var input = new TarInputStream( File.OpenRead( tarFileName ), null ) )
+        foreach( TarEntry entry in Entries( input, filesToUntar ) )
+          total += entry.IsDirectory ? 0 : entry.Size;
+
       using( var input = new TarInputStream( File.OpenRead( tarFileName ), null ) )
       {
-        TarEntry entry;
-        while( ( entry = input.GetNextEntry() ) != null )
+        foreach( TarEntry entry in Entries( input, filesToUntar ) )
         {
-          if( entry.IsDirectory || !Matches( entry.Name, filesToUntar ) )
+          if( entry.IsDirectory )
             continue;
           string target = Path.Combine( destinationFolder, preservePaths ? entry.Name : Path.GetFileName( entry.Name ) );
           if( File.Exists( target ) && !replaceExistingFiles )
             continue;
           Directory.CreateDirectory( Path.GetDirectoryName( target ) );
-          using( var output = File.Create( target ) )
-            input.CopyEntryContents( output );
+          Action write = () =>
+          {
+            using( var output = File.Create( target ) )
+              input.CopyEntryContents( output );
+          };
+          if( !Progress( entry.Name, entry.Size, ref processed, total, write, byteProgression, itemProgression, userParams ) )
+            break;
         }
       }
     }
@@ -75,12 +123,8 @@ namespace Xceed.Tar
     {
       var names = new List<string>();
       using( var input = new TarInputStream( File.OpenRead( tarFileName ), null ) )
-      {
-        TarEntry entry;
-        while( ( entry = input.GetNextEntry() ) != null )
-          if( Matches( entry.Name, filters ) )
-            names.Add( entry.Name );
-      }
+        foreach( TarEntry entry in Entries( input, filters ) )
+          names.Add( entry.Name );
       return names.ToArray();
     }
 

@@ -107,6 +107,21 @@ namespace ResourceUpdater.Tests
         }
 
         [Fact]
+        public void StatusListExtendsOrReplacesItsLastLine()
+        {
+            using (Form1 form = new Form1())
+            {
+                TextBox status = (TextBox)form.Controls.Find("txtConversionStatus", true)[0];
+                form.ResXFileConverter_StatusChanged(null, new StatusChangedEventArgs("App.csproj, Updating", true));
+                form.ResXFileConverter_StatusChanged(null, new StatusChangedEventArgs("App.csproj, Updating ... Done", false));
+                form.ResXFileConverter_StatusChanged(null, new StatusChangedEventArgs("Form1.resx, Error", true));
+                form.ResXFileConverter_StatusChanged(null, new StatusChangedEventArgs("Other.resx, Nothing to update", false));
+
+                Assert.Equal(Environment.NewLine + "App.csproj, Updating ... Done" + Environment.NewLine + "Other.resx, Nothing to update", status.Text);
+            }
+        }
+
+        [Fact]
         public void GetVersionReadsTheVersionPart()
         {
             Assert.Equal("3.0.100.0", ResXFileConverter.GetVersion(OldType));

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Compiler;
+using ICSharpCode.SharpZipLib;
+using Xceed.Compression;
 using Xceed.Wf.Zip;
 using Xceed.Wf.Zip.Sfx;
 using Xceed.Zip;
@@ -96,19 +98,73 @@ public class WfZipTests : IDisposable
     string items = null;
     QuickZip.ItemProgressionCallback itemProgression = ( string name, long done, long total, byte percent, ref bool abort, object user ) => items += Path.GetFileName( name );
 
-    QuickZip.Zip( compress.FileName, compress.Password, compress.EncryptionMethod, compress.CompressionMethod, compress.ReplaceExistingFiles,
-      compress.Recursive, compress.PreservePaths, compress.SplitSize, compress.SplitNameFormat, null, null, null, itemProgression,
-      compress.UserParams, compress.FileFilters );
-
-    var decompress = new ZipDecompressQuickActivity { FileName = compress.FileName, DestinationFolder = Path.Combine( m_folder, "out" ), FileFilters = new[] { "*.*" } };
-    QuickZip.Unzip( decompress.FileName, decompress.DestinationFolder, decompress.Password, decompress.ReplaceExistingFiles, decompress.Recursive,
-      decompress.PreservePaths, null, null, null, null, decompress.FileFilters );
+    Zip( compress, itemProgression );
 
     Assert.Equal( "a.txt", items );
-    Assert.Equal( "alpha", File.ReadAllText( Path.Combine( decompress.DestinationFolder, "a.txt" ) ) );
+    Assert.Equal( "alpha", this.Unzip( compress.FileName, compress.Password ) );
     Assert.Equal( new[] { "a.txt" }, QuickZip.GetZipContents( compress.FileName, true, "*" ).Select( i => i.FullName ) );
     QuickZip.Remove( compress.FileName, true, "a.txt" );
     Assert.Empty( QuickZip.GetZipContents( compress.FileName, true, "*" ) );
+  }
+
+  [Fact]
+  public void PasswordArchivesReadBackOnlyWithTheirPassword()
+  {
+    this.Write( "a.txt", "alpha" );
+    foreach( EncryptionMethod method in new[] { EncryptionMethod.Standard, EncryptionMethod.WinZipAes } )
+    {
+      var compress = new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, method + ".zip" ), FileFilters = new[] { Path.Combine( m_folder, "a.txt" ) },
+        Password = "pw", EncryptionMethod = method };
+      Zip( compress, null );
+
+      Assert.Equal( "alpha", this.Unzip( compress.FileName, "pw" ) );
+      Assert.ThrowsAny<SharpZipBaseException>( () => this.Unzip( compress.FileName, "wrong" ) );
+    }
+  }
+
+  [Fact]
+  public void StoredArchiveEntriesAreStored()
+  {
+    this.Write( "b.txt", new string( 'b', 8400 ) );
+    var compress = new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, "out.zip" ), FileFilters = new[] { Path.Combine( m_folder, "b.txt" ) },
+      CompressionMethod = CompressionMethod.Stored };
+    Zip( compress, null );
+
+    using( var zip = System.IO.Compression.ZipFile.OpenRead( compress.FileName ) )
+      Assert.Equal( 8400, zip.GetEntry( "b.txt" ).CompressedLength );
+  }
+
+  [Fact]
+  public void SfxArchiveIsUpdatedBehindItsPrefix()
+  {
+    this.Write( "a.txt", "alpha" );
+    this.Write( "b.log", "beta" );
+    var configuration = new SfxConfiguration { SourceModulePath = this.Write( "sfx.bin", "MZ" ) };
+    var compress = new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, "out.exe" ), FileFilters = new[] { Path.Combine( m_folder, "a.txt" ) } };
+    Zip( compress, null, configuration.CreateSfxPrefix() );
+    compress.FileFilters = new[] { Path.Combine( m_folder, "b.log" ) };
+    Zip( compress, null );
+    QuickZip.Remove( compress.FileName, true, "a.txt" );
+
+    Assert.StartsWith( "MZ", File.ReadAllText( compress.FileName ) );
+    Assert.Equal( new[] { "b.log" }, QuickZip.GetZipContents( compress.FileName, true, "*" ).Select( i => i.FullName ) );
+  }
+
+  private static void Zip( ZipCompressQuickActivity compress, QuickZip.ItemProgressionCallback itemProgression, SfxPrefix sfxPrefix = null )
+  {
+    QuickZip.Zip( compress.FileName, compress.Password, compress.EncryptionMethod, compress.CompressionMethod, compress.ReplaceExistingFiles,
+      compress.Recursive, compress.PreservePaths, compress.SplitSize, compress.SplitNameFormat, sfxPrefix, null, null, itemProgression,
+      compress.UserParams, compress.FileFilters );
+  }
+
+  /// <summary>Decompresses through the activity's arguments into a fresh folder; returns a.txt's text.</summary>
+  private string Unzip( string fileName, string password )
+  {
+    var decompress = new ZipDecompressQuickActivity { FileName = fileName, DestinationFolder = Path.Combine( m_folder, Guid.NewGuid().ToString( "N" ) ),
+      Password = password, FileFilters = new[] { "*.*" } };
+    QuickZip.Unzip( decompress.FileName, decompress.DestinationFolder, decompress.Password, decompress.ReplaceExistingFiles, decompress.Recursive,
+      decompress.PreservePaths, null, null, null, null, decompress.FileFilters );
+    return File.ReadAllText( Path.Combine( decompress.DestinationFolder, "a.txt" ) );
   }
 
   private string Write( string name, string text )

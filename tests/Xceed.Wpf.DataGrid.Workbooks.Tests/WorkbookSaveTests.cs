@@ -8,24 +8,73 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
 {
   public class WorkbookSaveTests
   {
+    private readonly MemoryStream m_stream = new MemoryStream();
+    private readonly Workbook m_workbook;
+    private readonly Worksheet m_sheet;
+
+    public WorkbookSaveTests()
+    {
+      m_workbook = Workbook.Create( m_stream, null );
+      m_sheet = m_workbook.Worksheets.Add( "Data", WorksheetVisibility.Visible );
+    }
+
+    private string ReadPart( string partUri )
+    {
+      m_stream.Position = 0;
+      using( var package = Package.Open( m_stream, FileMode.Open, FileAccess.Read ) )
+      {
+        return new StreamReader( package.GetPart( new Uri( partUri, UriKind.Relative ) ).GetStream() ).ReadToEnd();
+      }
+    }
+
     [Fact]
     public void Save_WritesSheetWithSharedStringIntoPackage()
     {
-      var stream = new MemoryStream();
-      var workbook = Workbook.Create( stream, null );
-      var sheet = workbook.Worksheets.Add( "Data", WorksheetVisibility.Visible );
-      sheet.Cells[ "A1" ].Value = "hello";
+      m_sheet.Cells[ "A1" ].Value = "hello";
 
-      workbook.Save();
+      m_workbook.Save();
 
-      stream.Position = 0;
-      using( var package = Package.Open( stream, FileMode.Open, FileAccess.Read ) )
-      {
-        string sheetXml = new StreamReader( package.GetPart( new Uri( "/xl/worksheets/sheet1.xml", UriKind.Relative ) ).GetStream() ).ReadToEnd();
-        string strings = new StreamReader( package.GetPart( new Uri( "/xl/sharedStrings.xml", UriKind.Relative ) ).GetStream() ).ReadToEnd();
-        Assert.Contains( "r=\"A1\"", sheetXml );
-        Assert.Contains( "hello", strings );
-      }
+      Assert.Contains( "r=\"A1\"", ReadPart( "/xl/worksheets/sheet1.xml" ) );
+      Assert.Contains( "hello", ReadPart( "/xl/sharedStrings.xml" ) );
+    }
+
+    [Fact]
+    public void Save_KeepsACellHoldingOnlyAFormula()
+    {
+      m_sheet.Cells[ "A1" ].Value = 2d;
+      m_sheet.Cells[ "A3" ].Formula = "=A1*3";
+      m_workbook.Save();
+
+      string sheetXml = ReadPart( "/xl/worksheets/sheet1.xml" );
+
+      Assert.Contains( "r=\"A3\"", sheetXml );
+      Assert.Contains( "A1*3", sheetXml );
+    }
+
+    [Fact]
+    public void Save_OfAPasswordProtectedSheet_KeepsTheHashAndItsAlgorithm()
+    {
+      var protection = new WorksheetProtection();
+      m_sheet.Protect( protection, "secret" );
+      m_workbook.Save();
+
+      string sheetXml = ReadPart( "/xl/worksheets/sheet1.xml" );
+
+      Assert.Contains( "algorithmName=\"SHA-512\" hashValue=\"" + protection.Hash + "\" saltValue=\"" + protection.Salt + "\" spinCount=\"100000\"", sheetXml );
+    }
+
+    [Fact]
+    public void Save_OfATableWithATotalRow_MarksItsLastRowAsTotals()
+    {
+      m_sheet.Cells[ "A1" ].Value = "Qty";
+      m_sheet.Cells[ "A2" ].Value = 4d;
+      m_sheet.Tables.Add( "A1", "A3" ).Columns[ 0 ].TotalRowFunction = TotalRowFunction.Sum;
+      m_workbook.Save();
+
+      string tableXml = ReadPart( "/xl/tables/table1.xml" );
+
+      Assert.Contains( "ref=\"A1:A3\" totalsRowCount=\"1\"", tableXml );
+      Assert.Contains( "<autoFilter ref=\"A1:A2\"", tableXml );
     }
   }
 }

@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Windows.Design.Metadata;
 
+[assembly: ProvideMetadata( typeof( Xceed.Wpf.Blendables.Windows.Panels.Design.AttributeTableCreator ) )]
+
 namespace Xceed.Wpf.Blendables.Windows.Panels.Design
 {
   internal sealed class AttributeTableCreator : IProvideAttributeTable

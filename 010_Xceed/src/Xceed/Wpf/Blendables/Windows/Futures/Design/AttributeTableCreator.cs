@@ -12,6 +12,8 @@ using Microsoft.Windows.Design.Metadata;
 using System.ComponentModel; // CategoryAttribute
 using Xceed.Utils.Wpf;
 
+[assembly: ProvideMetadata( typeof( Xceed.Wpf.Blendables.Windows.Futures.Design.AttributeTableCreator ) )]
+
 namespace Xceed.Wpf.Blendables.Windows.Futures.Design
 {
   internal sealed class AttributeTableCreator : IProvideAttributeTable

@@ -12,6 +12,8 @@ using System.ComponentModel;
 using System.Reflection;
 using Microsoft.Windows.Design.Metadata;
 
+[assembly: ProvideMetadata( typeof( Xceed.Wpf.Blendables.Windows.Essentials.Design.AttributeTableCreator ) )]
+
 namespace Xceed.Wpf.Blendables.Windows.Essentials.Design
 {
 	internal sealed class AttributeTableCreator : IProvideAttributeTable
