@@ -80,7 +80,8 @@ namespace Xceed.Editors
     public void EndInit() { }
   }
 
-  // A drop-down list: the items are kept in a plain ComboBox shown in place of the text area.
+  // A drop-down list: the items are kept in a plain ComboBox shown in place of the text area;
+  // items given an image show it before their text.
   public class WinComboBox : UserControl, ISupportInitialize
   {
     private readonly ComboBox m_list = new ComboBox();
@@ -90,8 +91,29 @@ namespace Xceed.Editors
       m_list.DropDownStyle = ComboBoxStyle.DropDownList;
       m_list.Dock = DockStyle.Fill;
       m_list.SelectedIndexChanged += ( s, e ) => this.OnSelectedIndexChanged( e );
+      m_list.DrawItem += this.DrawItem;
       this.Controls.Add( m_list );
       this.Size = new System.Drawing.Size( 214, 21 );
+    }
+
+    internal List<System.Drawing.Image> ItemImages { get; } = new List<System.Drawing.Image>();
+
+    internal void ShowImages( System.Drawing.Size imageSize )
+    {
+      m_list.DrawMode = DrawMode.OwnerDrawFixed;
+      m_list.ItemHeight = imageSize.Height;
+    }
+
+    private void DrawItem( object sender, DrawItemEventArgs e )
+    {
+      e.DrawBackground();
+      if( e.Index < 0 ) return;
+      int x = e.Bounds.X;
+      if( e.Index < this.ItemImages.Count && this.ItemImages[ e.Index ] != null )
+        e.Graphics.DrawImage( this.ItemImages[ e.Index ], x, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height );
+      x += e.Bounds.Height + 2;
+      using( System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush( e.ForeColor ) )
+        e.Graphics.DrawString( Convert.ToString( m_list.Items[ e.Index ] ), e.Font, brush, x, e.Bounds.Y + ( e.Bounds.Height - e.Font.Height ) / 2 );
     }
 
     public bool AllowFreeText { get; set; }

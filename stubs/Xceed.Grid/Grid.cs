@@ -1,7 +1,8 @@
 /*
  * STAND-IN for the maker's grid (Xceed.Grid): a WinForms control keeping columns, data rows,
  * header rows and master/detail grids (bound to a DataSet table or relation path, or filled
- * by code), with only the members the grid samples call. It paints a plain text view.
+ * by code), with only the members the grid samples call. Bound columns edit in a text editor;
+ * an edited value the column's type does not read keeps the cell in edit.
  */
 using System;
 using System.Collections;
@@ -9,6 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Xceed.Grid
@@ -82,7 +84,8 @@ namespace Xceed.Grid
         LeavingEditEventArgs leaving = new LeavingEditEventArgs( newValue );
         LeavingEditEventHandler handler = this.LeavingEdit ?? this.TemplateCell( c => c.LeavingEdit );
         if( handler != null ) handler( this, leaving );
-        if( leaving.Cancel )
+        // A text the column's type does not read keeps the editor open.
+        if( leaving.Cancel || ( newValue is string && !this.ParentColumn.HoldsText ) )
           return;
         this.Value = newValue;
       }
@@ -95,9 +98,21 @@ namespace Xceed.Grid
     public event LeavingEditEventHandler LeavingEdit;
     public event EditLeftEventHandler EditLeft;
     private object m_value;
+    private string m_error;
+    private string m_lastError;
 
     // The error shown on the cell (and its row) as the grid's ErrorBehaviors say; null when none.
-    public string ErrorDescription { get; set; }
+    public string ErrorDescription
+    {
+      get { return m_error; }
+      set
+      {
+        if( value != null && this.ParentRow.GridControl != null ) this.ParentRow.GridControl.OnErrorSet( this, value != m_lastError );
+        m_lastError = value ?? m_lastError;
+        m_error = value;
+      }
+    }
+
     public void ResetErrorDescription() { this.ErrorDescription = null; }
 
     public object Value
@@ -220,6 +235,14 @@ namespace Xceed.Grid
   {
     public event EventHandler EditCanceled;
     public bool FitHeightToEditors { get; set; }
+
+    // Rows made from a grid's template raise the handlers hooked on the template.
+    internal void RaiseEditCanceled()
+    {
+      CellRow template = this.ParentGrid == null ? null : this.ParentGrid.DataRowTemplate;
+      EventHandler handler = this.EditCanceled ?? ( template == null ? null : template.EditCanceled );
+      if( handler != null ) handler( this, EventArgs.Empty );
+    }
   }
 
   public class DataRow : CellRow
@@ -314,6 +337,7 @@ namespace Xceed.Grid
     public Reporting.ColumnReportStyle ReportStyle { get; private set; } = new Reporting.ColumnReportStyle();
     public void ResetReportStyle() { this.ReportStyle = new Reporting.ColumnReportStyle(); }
     internal Grid ParentGrid { get; set; }
+    internal bool HoldsText { get { return this.DataType == typeof( string ) || this.DataType == typeof( object ); } }
 
     internal string GetText( object value )
     {
@@ -325,21 +349,41 @@ namespace Xceed.Grid
       return value is Image ? string.Empty : value.ToString();
     }
 
-    // The width that fits the title and every value of the column in its grid.
+    // The width that fits the title and every shown cell of the column, as its viewer fits it:
+    // the cells of its grid's rows and, for a template's columns that synchronized detail grids
+    // share, of their rows that show.
     public int GetFittedWidth()
     {
       Font font = Control.DefaultFont;
       int width = TextRenderer.MeasureText( this.Title ?? string.Empty, font ).Width;
       if( this.ParentGrid != null )
       {
-        foreach( DataRow row in this.ParentGrid.DataRows )
+        IEnumerable<DataRow> rows = this.ParentGrid.DataRows.Cast<DataRow>();
+        if( this.ParentGrid.RootGrid != null )
+          rows = rows.Concat( this.SharedRows( this.ParentGrid.RootGrid.DataRows ) );
+        foreach( DataRow row in rows.Where( r => r.Visible ) )
         {
-          object value = row.Cells[ this ].Value;
-          if( value is Image ) width = Math.Max( width, ( ( Image )value ).Width );
-          else width = Math.Max( width, TextRenderer.MeasureText( this.GetText( value ), font ).Width );
+          Cell cell = row.Cells[ this ];
+          if( !cell.Visible ) continue;
+          Image image = Viewers.CellViewerManager.ToImage( cell.Value );
+          int fitted = image != null ? image.Width : TextRenderer.MeasureText( cell.GetText(), font ).Width;
+          width = Math.Max( width, cell.CellViewerManager == null ? fitted : cell.CellViewerManager.GetFittedWidth( cell, fitted ) );
         }
       }
       return Math.Max( this.MinWidth, Math.Min( this.MaxWidth, width + 4 ) );
+    }
+
+    // The rows of the expanded detail grids, below these rows, that share this column's list.
+    private IEnumerable<DataRow> SharedRows( DataRowList rows )
+    {
+      foreach( DataRow row in rows )
+        foreach( DetailGrid detail in row.DetailGrids )
+        {
+          if( detail.Collapsed || !detail.Visible ) continue;
+          if( detail.Columns == this.ParentGrid.Columns )
+            foreach( DataRow shown in detail.DataRows ) yield return shown;
+          foreach( DataRow shown in this.SharedRows( detail.DataRows ) ) yield return shown;
+        }
     }
 
     internal Column Clone()
@@ -438,8 +482,9 @@ namespace Xceed.Grid
       this.DataMember = dataMember;
       this.Columns.Clear();
       if( dataSet == null ) return;
+      // Bound columns edit in the grid's text editor (image columns are only shown).
       foreach( DataColumn dataColumn in GetBoundTable( dataSet, dataMember ).Columns )
-        this.Columns.Add( new Column( dataColumn.ColumnName, dataColumn.DataType ) );
+        this.Columns.Add( new Column( dataColumn.ColumnName, dataColumn.DataType ) { CellEditorManager = dataColumn.DataType == typeof( byte[] ) ? null : new Editors.TextEditor() } );
     }
 
     internal static DataTable GetBoundTable( DataSet dataSet, string dataMember )
@@ -455,7 +500,7 @@ namespace Xceed.Grid
     {
       foreach( System.Data.DataRow sourceRow in sourceRows )
       {
-        DataRow row = new DataRow();
+        DataRow row = ( DataRow )this.DataRowTemplate.NewInstance();
         this.DataRows.AddBound( row );
         row.SourceRow = sourceRow;
         foreach( Column column in this.Columns )
@@ -533,7 +578,7 @@ namespace Xceed.Grid
     {
       DetailGrid grid = new DetailGrid();
       grid.ParentDataRow = parentRow;
-      grid.Root = parentRow.ParentGrid.RootGrid;
+      grid.Root = this.Root = parentRow.ParentGrid.RootGrid;
       grid.Title = this.Title;
       grid.Tag = this.Tag;
       grid.m_collapsed = this.m_collapsed;

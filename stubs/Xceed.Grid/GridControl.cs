@@ -1,7 +1,10 @@
 /*
  * STAND-IN for the maker's grid control (Xceed.Grid.GridControl): the master grid as a WinForms
- * control. It paints titles, column titles and rows, with expanded detail grids indented below
- * their parent rows; a click on a row's +/- box expands or collapses its detail grids.
+ * control. It paints titles, its header rows (column titles, grouped columns, the filter row's
+ * combo boxes, spacers) and rows, with expanded detail grids indented below their parent rows; a
+ * click on a row's +/- box expands or collapses its detail grids, a click on a cell edits it and
+ * Escape cancels the edit. Cell errors show as the ErrorBehaviors say: colors, a row selector icon,
+ * tool-tips over the cell, row or selector, and cues that blink as ErrorBlinkStyle/ErrorBlinkRate say.
  */
 using System;
 using System.ComponentModel;
@@ -17,6 +20,13 @@ namespace Xceed.Grid
     private readonly MasterGrid m_grid;
     private readonly List<KeyValuePair<Rectangle, DataRow>> m_expanders = new List<KeyValuePair<Rectangle, DataRow>>();
     private readonly List<KeyValuePair<Rectangle, Cell>> m_cellBounds = new List<KeyValuePair<Rectangle, Cell>>();
+    private readonly List<KeyValuePair<Rectangle, DataRow>> m_rowBounds = new List<KeyValuePair<Rectangle, DataRow>>();
+    private readonly ToolTip m_toolTip = new ToolTip { ShowAlways = true };
+    private string m_toolTipText;
+    private readonly Timer m_blinkTimer = new Timer();
+    // The cells whose error blinks, with the blink phases left; the cues are hidden in odd ones.
+    private readonly Dictionary<Cell, int> m_blinks = new Dictionary<Cell, int>();
+    private bool m_blinkOff;
     private Cell m_editedCell;
 
     private class MasterGrid : Grid
@@ -35,6 +45,7 @@ namespace Xceed.Grid
       this.GroupTemplates = new GroupList( m_grid );
       this.BackColor = SystemColors.Window;
       this.DoubleBuffered = true;
+      m_blinkTimer.Tick += this.Blink;
     }
 
     public ColumnList Columns { get { return m_grid.Columns; } }
@@ -224,6 +235,7 @@ namespace Xceed.Grid
       base.OnPaint( e );
       m_expanders.Clear();
       m_cellBounds.Clear();
+      m_rowBounds.Clear();
       int y = 2;
       this.PaintGrid( e.Graphics, m_grid, 2, ref y );
     }
@@ -239,18 +251,8 @@ namespace Xceed.Grid
           g.DrawString( grid.Title, bold, SystemBrushes.WindowText, x, y );
         y += rowHeight;
       }
-      bool hasHeader = grid.HeaderRows.OfType<ColumnManagerRow>().Any() || ( grid == m_grid && this.FixedHeaderRows.OfType<ColumnManagerRow>().Any() );
-      if( hasHeader )
-      {
-        int cx = x + 16;
-        foreach( Column column in columns )
-        {
-          g.FillRectangle( SystemBrushes.Control, cx, y, column.Width, rowHeight );
-          g.DrawString( column.Title, font, SystemBrushes.ControlText, new RectangleF( cx, y + 2, column.Width, rowHeight ) );
-          cx += column.Width;
-        }
-        y += rowHeight;
-      }
+      foreach( Row header in grid == m_grid ? this.FixedHeaderRows.Concat( grid.HeaderRows ) : grid.HeaderRows )
+        this.PaintHeaderRow( g, header, columns, x + 16, ref y );
       if( grid == m_grid && this.Groups.Count > 0 )
         this.PaintGroups( g, this.Groups, columns, x, ref y );
       else
@@ -259,6 +261,76 @@ namespace Xceed.Grid
           if( y > this.Height ) return;
           this.PaintDataRow( g, row, columns, x, ref y );
         }
+    }
+
+    // The header rows in their order: column titles, the grouped columns, the filter row's combo
+    // boxes placed over their columns; a spacer row only takes its height.
+    private void PaintHeaderRow( Graphics g, Row row, Column[] columns, int x, ref int y )
+    {
+      Font font = row.Font ?? this.Font;
+      int height = this.GetRowHeight( row, columns );
+      int width = columns.Sum( c => c.Width );
+      if( row is ColumnManagerRow )
+      {
+        int cx = x;
+        foreach( Column column in columns )
+        {
+          g.FillRectangle( SystemBrushes.Control, cx, y, column.Width, height );
+          g.DrawString( column.Title, font, SystemBrushes.ControlText, new RectangleF( cx, y + 2, column.Width, height ) );
+          cx += column.Width;
+        }
+      }
+      else if( row is GroupByRow )
+      {
+        g.FillRectangle( SystemBrushes.ControlDark, x, y, width, height );
+        int cx = x + 4;
+        foreach( Group group in this.GroupTemplates )
+        {
+          string title = this.Columns[ group.GroupBy ].Title;
+          int titleWidth = TextRenderer.MeasureText( title, font ).Width + 4;
+          g.FillRectangle( SystemBrushes.Control, cx, y + 3, titleWidth, height - 6 );
+          g.DrawString( title, font, SystemBrushes.ControlText, cx + 2, y + ( height - font.Height ) / 2 );
+          cx += titleWidth + 4;
+        }
+      }
+      else if( row is FilterRow )
+      {
+        foreach( FilterCell cell in row.Cells )
+        {
+          int index = Array.IndexOf( columns, cell.ParentColumn );
+          Control comboBox = cell.ComboBox;
+          if( comboBox.Parent != this ) this.Controls.Add( comboBox );
+          comboBox.Visible = index >= 0;
+          Rectangle bounds = new Rectangle( x + columns.Take( Math.Max( 0, index ) ).Sum( c => c.Width ), y, cell.ParentColumn.Width, height );
+          if( index >= 0 && comboBox.Bounds != bounds ) comboBox.Bounds = bounds;
+        }
+      }
+      y += height;
+    }
+
+    // A row's height: its own (or the font's), grown to its cells' fitted viewers when its height
+    // follows its content and to their editors when it fits its editors. It is kept as the row's.
+    private int GetRowHeight( Row row, Column[] columns )
+    {
+      int height = row.Height > 0 ? row.Height : this.Font.Height + 4;
+      DataRow dataRow = row as DataRow;
+      if( dataRow == null ) return height;
+      int fitted = height;
+      foreach( Column column in columns )
+      {
+        Cell cell = dataRow.Cells[ column ];
+        if( !cell.Visible ) continue;
+        Viewers.CellViewerManager viewer = cell.CellViewerManager;
+        if( viewer != null && dataRow.AutoHeightMode == AutoHeightMode.AllContent )
+        {
+          Image image = viewer.GetImage( cell.Value ) ?? Viewers.CellViewerManager.ToImage( cell.Value );
+          int content = image == null ? height : ( viewer.ImageSize.IsEmpty ? image.Height : viewer.ImageSize.Height ) + 2;
+          fitted = Math.Max( fitted, viewer.GetFittedHeight( cell, content ) );
+        }
+        if( cell.CellEditorManager != null && dataRow.FitHeightToEditors )
+          fitted = Math.Max( fitted, cell.CellEditorManager.GetFittedHeight( cell, height ) );
+      }
+      return row.Height = fitted;
     }
 
     // Each group: a header naming its column and value, its subgroups or rows, then its footers.
@@ -297,15 +369,19 @@ namespace Xceed.Grid
     private void PaintDataRow( Graphics g, DataRow row, Column[] columns, int x, ref int y )
     {
       Font font = this.Font;
-      int rowHeight = font.Height + 4;
       if( !row.Visible ) return;
-      bool rowInError = row.Cells.Cast<Cell>().Any( c => c.ErrorDescription != null );
-      if( rowInError && ( this.ErrorBehaviors & ErrorBehaviors.RowSelectorIcon ) != 0 )
-        g.DrawString( "!", font, Brushes.Red, x + 2, y );
-      if( rowInError && ( this.ErrorBehaviors & ErrorBehaviors.RowColor ) != 0 )
+      int rowHeight = this.GetRowHeight( row, columns );
+      Cell[] errors = row.Cells.Cast<Cell>().Where( c => c.ErrorDescription != null ).ToArray();
+      m_rowBounds.Add( new KeyValuePair<Rectangle, DataRow>( new Rectangle( x, y, 16 + columns.Sum( c => c.Width ), rowHeight ), row ) );
+      if( errors.Length > 0 && ( this.ErrorBehaviors & ErrorBehaviors.RowColor ) != 0 && !this.BlinkedOut( errors, ErrorBehaviors.RowBlink ) )
         g.FillRectangle( Brushes.MistyRose, x + 16, y, columns.Sum( c => c.Width ), rowHeight );
       if( row.RowSelector != null )
         row.RowSelector.Paint( new GridPaintEventArgs( g, new Rectangle( x, y, 14, rowHeight ) ) );
+      if( errors.Length > 0 && ( this.ErrorBehaviors & ErrorBehaviors.RowSelectorIcon ) != 0 && !this.BlinkedOut( errors, ErrorBehaviors.RowSelectorBlink ) )
+      {
+        g.FillEllipse( Brushes.Red, x + 1, y + ( rowHeight - 13 ) / 2, 13, 13 );
+        g.DrawString( "!", font, Brushes.White, x + 4, y + ( rowHeight - font.Height ) / 2 );
+      }
       bool expandable = row.DetailGrids.Count > 0 && row.ShowPlusMinus == ShowPlusMinus.Always;
       bool expanded = row.DetailGrids.Cast<DetailGrid>().Any( d => !d.Collapsed );
       if( expandable )
@@ -318,18 +394,11 @@ namespace Xceed.Grid
       int cx = x + 16;
       foreach( Column column in columns )
       {
-        object value = row.Cells[ column ].Value;
-        m_cellBounds.Add( new KeyValuePair<Rectangle, Cell>( new Rectangle( cx, y, column.Width, rowHeight ), row.Cells[ column ] ) );
-        if( value is byte[] )
-          using( System.IO.MemoryStream stream = new System.IO.MemoryStream( ( byte[] )value ) )
-            value = new Bitmap( Image.FromStream( stream ) );
-        if( row.Cells[ column ].ErrorDescription != null && ( this.ErrorBehaviors & ErrorBehaviors.CellColor ) != 0 )
-          g.FillRectangle( Brushes.MistyRose, cx, y, column.Width, rowHeight );
-        Image image = value as Image;
-        if( image != null )
-          g.DrawImage( image, cx, y + 1 );
-        else
-          g.DrawString( row.Cells[ column ].GetText(), font, SystemBrushes.WindowText, new RectangleF( cx, y + 2, column.Width, rowHeight ) );
+        Cell cell = row.Cells[ column ];
+        Rectangle bounds = new Rectangle( cx, y, column.Width, rowHeight );
+        m_cellBounds.Add( new KeyValuePair<Rectangle, Cell>( bounds, cell ) );
+        if( cell.Visible )
+          this.PaintCell( g, cell, bounds );
         cx += column.Width;
       }
       using( Pen pen = new Pen( this.GridLineColor ) )
@@ -340,22 +409,118 @@ namespace Xceed.Grid
           this.PaintGrid( g, detail, x + 20, ref y );
     }
 
+    // A cell shows its viewer's control, given the cell's value and placed as the viewer says, or
+    // its image (the value's or its viewer's) before its text.
+    private void PaintCell( Graphics g, Cell cell, Rectangle bounds )
+    {
+      if( cell.ErrorDescription != null && ( this.ErrorBehaviors & ErrorBehaviors.CellColor ) != 0 && !this.BlinkedOut( new[] { cell }, ErrorBehaviors.CellBlink ) )
+        g.FillRectangle( Brushes.MistyRose, bounds );
+      if( cell.IsBeingEdited ) return;
+      Viewers.CellViewerManager viewer = cell.CellViewerManager;
+      if( viewer != null && viewer.TemplateControl != null )
+      {
+        viewer.SetControlValue( cell );
+        viewer.TemplateControl.Bounds = viewer.GetControlBounds( cell, bounds );
+        DrawControl( g, viewer.TemplateControl, viewer.TemplateControl.Location );
+        return;
+      }
+      Image image = Viewers.CellViewerManager.ToImage( cell.Value );
+      string text = image == null ? cell.GetText() : string.Empty;
+      image = image ?? ( viewer == null ? null : viewer.GetImage( cell.Value ) );
+      int tx = bounds.X;
+      if( image != null )
+      {
+        Size size = viewer == null || viewer.ImageSize.IsEmpty ? image.Size : viewer.ImageSize;
+        g.DrawImage( image, bounds.X + 1, bounds.Y + ( bounds.Height - size.Height ) / 2, size.Width, size.Height );
+        tx += size.Width + 3;
+      }
+      g.DrawString( text, this.Font, SystemBrushes.WindowText, new RectangleF( tx, bounds.Y + ( bounds.Height - this.Font.Height ) / 2, bounds.Right - tx, bounds.Height ) );
+    }
+
+    // Draws a control and its children as they show, at a point of the grid.
+    private static void DrawControl( Graphics g, Control control, Point at )
+    {
+      if( control.Width <= 0 || control.Height <= 0 ) return;
+      using( Bitmap bitmap = new Bitmap( control.Width, control.Height ) )
+      {
+        control.DrawToBitmap( bitmap, new Rectangle( Point.Empty, control.Size ) );
+        g.DrawImage( bitmap, at );
+      }
+      for( int i = control.Controls.Count - 1; i >= 0; i-- )
+        if( control.Controls[ i ].Visible )
+          DrawControl( g, control.Controls[ i ], new Point( at.X + control.Controls[ i ].Left, at.Y + control.Controls[ i ].Top ) );
+    }
+
+    // A new error blinks as the blink style says: always, only when it differs from the cell's
+    // last one, or never; it blinks ten times at the blink rate.
+    internal void OnErrorSet( Cell cell, bool different )
+    {
+      if( this.ErrorBlinkStyle == ErrorBlinkStyle.NeverBlink || ( this.ErrorBlinkStyle == ErrorBlinkStyle.BlinkIfDifferentError && !different ) ) return;
+      m_blinks[ cell ] = 20;
+      m_blinkTimer.Interval = this.ErrorBlinkRate;
+      m_blinkTimer.Start();
+    }
+
+    private void Blink( object sender, EventArgs e )
+    {
+      m_blinkOff = !m_blinkOff;
+      foreach( Cell cell in m_blinks.Keys.ToList() )
+        if( --m_blinks[ cell ] == 0 ) m_blinks.Remove( cell );
+      if( m_blinks.Count == 0 ) m_blinkTimer.Stop();
+      this.Invalidate();
+    }
+
+    // Whether a cue of these cells' errors is hidden in this blink: when their cue blinks.
+    private bool BlinkedOut( IEnumerable<Cell> cells, ErrorBehaviors blink )
+    {
+      return m_blinkOff && ( this.ErrorBehaviors & blink ) != 0 && cells.Any( c => m_blinks.ContainsKey( c ) );
+    }
+
+    // The error text shown over a point when the options ask for it: a cell's own, else its row's
+    // errors over the row or over its row selector.
+    private string GetErrorToolTip( Point location )
+    {
+      Cell cell = m_cellBounds.FirstOrDefault( c => c.Key.Contains( location ) ).Value;
+      if( cell != null && cell.ErrorDescription != null && ( this.ErrorBehaviors & ErrorBehaviors.CellToolTip ) != 0 )
+        return cell.ErrorDescription;
+      KeyValuePair<Rectangle, DataRow> row = m_rowBounds.FirstOrDefault( r => r.Key.Contains( location ) );
+      if( row.Value == null ) return null;
+      string errors = string.Join( Environment.NewLine, row.Value.Cells.Cast<Cell>().Select( c => c.ErrorDescription ).Where( d => d != null ) );
+      ErrorBehaviors toolTip = location.X < row.Key.X + 16 ? ErrorBehaviors.RowSelectorToolTip : ErrorBehaviors.RowToolTip;
+      return errors.Length > 0 && ( this.ErrorBehaviors & toolTip ) != 0 ? errors : null;
+    }
+
+    protected override void OnMouseMove( MouseEventArgs e )
+    {
+      base.OnMouseMove( e );
+      string text = this.GetErrorToolTip( e.Location );
+      if( text == m_toolTipText ) return;
+      m_toolTipText = text;
+      m_toolTip.SetToolTip( this, text );
+    }
+
+    // Ends the edit under way; it stays when the cell refuses the edited value.
+    private void EndEdit( bool commit )
+    {
+      Control control = m_editedCell.CellEditorControl;
+      m_editedCell.LeaveEdit( commit );
+      if( m_editedCell.CellEditorControl != null ) return;
+      bool focused = control.ContainsFocus;
+      this.Controls.Remove( control );
+      if( focused ) this.Focus();
+      CellRow row = m_editedCell.ParentRow as CellRow;
+      m_editedCell = null;
+      if( !commit && row != null ) row.RaiseEditCanceled();
+      this.Invalidate();
+    }
+
     // A click on a cell ends the edit under way (keeping its value) and edits the clicked cell in
     // its editor's control, placed over the cell.
     private void EditCellAt( Point location )
     {
       KeyValuePair<Rectangle, Cell> hit = m_cellBounds.FirstOrDefault( c => c.Key.Contains( location ) );
       if( m_editedCell != null && m_editedCell != hit.Value )
-      {
-        Control control = m_editedCell.CellEditorControl;
-        m_editedCell.LeaveEdit( true );
-        if( m_editedCell.CellEditorControl == null )
-        {
-          this.Controls.Remove( control );
-          m_editedCell = null;
-          this.Invalidate();
-        }
-      }
+        this.EndEdit( true );
       if( hit.Value == null || m_editedCell != null ) return;
       hit.Value.EnterEdit();
       if( hit.Value.CellEditorControl == null ) return;
@@ -363,6 +528,14 @@ namespace Xceed.Grid
       m_editedCell.CellEditorControl.Bounds = m_editedCell.CellEditorManager.GetEditorBounds( m_editedCell, hit.Key );
       this.Controls.Add( m_editedCell.CellEditorControl );
       m_editedCell.CellEditorControl.Focus();
+    }
+
+    // Escape cancels the edit under way: the cell keeps its value and its row's edit is canceled.
+    protected override bool ProcessCmdKey( ref Message msg, Keys keyData )
+    {
+      if( keyData != Keys.Escape || m_editedCell == null ) return base.ProcessCmdKey( ref msg, keyData );
+      this.EndEdit( false );
+      return true;
     }
 
     protected override void OnMouseDown( MouseEventArgs e )
@@ -378,6 +551,16 @@ namespace Xceed.Grid
         this.Invalidate();
         return;
       }
+    }
+
+    protected override void Dispose( bool disposing )
+    {
+      if( disposing )
+      {
+        m_toolTip.Dispose();
+        m_blinkTimer.Dispose();
+      }
+      base.Dispose( disposing );
     }
   }
 }

@@ -1,7 +1,8 @@
 /*
  * STAND-IN for the maker's cell viewers and editors (Xceed.Grid.Viewers, Xceed.Grid.Editors):
  * a combo-box viewer shows, for a value, the display format filled from the matching row of a
- * lookup table; the combo-box editor keeps a WinComboBox template over the same table.
+ * lookup table (and that row's image, when given an image member); the combo-box editor keeps a
+ * WinComboBox template listing the same rows and edits the value member of the picked one.
  */
 using System;
 using System.Data;
@@ -66,6 +67,18 @@ namespace Xceed.Grid.Viewers
 
     // Null means the value's own text.
     internal virtual string GetText( object value ) { return null; }
+
+    // The image shown beside the text; null when none.
+    internal virtual System.Drawing.Image GetImage( object value ) { return null; }
+
+    // An image value as an image: stored images are PNG or other bytes.
+    internal static System.Drawing.Image ToImage( object value )
+    {
+      byte[] bytes = value as byte[];
+      if( bytes == null ) return value as System.Drawing.Image;
+      using( System.IO.MemoryStream stream = new System.IO.MemoryStream( bytes ) )
+        return new System.Drawing.Bitmap( System.Drawing.Image.FromStream( stream ) );
+    }
   }
 
   public class ComboBoxViewer : CellViewerManager
@@ -73,10 +86,13 @@ namespace Xceed.Grid.Viewers
     private readonly DataTable m_table;
     private readonly string m_valueMember;
     private readonly string m_displayFormat;
+    private readonly string m_imageMember;
 
     public ComboBoxViewer( DataSet dataSet, string dataMember, string valueMember, string imageMember, ImageArea imageArea, System.Drawing.Size imageSize, string displayFormat )
       : this( dataSet, dataMember, valueMember, displayFormat )
     {
+      m_imageMember = imageMember;
+      this.ImageSize = imageSize;
     }
 
     public ComboBoxViewer( DataSet dataSet, string dataMember, string valueMember, string displayFormat )
@@ -88,9 +104,22 @@ namespace Xceed.Grid.Viewers
 
     internal override string GetText( object value )
     {
-      foreach( System.Data.DataRow row in m_table.Rows )
-        if( object.Equals( row[ m_valueMember ], value ) )
-          return Format( m_displayFormat, row );
+      System.Data.DataRow row = Find( m_table, m_valueMember, value );
+      return row == null ? null : Format( m_displayFormat, row );
+    }
+
+    internal override System.Drawing.Image GetImage( object value )
+    {
+      System.Data.DataRow row = m_imageMember == null ? null : Find( m_table, m_valueMember, value );
+      return row == null ? null : ToImage( row[ m_imageMember ] );
+    }
+
+    // The lookup row whose value member holds the value; null when none.
+    internal static System.Data.DataRow Find( DataTable table, string valueMember, object value )
+    {
+      foreach( System.Data.DataRow row in table.Rows )
+        if( object.Equals( row[ valueMember ], value ) )
+          return row;
       return null;
     }
 
@@ -132,7 +161,11 @@ namespace Xceed.Grid.Editors
     internal static void SetProperty( System.Windows.Forms.Control control, string propertyName, object value )
     {
       System.Reflection.PropertyInfo property = control.GetType().GetProperty( propertyName );
-      if( value == null || value == DBNull.Value ) return;
+      if( value == null || value == DBNull.Value )
+      {
+        if( property.PropertyType == typeof( string ) ) property.SetValue( control, string.Empty );
+        return;
+      }
       property.SetValue( control, property.PropertyType.IsInstanceOfType( value ) ? value : Convert.ChangeType( value, property.PropertyType ) );
     }
 
@@ -143,12 +176,20 @@ namespace Xceed.Grid.Editors
       if( this.ActivatingControl != null ) this.ActivatingControl( this, new CellEditorEventArgs( control, cell ) );
       if( this.SettingControlValue != null )
         this.SettingControlValue( this, new CellEditorEventArgs( control, cell ) );
-      else if( !string.IsNullOrEmpty( this.PropertyName ) )
-        SetProperty( control, this.PropertyName, cell.Value );
+      else
+        this.SetControlValue( cell );
       return control;
     }
 
-    // The edited value: from the handlers, else from the named property.
+    // Without handlers the value goes through the named property.
+    internal virtual void SetControlValue( Cell cell )
+    {
+      if( !string.IsNullOrEmpty( this.PropertyName ) )
+        SetProperty( this.TemplateControl, this.PropertyName, cell.Value );
+    }
+
+    // The edited value: from the handlers, else from the named property, as the column's type
+    // when the text reads as one (an empty text is no value).
     internal object GetValue( Cell cell )
     {
       GettingEditorControlValueEventArgs e = new GettingEditorControlValueEventArgs( this.TemplateControl, cell );
@@ -157,6 +198,17 @@ namespace Xceed.Grid.Editors
         this.GettingControlValue( this, e );
         return e.CellValue;
       }
+      object value = this.GetControlValue( cell );
+      Type type = cell.ParentColumn.DataType;
+      if( !( value is string ) || type == typeof( string ) || type == typeof( object ) ) return value;
+      if( ( string )value == string.Empty ) return null;
+      try { return Convert.ChangeType( value, type ); }
+      catch( FormatException ) { return value; }
+      catch( OverflowException ) { return value; }
+    }
+
+    internal virtual object GetControlValue( Cell cell )
+    {
       if( string.IsNullOrEmpty( this.PropertyName ) ) return cell.Value;
       return this.TemplateControl.GetType().GetProperty( this.PropertyName ).GetValue( this.TemplateControl );
     }
@@ -181,21 +233,41 @@ namespace Xceed.Grid.Editors
     }
   }
 
+  // Lists the lookup table's rows; the picked row's value member becomes the cell's value.
   public class ComboBoxEditor : CellEditorManager
   {
+    private readonly DataTable m_table;
+    private readonly string m_valueMember;
+
     public ComboBoxEditor( DataSet dataSet, string dataMember, string valueMember, string imageMember, Xceed.Editors.ImagePosition imagePosition, System.Drawing.Size imageSize, string displayFormat )
       : this( dataSet, dataMember, valueMember, displayFormat )
     {
+      foreach( System.Data.DataRow row in m_table.Rows )
+        this.TemplateControl.ItemImages.Add( Viewers.CellViewerManager.ToImage( row[ imageMember ] ) );
+      this.TemplateControl.ShowImages( imageSize );
     }
 
     public ComboBoxEditor( DataSet dataSet, string dataMember, string valueMember, string displayFormat )
     {
+      m_table = dataSet.Tables[ dataMember ];
+      m_valueMember = valueMember;
       base.TemplateControl = new Xceed.Editors.WinComboBox();
       this.TemplateControl.DisplayFormat = displayFormat;
-      foreach( DataColumn column in dataSet.Tables[ dataMember ].Columns )
+      foreach( DataColumn column in m_table.Columns )
         this.TemplateControl.DropDownControl.Columns.Add( new Column( column.ColumnName, column.DataType ) );
-      foreach( System.Data.DataRow row in dataSet.Tables[ dataMember ].Rows )
+      foreach( System.Data.DataRow row in m_table.Rows )
         this.TemplateControl.Items.Add( Viewers.ComboBoxViewer.Format( displayFormat, row ) );
+    }
+
+    internal override void SetControlValue( Cell cell )
+    {
+      this.TemplateControl.SelectedIndex = m_table.Rows.IndexOf( Viewers.ComboBoxViewer.Find( m_table, m_valueMember, cell.Value ) );
+    }
+
+    internal override object GetControlValue( Cell cell )
+    {
+      int index = this.TemplateControl.SelectedIndex;
+      return index < 0 ? cell.Value : m_table.Rows[ index ][ m_valueMember ];
     }
 
     public new Xceed.Editors.WinComboBox TemplateControl { get { return ( Xceed.Editors.WinComboBox )base.TemplateControl; } }

@@ -80,12 +80,17 @@ namespace Xceed.Editors
     private char m_operator;
     private bool m_newEntry = true;
 
+    // The keys share the control: four equal columns of five equal rows.
     public WinCalculator()
     {
-      TableLayoutPanel keys = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 4 };
+      TableLayoutPanel keys = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 4, RowCount = 5 };
+      for( int i = 0; i < keys.ColumnCount; i++ )
+        keys.ColumnStyles.Add( new ColumnStyle( SizeType.Percent, 25 ) );
+      for( int i = 0; i < keys.RowCount; i++ )
+        keys.RowStyles.Add( new RowStyle( SizeType.Percent, 20 ) );
       foreach( string key in new[] { "7", "8", "9", "/", "4", "5", "6", "*", "1", "2", "3", "-", "0", ".", "=", "+", "C" } )
       {
-        Button button = new Button { Text = key, Dock = DockStyle.Fill };
+        Button button = new Button { Text = key, Dock = DockStyle.Fill, Margin = new Padding( 1 ) };
         button.Click += ( s, e ) => this.Press( ( ( Button )s ).Text[ 0 ] );
         keys.Controls.Add( button );
       }

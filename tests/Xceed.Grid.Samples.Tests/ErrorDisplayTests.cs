@@ -3,6 +3,7 @@ extern alias ErrorDisplay;
 using System;
 using System.Reflection;
 using System.Windows.Forms;
+using Xceed.Editors;
 using Xceed.Grid;
 using Xceed.Grid.Collections;
 using Xceed.Grid.Samples.SampleData;
@@ -39,18 +40,39 @@ namespace Xceed.Grid.Samples.Tests
     }
 
     [Fact]
-    public void LeavingEdit_RejectsText_AndEditLeftClearsAFixedCell()
+    public void EditingInTheGrid_ValidatesTheText_EscapeCancels_ComboPicksAProduct_ErrorsShowAsToolTips()
     {
-      ReadOnlyDataRowList rows;
-      Control sample = Load( out rows );
-      Cell quantity = rows[ 0 ].Cells[ "Quantity" ];
+      GridControl grid;
+      using( GridUser.Show( ErrorDisplay::Xceed.Grid.Samples.DemoStarter.GetDemoControl( DataProvider.GetNorthwindDataSet() ), 600, out grid ) )
+      {
+        ReadOnlyDataRowList rows = grid.GetSortedDataRows( true );
+        Cell quantity = rows[ 1 ].Cells[ "Quantity" ], fixedQuantity = rows[ 0 ].Cells[ "Quantity" ], product = rows[ 0 ].Cells[ "ProductID" ];
 
-      Call( sample, "cell_LeavingEdit", rows[ 1 ].Cells[ "Quantity" ], new LeavingEditEventArgs( "many" ) );
-      Assert.Equal( "Field is required.", rows[ 1 ].Cells[ "Quantity" ].ErrorDescription );
+        GridUser.Click( grid, quantity );
+        ( ( WinTextBox )quantity.CellEditorControl ).Text = "many";
+        GridUser.Click( grid, product );
+        Assert.Equal( "Field is required.", quantity.ErrorDescription );
+        Assert.True( quantity.IsBeingEdited );
 
-      quantity.Value = 5;
-      Call( sample, "cell_EditLeft", quantity, new EditLeftEventArgs( false ) );
-      Assert.Null( quantity.ErrorDescription );
+        object canceled = null;
+        grid.DataRowTemplate.EditCanceled += ( s, e ) => canceled = s;
+        GridUser.Press( grid, Keys.Escape );
+        Assert.Same( rows[ 1 ], canceled );
+        Assert.Equal( ( short )10, quantity.Value );
+        Assert.Null( quantity.ErrorDescription );
+
+        GridUser.Click( grid, product );
+        WinComboBox products = ( WinComboBox )product.CellEditorControl;
+        Assert.Equal( "Chai", products.Items[ products.SelectedIndex ] );
+        products.SelectedIndex = products.Items.IndexOf( "Chef Anton's Gumbo Mix" );
+        GridUser.Click( grid, fixedQuantity );
+        Assert.Equal( 5, product.Value );
+
+        ( ( WinTextBox )fixedQuantity.CellEditorControl ).Text = "5";
+        GridUser.Click( grid, product );
+        Assert.Null( fixedQuantity.ErrorDescription );
+        Assert.Equal( "Must be less than 1 ( 100% ).", GridUser.Hover( grid, rows[ 3 ].Cells[ "Discount" ] ) );
+      }
     }
   }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xceed.Grid;
 using Xceed.Grid.Samples.SampleData;
 using Xunit;
@@ -9,12 +10,12 @@ namespace Xceed.Grid.Samples.Tests
 {
   public class ExtensibilityTests
   {
-    static GridControl Load( out FilterRow filterRow )
+    static Form Show( out GridControl grid, out FilterRow filterRow )
     {
       Extensibility sample = new Extensibility( DataProvider.GetNorthwindDataSet() );
-      typeof( Extensibility ).GetMethod( "Extensibility_Load", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( sample, new object[] { sample, EventArgs.Empty } );
+      Form form = GridUser.Show( sample, 628, out grid );
       filterRow = ( FilterRow )typeof( Extensibility ).GetField( "m_filterRow", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( sample );
-      return ( GridControl )typeof( Extensibility ).GetField( "gridControl1", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( sample );
+      return form;
     }
 
     static Xceed.Editors.WinComboBox FilterList( FilterRow filterRow, string field )
@@ -23,26 +24,33 @@ namespace Xceed.Grid.Samples.Tests
     }
 
     [Fact]
-    public void ChoosingAShipperInTheFilterRow_LeavesOnlyItsOrders()
+    public void ChoosingAShipperInTheFilterRowOnScreen_LeavesOnlyItsOrders()
     {
+      GridControl grid;
       FilterRow filterRow;
-      GridControl grid = Load( out filterRow );
-      Xceed.Editors.WinComboBox shipVia = FilterList( filterRow, "ShipVia" );
+      using( Show( out grid, out filterRow ) )
+      {
+        Xceed.Editors.WinComboBox shipVia = FilterList( filterRow, "ShipVia" );
+        Assert.Same( grid, shipVia.Parent );
+        Assert.True( shipVia.Visible && shipVia.IsHandleCreated && grid.ClientRectangle.Contains( shipVia.Bounds ) );
 
-      shipVia.SelectedIndex = shipVia.Items.IndexOf( "Speedy Express" );
+        shipVia.SelectedIndex = shipVia.Items.IndexOf( "Speedy Express" );
 
-      Assert.Equal( 4, grid.DataRows.Cast<DataRow>().Count( r => r.Visible ) );
+        Assert.Equal( 4, grid.DataRows.Cast<DataRow>().Count( r => r.Visible ) );
+      }
     }
 
     [Fact]
     public void EditingACell_RefillsThatColumnsFilterList()
     {
+      GridControl grid;
       FilterRow filterRow;
-      GridControl grid = Load( out filterRow );
+      using( Show( out grid, out filterRow ) )
+      {
+        grid.DataRows[ 0 ].Cells[ "ShipCountry" ].Value = "Canada";
 
-      grid.DataRows[ 0 ].Cells[ "ShipCountry" ].Value = "Canada";
-
-      Assert.Contains( "Canada", FilterList( filterRow, "ShipCountry" ).Items.Cast<object>() );
+        Assert.Contains( "Canada", FilterList( filterRow, "ShipCountry" ).Items.Cast<object>() );
+      }
     }
   }
 }

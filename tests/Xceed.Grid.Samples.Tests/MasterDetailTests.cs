@@ -43,6 +43,9 @@ namespace Xceed.Grid.Samples.Tests
       Assert.Equal( 4, orders.DataRows.Count );
       Assert.False( orders.Columns[ "Freight" ].Visible );
       Assert.Equal( 2, orders.DataRows[ 0 ].DetailGrids[ 0 ].DataRows.Count );
+      // The shared detail columns fit the expanded rows' names, not only their titles.
+      Assert.True( orders.Columns[ "CustomerID" ].Width > TextRenderer.MeasureText( "Alfreds Futterkiste", Control.DefaultFont ).Width );
+      Assert.True( orders.DataRows[ 1 ].DetailGrids[ 0 ].Columns[ "ProductID" ].Width > TextRenderer.MeasureText( "Chef Anton's Cajun Seasoning", Control.DefaultFont ).Width );
     }
 
     [Fact]

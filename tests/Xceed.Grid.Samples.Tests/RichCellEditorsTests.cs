@@ -38,18 +38,29 @@ namespace Xceed.Grid.Samples.Tests
     }
 
     [Fact]
-    public void Calculator_EditsTheCellsNumber()
+    public void Calculator_EditsTheCellsNumber_ViewersShowTheirValues()
     {
-      Cell cell = EditorCell( "Calculator" );
-      cell.EnterEdit();
-      WinCalculator calculator = ( WinCalculator )cell.CellEditorControl;
+      GridControl grid;
+      using( GridUser.Show( RichCellEditors::Xceed.Grid.Samples.DemoStarter.GetDemoControl( DataProvider.GetNorthwindDataSet() ), 1000, out grid ) )
+      {
+        Cell cell = grid.DataRows.Cast<DataRow>().Single( r => "Calculator".Equals( r.Cells[ "Description" ].Value ) ).Cells[ "Editors" ];
+        GridUser.Click( grid, cell );
+        WinCalculator calculator = ( WinCalculator )cell.CellEditorControl;
+        Assert.All( calculator.Controls.OfType<TableLayoutPanel>().Single().Controls.Cast<Control>(), key => Assert.InRange( key.Right, 0, calculator.Width ) );
 
-      calculator.Press( '+' );
-      calculator.Press( '1' );
-      calculator.Press( '=' );
-      cell.LeaveEdit( true );
+        calculator.Press( '+' );
+        calculator.Press( '1' );
+        calculator.Press( '=' );
+        GridUser.Click( grid, cell.ParentRow.Cells[ "Description" ] );
+        GridUser.Paint( grid );
 
-      Assert.Equal( 26.75, cell.Value );
+        Assert.Equal( 26.75, cell.Value );
+        Assert.Equal( 26.75, ( ( WinCalculator )cell.CellViewerManager.TemplateControl ).GetValue( typeof( double ) ) );
+        Assert.Equal( 150, cell.ParentRow.Height );
+        Cell checkList = grid.DataRows.Cast<DataRow>().Single( r => "GridControl".Equals( r.Cells[ "Description" ].Value ) ).Cells[ "Editors" ];
+        Assert.Same( checkList.Value, ( ( GridControl )checkList.CellViewerManager.TemplateControl ).DataSource );
+        Assert.InRange( grid.Columns[ "Editors" ].Width, 150, 200 );
+      }
     }
   }
 }
