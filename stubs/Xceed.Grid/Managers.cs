@@ -199,10 +199,9 @@ namespace Xceed.Grid.Editors
         return e.CellValue;
       }
       object value = this.GetControlValue( cell );
-      Type type = cell.ParentColumn.DataType;
-      if( !( value is string ) || type == typeof( string ) || type == typeof( object ) ) return value;
+      if( !( value is string ) || cell.ParentColumn.HoldsText ) return value;
       if( ( string )value == string.Empty ) return null;
-      try { return Convert.ChangeType( value, type ); }
+      try { return Convert.ChangeType( value, cell.ParentColumn.DataType ); }
       catch( FormatException ) { return value; }
       catch( OverflowException ) { return value; }
     }
