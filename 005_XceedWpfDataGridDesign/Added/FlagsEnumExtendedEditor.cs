@@ -1,7 +1,8 @@
 /*
  * Property-grid value editor that the attribute table assigns to flags-enum properties. Its inline
- * template edits the property's value as text: a text box bound two-way to the designer's property
- * value, whose enum conversion reads and writes combined flags as "A, B".
+ * template edits the property's value as text: a text box bound two-way to the StringValue of the
+ * designer's property value, which goes through the property's enum converter, so combined flags
+ * read and write as "A, B".
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -15,7 +16,7 @@ namespace Xceed.Utils.Wpf.Design
     public FlagsEnumExtendedEditor()
     {
       FrameworkElementFactory textBox = new FrameworkElementFactory( typeof( TextBox ) );
-      textBox.SetBinding( TextBox.TextProperty, new Binding( "Value" ) { Mode = BindingMode.TwoWay } );
+      textBox.SetBinding( TextBox.TextProperty, new Binding( "StringValue" ) { Mode = BindingMode.TwoWay } );
 
       this.InlineEditorTemplate = new DataTemplate { VisualTree = textBox };
     }

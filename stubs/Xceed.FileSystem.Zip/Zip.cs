@@ -2,7 +2,8 @@
  * STAND-IN for the maker's Xceed.Zip component (Licenser, QuickZip, QuickZipItem, ZipArchive,
  * ZippedFolder, SfxPrefix, the QuickZip callbacks and enums). Only the members the callers use;
  * archives are read and written with SharpZipLib: Stored or Deflated entries, Standard (ZipCrypto)
- * or WinZipAes (AES-256) encryption. Xceed.Zip.Licenser refuses every key.
+ * or WinZipAes (AES-256) encryption; a self-extractor's offsets count from the start of the file.
+ * Xceed.Zip.Licenser refuses every key.
  * Not done here: split (spanned) archives, BZip2 / Deflated64 entries, and adding AES-encrypted files
  * to an existing archive (SharpZipLib's ZipFile refuses it).
  */
@@ -151,17 +152,20 @@ namespace Xceed.Zip
         }
       }
 
-      // An existing archive is updated in place, keeping its other entries as they are; a new one is written out whole.
+      // An existing archive is updated in place, keeping its other entries as they are; a new one is written out whole,
+      // behind the self-extractor's prefix if one is given.
       bool exists = File.Exists( zipFileName );
-      byte[] prefix = null;
-      MemoryStream tail = exists ? ReadBehindPrefix( zipFileName, out prefix ) : null;
-      using( SharpZip.ZipFile update = exists ? new SharpZip.ZipFile( tail ) { Password = password, IsStreamOwner = false } : null )
-      using( var stream = exists ? null : new FileStream( zipFileName, FileMode.Create ) )
+      byte[] prefix = new byte[ 0 ];
+      MemoryStream tail = exists ? ReadBehindPrefix( zipFileName, out prefix ) : new MemoryStream();
+      if( !exists && sfxPrefix != null )
       {
-        if( !exists && sfxPrefix != null )
-          sfxPrefix.WriteTo( stream );
-
-        using( var output = exists ? null : new SharpZip.ZipOutputStream( stream ) { Password = password } )
+        var prefixStream = new MemoryStream();
+        sfxPrefix.WriteTo( prefixStream );
+        prefix = prefixStream.ToArray();
+      }
+      using( SharpZip.ZipFile update = exists ? new SharpZip.ZipFile( tail ) { Password = password, IsStreamOwner = false } : null )
+      {
+        using( var output = exists ? null : new SharpZip.ZipOutputStream( tail ) { Password = password, IsStreamOwner = false } )
         {
           if( exists )
             update.BeginUpdate();
@@ -211,8 +215,7 @@ namespace Xceed.Zip
             update.CommitUpdate();
         }
       }
-      if( exists )
-        PutBack( zipFileName, prefix, tail );
+      PutBack( zipFileName, prefix, tail );
     }
 
     public static void Unzip( string zipFileName, string destinationFolder, string password, bool replaceExistingFiles, bool recursive,
@@ -270,17 +273,25 @@ namespace Xceed.Zip
     }
 
     /// <summary>
-    /// SharpZipLib updates no self-extracting archive, so an update works on the zip behind the prefix
-    /// (whose offsets count from the prefix's end, as written here), read into memory; PutBack writes both again.
+    /// SharpZipLib updates no self-extracting archive, so an update works on the zip behind the prefix, read into
+    /// memory as a plain zip; PutBack writes both again. The prefix is what lies before the first entry, whether
+    /// the archive's offsets count from the start of the file (the usual layout) or from the prefix's end.
     /// </summary>
     private static MemoryStream ReadBehindPrefix( string zipFileName, out byte[] prefix )
     {
       byte[] data = File.ReadAllBytes( zipFileName );
-      int end = data.Length - 22;
-      while( end > 0 && BitConverter.ToUInt32( data, end ) != 0x06054b50 )
-        end--;
-      // The end record gives the central directory's size and offset; the directory ends where the record starts.
-      int length = end <= 0 ? 0 : Math.Max( 0, end - BitConverter.ToInt32( data, end + 12 ) - BitConverter.ToInt32( data, end + 16 ) );
+      int end = FindEndRecord( data );
+      int length = 0;
+      if( end >= 0 )
+      {
+        // Where the directory lies, less its recorded offset, is where the offsets count from.
+        int directory = end - BitConverter.ToInt32( data, end + 12 );
+        int origin = directory - BitConverter.ToInt32( data, end + 16 );
+        length = directory;
+        foreach( int at in DirectoryEntries( data, end ) )
+          length = Math.Min( length, origin + BitConverter.ToInt32( data, at + 42 ) );
+        ShiftOffsets( data, origin - length );
+      }
       prefix = new byte[ length ];
       Array.Copy( data, prefix, length );
       var tail = new MemoryStream();
@@ -289,13 +300,43 @@ namespace Xceed.Zip
       return tail;
     }
 
+    /// <summary>Writes the prefix and the zip behind it, with the zip's offsets counted from the start of the file.</summary>
     private static void PutBack( string zipFileName, byte[] prefix, MemoryStream tail )
     {
+      byte[] data = tail.ToArray();
+      ShiftOffsets( data, prefix.Length );
       using( var stream = new FileStream( zipFileName, FileMode.Create ) )
       {
         stream.Write( prefix, 0, prefix.Length );
-        tail.WriteTo( stream );
+        stream.Write( data, 0, data.Length );
       }
+    }
+
+    /// <summary>Where the end of central directory record starts, or -1.</summary>
+    private static int FindEndRecord( byte[] data )
+    {
+      int end = data.Length - 22;
+      while( end >= 0 && BitConverter.ToUInt32( data, end ) != 0x06054b50 )
+        end--;
+      return end;
+    }
+
+    /// <summary>Where each central directory entry starts; the directory ends where the end record starts.</summary>
+    private static IEnumerable<int> DirectoryEntries( byte[] data, int end )
+    {
+      for( int at = end - BitConverter.ToInt32( data, end + 12 ); at < end; at += 46 + BitConverter.ToUInt16( data, at + 28 ) + BitConverter.ToUInt16( data, at + 30 ) + BitConverter.ToUInt16( data, at + 32 ) )
+        yield return at;
+    }
+
+    /// <summary>Adds a count to the entries' offsets in the central directory and to the directory's own offset.</summary>
+    private static void ShiftOffsets( byte[] data, int by )
+    {
+      int end = FindEndRecord( data );
+      if( end < 0 || by == 0 )
+        return;
+      foreach( int at in DirectoryEntries( data, end ) )
+        Array.Copy( BitConverter.GetBytes( BitConverter.ToInt32( data, at + 42 ) + by ), 0, data, at + 42, 4 );
+      Array.Copy( BitConverter.GetBytes( BitConverter.ToInt32( data, end + 16 ) + by ), 0, data, end + 16, 4 );
     }
 
     /// <summary>

@@ -69,7 +69,20 @@ namespace Xceed.Grid
     // The master grid's groups, made from the group templates when the grouping is updated.
     public GroupList Groups { get; } = new GroupList( null );
     public ErrorBehaviors ErrorBehaviors { get; set; } = ErrorBehaviors.Default;
-    public ErrorBlinkStyle ErrorBlinkStyle { get; set; }
+    private ErrorBlinkStyle m_errorBlinkStyle;
+    // Never also stops the blinks already running.
+    public ErrorBlinkStyle ErrorBlinkStyle
+    {
+      get { return m_errorBlinkStyle; }
+      set
+      {
+        m_errorBlinkStyle = value;
+        if( value != ErrorBlinkStyle.NeverBlink ) return;
+        m_blinks.Clear();
+        m_blinkTimer.Stop();
+        this.Invalidate();
+      }
+    }
     public int ErrorBlinkRate { get; set; } = 250;
     public Reporting.ReportSettings ReportSettings { get; } = new Reporting.ReportSettings();
     public Reporting.GridReportStyle ReportStyle { get; private set; } = new Reporting.GridReportStyle();

@@ -135,19 +135,46 @@ public class WfZipTests : IDisposable
   }
 
   [Fact]
-  public void SfxArchiveIsUpdatedBehindItsPrefix()
+  public void SfxArchiveCountsItsOffsetsFromTheFileStartAndIsUpdatedBehindItsPrefix()
   {
     this.Write( "a.txt", "alpha" );
     this.Write( "b.log", "beta" );
     var configuration = new SfxConfiguration { SourceModulePath = this.Write( "sfx.bin", "MZ" ) };
     var compress = new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, "out.exe" ), FileFilters = new[] { Path.Combine( m_folder, "a.txt" ) } };
     Zip( compress, null, configuration.CreateSfxPrefix() );
-    compress.FileFilters = new[] { Path.Combine( m_folder, "b.log" ) };
-    Zip( compress, null );
-    QuickZip.Remove( compress.FileName, true, "a.txt" );
+    AssertOffsetsCountFromTheFileStart( compress.FileName );
 
-    Assert.StartsWith( "MZ", File.ReadAllText( compress.FileName ) );
-    Assert.Equal( new[] { "b.log" }, QuickZip.GetZipContents( compress.FileName, true, "*" ).Select( i => i.FullName ) );
+    // The same archive with the offsets counted from the prefix's end, as a plain zip appended to a module gives.
+    var appended = new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, "appended.exe" ), FileFilters = compress.FileFilters };
+    Zip( new ZipCompressQuickActivity { FileName = Path.Combine( m_folder, "plain.zip" ), FileFilters = compress.FileFilters }, null );
+    File.WriteAllBytes( appended.FileName, File.ReadAllBytes( configuration.SourceModulePath ).Concat( File.ReadAllBytes( Path.Combine( m_folder, "plain.zip" ) ) ).ToArray() );
+
+    foreach( ZipCompressQuickActivity archive in new[] { compress, appended } )
+    {
+      archive.FileFilters = new[] { Path.Combine( m_folder, "b.log" ) };
+      Zip( archive, null );
+      AssertOffsetsCountFromTheFileStart( archive.FileName );
+      QuickZip.Remove( archive.FileName, true, "a.txt" );
+      AssertOffsetsCountFromTheFileStart( archive.FileName );
+
+      Assert.StartsWith( "MZ", File.ReadAllText( archive.FileName ) );
+      Assert.Equal( new[] { "b.log" }, QuickZip.GetZipContents( archive.FileName, true, "*" ).Select( i => i.FullName ) );
+    }
+  }
+
+  /// <summary>Each central directory entry's offset, and the directory's own, point at their records from the start of the file.</summary>
+  private static void AssertOffsetsCountFromTheFileStart( string fileName )
+  {
+    byte[] data = File.ReadAllBytes( fileName );
+    int end = data.Length - 22;
+    Assert.Equal( 0x06054b50u, BitConverter.ToUInt32( data, end ) );
+    int at = BitConverter.ToInt32( data, end + 16 );
+    Assert.Equal( end, at + BitConverter.ToInt32( data, end + 12 ) );
+    for( ; at < end; at += 46 + BitConverter.ToUInt16( data, at + 28 ) + BitConverter.ToUInt16( data, at + 30 ) + BitConverter.ToUInt16( data, at + 32 ) )
+    {
+      Assert.Equal( 0x02014b50u, BitConverter.ToUInt32( data, at ) );
+      Assert.Equal( 0x04034b50u, BitConverter.ToUInt32( data, BitConverter.ToInt32( data, at + 42 ) ) );
+    }
   }
 
   private static void Zip( ZipCompressQuickActivity compress, QuickZip.ItemProgressionCallback itemProgression, SfxPrefix sfxPrefix = null )
