@@ -4,6 +4,9 @@ using System.IO.Packaging;
 using Xceed.Wpf.DataGrid.Workbooks;
 using Xunit;
 
+// Mono once deadlocked while several test classes loaded types in parallel; run them one at a time.
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
 namespace Xceed.Wpf.DataGrid.Workbooks.Tests
 {
   public class WorkbookSaveTests
