@@ -290,7 +290,7 @@ namespace Xceed.Zip
         length = directory;
         foreach( int at in DirectoryEntries( data, end ) )
           length = Math.Min( length, origin + BitConverter.ToInt32( data, at + 42 ) );
-        ShiftOffsets( data, origin - length );
+        ShiftOffsets( data, end, origin - length );
       }
       prefix = new byte[ length ];
       Array.Copy( data, prefix, length );
@@ -304,7 +304,7 @@ namespace Xceed.Zip
     private static void PutBack( string zipFileName, byte[] prefix, MemoryStream tail )
     {
       byte[] data = tail.ToArray();
-      ShiftOffsets( data, prefix.Length );
+      ShiftOffsets( data, FindEndRecord( data ), prefix.Length );
       using( var stream = new FileStream( zipFileName, FileMode.Create ) )
       {
         stream.Write( prefix, 0, prefix.Length );
@@ -329,9 +329,8 @@ namespace Xceed.Zip
     }
 
     /// <summary>Adds a count to the entries' offsets in the central directory and to the directory's own offset.</summary>
-    private static void ShiftOffsets( byte[] data, int by )
+    private static void ShiftOffsets( byte[] data, int end, int by )
     {
-      int end = FindEndRecord( data );
       if( end < 0 || by == 0 )
         return;
       foreach( int at in DirectoryEntries( data, end ) )
