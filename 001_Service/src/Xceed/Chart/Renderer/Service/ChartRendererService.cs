@@ -71,13 +71,16 @@ namespace Xceed.Chart.Renderer.Service
         if(m_HttpChannel == null)
         {
           m_HttpChannel = new HttpChannel(m_Manager.Port);
+          ChannelServices.RegisterChannel(m_HttpChannel);
 
           RemotingConfiguration.RegisterWellKnownServiceType(
               typeof(Xceed.Chart.Server.Service.ChartRendererServiceManagerRC), "ChartRendererServiceManagerRC", WellKnownObjectMode.Singleton);
         }
       }
-      catch(Exception)
+      catch(Exception ex)
       {
+        EventLog.WriteEntry(ex.ToString());
+        throw;
       }
     }
  
