@@ -4,9 +4,10 @@
  * MaxParticlesEmittedPerSecond and RadiationLevel and starts a timer. The timer's callback adds a
  * Particle with random size and direction when the canvas is under MaxParticles, then calls
  * EmitParticles again. The _emitting flag marks a live chain, so EmitParticlesEvent starts a chain
- * only when none is running; the chain ends when RadiationLevel is zero or below or the canvas
- * disables emitters. Settings are inheritable attached properties read from the controlling
- * element, and the emission point stays cached until a size change or arrange pass clears it.
+ * only when none is running; the chain ends when RadiationLevel or MaxParticlesEmittedPerSecond is
+ * zero or below or the canvas disables emitters. Settings are inheritable attached properties read
+ * from the controlling element, and the emission point stays cached until a size change or arrange
+ * pass clears it.
  */
 using System;
 using System.Windows;
@@ -97,14 +98,14 @@ namespace Xceed.Wpf.Blendables.Windows.Futures
 
     /// <summary>
     /// Defaults to 10 per second, which sets the shortest interval: 100 ms when RadiationLevel is 1
-    /// or more.
+    /// or more. Zero or below stops the emitter until the value becomes positive again.
     /// </summary>
     [System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Design", "CA1062:Validate arguments of public methods" )]
     public static readonly DependencyProperty MaxParticlesEmittedPerSecondProperty = DependencyProperty.RegisterAttached(
       "MaxParticlesEmittedPerSecond",
       typeof( int ),
       typeof( ParticleEmitter ),
-      new FrameworkPropertyMetadata( 10, FrameworkPropertyMetadataOptions.Inherits ) );
+      new FrameworkPropertyMetadata( 10, FrameworkPropertyMetadataOptions.Inherits, ParticleEmitter.OnRadiationLevelChanged ) );
 
     public int MaxParticlesEmittedPerSecond
     {
@@ -272,8 +273,8 @@ namespace Xceed.Wpf.Blendables.Windows.Futures
       new FrameworkPropertyMetadata( 0.75, FrameworkPropertyMetadataOptions.Inherits, ParticleEmitter.OnRadiationLevelChanged ) );
 
     /// <summary>
-    /// Raising the event on the element lets a stopped emitter there restart when the level becomes
-    /// positive again.
+    /// Raising the event on the element lets a stopped emitter there restart when the level (or
+    /// MaxParticlesEmittedPerSecond, which shares this callback) becomes positive again.
     /// </summary>
     private static void OnRadiationLevelChanged( DependencyObject d, DependencyPropertyChangedEventArgs e )
     {
@@ -440,7 +441,7 @@ namespace Xceed.Wpf.Blendables.Windows.Futures
     /// </summary>
     private void EmitParticles()
     {
-      if( this.RadiationLevel <= 0 || this._particleCanvas.AreEmittersEnabled == false )
+      if( this.RadiationLevel <= 0 || this.MaxParticlesEmittedPerSecond <= 0 || this._particleCanvas.AreEmittersEnabled == false )
       {
         this._emitting = false;
         return;
