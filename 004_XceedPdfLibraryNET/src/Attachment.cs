@@ -58,7 +58,8 @@ namespace Xceed.PdfLibrary.NET
       byte[] bytes = null;
 
       // Itiso imperative to seek to stream start else CopyTo() won't take all the stream.
-      stream.Position = 0;
+      if( stream.CanSeek )
+        stream.Position = 0;
 
       // Stream from a MemoryStream has a non standard ToArray() function.
       var mStream = stream as MemoryStream;
