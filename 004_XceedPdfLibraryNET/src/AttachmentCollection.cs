@@ -308,7 +308,7 @@ namespace Xceed.PdfLibrary.NET
 
         // The referenced object must hold a dictionary; it becomes the file specification for the
         // loading Attachment constructor, with the name-tree key as fallback name.
-        var attachmentObjectToken = m_pdfDocument.ObjectFinder.GetIndirectObject( attachmentObjectRefToken.Data ).Data as DictionaryToken;
+        var attachmentObjectToken = m_pdfDocument.ObjectFinder.GetIndirectObject( attachmentObjectRefToken.Data )?.Data as DictionaryToken;
         if( attachmentObjectToken == null )
           throw new System.IO.InvalidDataException( "attachmentObjectToken must be a DictionaryToken." );
 
