@@ -636,14 +636,14 @@ namespace Xceed.PdfLibrary.NET
             => c == '.' || c == '!' || c == '?' || c == '…';
 
         /// <summary>
-        /// Only the first char decides, and the RTL test comes first, so Arabic-Indic digits count
-        /// as Rtl.
+        /// Only the first char decides, and digits, including Arabic-Indic digits, count as Ltr so
+        /// a number keeps its reading order.
         /// </summary>
         private static RunType GetClusterType(string cluster)
         {
             char c = cluster[0];
 
-            if (IsRtlChar(c))
+            if (IsRtlChar(c) && !char.IsDigit(c))
                 return RunType.Rtl;
 
             if (char.IsDigit(c) || IsLatinLetter(c))
