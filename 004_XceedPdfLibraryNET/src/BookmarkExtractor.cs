@@ -148,10 +148,11 @@ namespace Xceed.PdfLibrary.NET
             while( rootBookmarkToken != null )
             {
                 // The item's own reference is passed so it is recorded in visited. A null result
-                // is skipped, but the Next chain is still followed.
+                // ends the Next chain there.
                 Bookmark rootBookmark = ParseBookmarkStructured( pdfDoc, rootBookmarkToken.Data, visited, rootBookmarkReference, pagesByReference );
-                if( rootBookmark != null )
-                    bookmarks.Add( rootBookmark );
+                if( rootBookmark == null )
+                    break;
+                bookmarks.Add( rootBookmark );
 
                 IToken nextToken;
                 // The loop ends when Next is missing, is not a reference, or does not resolve to a
@@ -205,8 +206,9 @@ namespace Xceed.PdfLibrary.NET
                         // Each child is parsed with its own object token's reference, so
                         // grandchildren are reached depth-first before the next sibling.
                         Bookmark child = ParseBookmarkStructured( pdfDoc, childBookmarkToken.Data, visited, childObjectToken.IndirectObjectReference, pagesByReference );
-                        if( child != null )
-                            bookmark.Children.AddCore( child );
+                        if( child == null )
+                            break;
+                        bookmark.Children.AddCore( child );
 
                         IToken nextSiblingToken;
                         if( childBookmarkToken.Data.TryGetValue( NameToken.Next, out nextSiblingToken ) &&
