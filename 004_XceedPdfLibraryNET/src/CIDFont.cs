@@ -159,15 +159,15 @@ namespace Xceed.PdfLibrary.NET
             else
             {
                 // Cheapest one to write with values from [0, N] and just widths
-                int minWidth = Widths.Keys.Min();
-                int maxWidth = Widths.Keys.Max();
+                int minWidth = ( Widths.Count == 0 ) ? -1 : Widths.Keys.Min();
+                int maxWidth = ( Widths.Count == 0 ) ? -1 : Widths.Keys.Max();
 
                 // Uses the compact form only when the keys are exactly 0 to N with no gaps; keys 0
                 // to 4 with 5 entries give "0 [w0 w1 w2 w3 w4]".
                 if( minWidth == 0 && ( ( ( maxWidth - minWidth ) + 1 ) == Widths.Count ) )
                 {
                     List<IToken> widthsArrayTokens = new List<IToken>( Widths.Count );
-                    foreach( var width in this.Widths )
+                    foreach( var width in this.Widths.OrderBy( kvp => kvp.Key ) )
                     {
                         widthsArrayTokens.Add( new NumberToken( width.Value ) );
                     }
@@ -303,7 +303,7 @@ namespace Xceed.PdfLibrary.NET
                 {
                     // W may be stored as an indirect object, so the reference is replaced by the
                     // object's data before the array check.
-                    wToken = objectFinder.GetIndirectObject( iref.Data ).Data;
+                    wToken = objectFinder.GetIndirectObject( iref.Data )?.Data;
                 }
 
                 ArrayToken wArray = wToken as ArrayToken;
