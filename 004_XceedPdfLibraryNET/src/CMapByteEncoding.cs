@@ -1,7 +1,7 @@
 /*
  * Handles the cmap format 0 subtable, where a byte array maps each single-byte code to a glyph
  * index. Init reads the length and language, then the glyph bytes, and GetGlyphIndex indexes into
- * that array. Write emits only the header fields.
+ * that array. Write emits the header fields and the glyph bytes.
  */
 using System;
 using System.Collections.Generic;
@@ -48,6 +48,11 @@ namespace Xceed.PdfLibrary.NET
             WriterHelper.WriteUShort16( stream, Format );
             WriterHelper.WriteUShort16( stream, 262 ); // subtable size = 6 + 256
             WriterHelper.WriteUShort16( stream, Language );
+
+            byte[] glyphs = new byte[ 256 ];
+            if( Glyphs != null )
+                Array.Copy( Glyphs, glyphs, Math.Min( Glyphs.Length, 256 ) );
+            stream.Write( glyphs, 0, 256 );
         }
 
         /// <summary>
