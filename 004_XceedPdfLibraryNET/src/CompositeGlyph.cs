@@ -205,6 +205,8 @@ namespace Xceed.PdfLibrary.NET
                 // If there's more components.
                 if( i < this.Components.Count - 1 )
                     flags |= MORE_COMPONENTS;
+                else if( ( this.Instructions != null ) && ( this.Instructions.Length > 0 ) )
+                    flags |= WE_HAVE_INSTRUCTIONS;
 
                 // If the value are bigger than byte, ARG_1_AND_2_ARE_WORDS flags is mandatory to parse the glyphComponent correctly.
                 if( ( currentElement.Arg1 < sbyte.MinValue || currentElement.Arg1 > sbyte.MaxValue || currentElement.Arg2 < sbyte.MinValue || currentElement.Arg2 > sbyte.MaxValue ) )
