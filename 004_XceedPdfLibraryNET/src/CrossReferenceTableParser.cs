@@ -287,7 +287,7 @@ internal static class CrossReferenceTableParser
           // to ushort as its generation.
           byte[] nearestFreeObject = new byte[fieldSizes[2]];
 
-          Array.Copy(entryData, fieldSizes[1], nearestFreeObject, 0, fieldSizes[2]);
+          Array.Copy(entryData, fieldSizes[0] + fieldSizes[1], nearestFreeObject, 0, fieldSizes[2]);
 
           int nearestFreeObjectValue = 0;
 
