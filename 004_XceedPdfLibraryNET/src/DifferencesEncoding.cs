@@ -116,14 +116,23 @@ namespace Xceed.PdfLibrary.NET
     {
       var tokensList = new List<ObjectToken>();
 
-      // The array assigns codes consecutively from this first key, so each stored name gets the
-      // first key plus its position; e.g. differences {32: "space", 33: "exclam"} with a map of
+      // The array starts at this first key and writes a new code wherever the stored keys skip,
+      // so each stored name lands on its own code; e.g. differences {32: "space", 33: "exclam"} with a map of
       // four entries give [32 /space /exclam] followed by the map's names for codes 34 and 35.
       var firstDifferenceIndex = this.Differences.Keys.First();
 
       var numberTokenList = new List<IToken>( toUnicodeCMap.Map.Count + 1 ) { new NumberToken( firstDifferenceIndex ) };
+      int nextCode = firstDifferenceIndex;
       foreach( var difference in this.Differences )
+      {
+        if( difference.Key != nextCode )
+          numberTokenList.Add( new NumberToken( difference.Key ) );
         numberTokenList.Add( new NameToken( difference.Value ) );
+        nextCode = difference.Key + 1;
+      }
+
+      if( ( this.Differences.Count < toUnicodeCMap.Map.Count ) && ( nextCode != firstDifferenceIndex + this.Differences.Count ) )
+        numberTokenList.Add( new NumberToken( ( ushort )( firstDifferenceIndex + this.Differences.Count ) ) );
 
       // Positions past the stored differences, up to the map's count, take their names from
       // toUnicodeCMap.Map at the matching code.
@@ -174,10 +183,13 @@ namespace Xceed.PdfLibrary.NET
       // Programs must check this only if the name is not found in AGL. Also, the sequence XXXX can contain only the characters 0–9 and uppercase A–F.
       if( codeName.StartsWith( "u", StringComparison.Ordinal ) && ( codeName.Length >= 5 ) && ( codeName.Length <= 7 ) )
       {
-        var unicodeScalarValue = int.Parse( codeName.Substring( 1 ), System.Globalization.NumberStyles.HexNumber );
+        var hexDigits = codeName.StartsWith( "uni", StringComparison.Ordinal ) ? codeName.Substring( 3 ) : codeName.Substring( 1 );
+        int unicodeScalarValue;
+        if( !int.TryParse( hexDigits, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out unicodeScalarValue ) )
+          return false;
 
-        if( ( unicodeScalarValue >= 0xD800 ) && ( unicodeScalarValue <= 0xDFFF ) )
-          throw new InvalidDataException( "codeNameValue for codeName " + codeName + " is not valid." );
+        if( ( ( unicodeScalarValue >= 0xD800 ) && ( unicodeScalarValue <= 0xDFFF ) ) || ( unicodeScalarValue > 0x10FFFF ) )
+          return false;
 
         unicode = char.ConvertFromUtf32( unicodeScalarValue );
         return true;
