@@ -311,12 +311,22 @@ namespace Xceed.PdfLibrary.NET
       if( !infoDictionary.TryGetValue( entry, out var token ) )
         return null;
 
-      // Dates must be literal strings; a hexadecimal date throws here.
+      // Dates must be literal or hexadecimal strings; any other token type throws here.
+      string pdfDate;
       var tokenAsString = token as StringToken;
-      if( tokenAsString == null )
-        throw new InvalidDataException( "Token must be a StringToken." );
+      if( tokenAsString != null )
+      {
+        pdfDate = tokenAsString.Data;
+      }
+      else
+      {
+        var tokenAsHexadecimal = token as HexadecimalToken;
+        if( tokenAsHexadecimal == null )
+          throw new InvalidDataException( "Token must be a StringToken or an HexadecimalToken." );
 
-      var pdfDate = tokenAsString.Data;
+        pdfDate = tokenAsHexadecimal.Data;
+      }
+
       return WriterHelper.GetDateTimeFromPdfString( pdfDate );
     }
 
