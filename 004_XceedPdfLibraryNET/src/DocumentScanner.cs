@@ -100,6 +100,9 @@ namespace Xceed.PdfLibrary.NET
 
       while( this.MoveNext( true ) )
       {
+        if( this.CurrentToken is CommentToken )
+          continue;
+
         if( IsEndObjectToken( this.CurrentToken ) )
           break;
 
