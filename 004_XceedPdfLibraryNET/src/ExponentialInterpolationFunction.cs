@@ -50,6 +50,10 @@ namespace Xceed.PdfLibrary.NET
                 // not affect this function.
                 m_resultsWhen0 = c0.Data.Select( token => ( ( NumberToken )token ).Data ).ToList();
             }
+            else
+            {
+                m_resultsWhen0 = Enumerable.Repeat( 0.0, OutputParametersCount ).ToList();
+            }
 
             // C1
             // Optional
@@ -66,6 +70,10 @@ namespace Xceed.PdfLibrary.NET
                     throw new InvalidDataException( "C1 parameter should contain NumberTokens." );
 
                 m_resultsWhen1 = c1.Data.Select( token => ( ( NumberToken )token ).Data ).ToList();
+            }
+            else
+            {
+                m_resultsWhen1 = Enumerable.Repeat( 1.0, OutputParametersCount ).ToList();
             }
         }
 
