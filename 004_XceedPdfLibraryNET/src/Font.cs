@@ -692,8 +692,8 @@ namespace Xceed.PdfLibrary.NET
 
             if (nameToken != null)
             {
-              // If the same code is listed twice, Dictionary.Add throws ArgumentException.
-              encodingDifferences.Add(code++, nameToken.Data);
+              // If the same code is listed twice, the later name replaces the earlier one.
+              encodingDifferences[code++] = nameToken.Data;
             }
             else
             {
