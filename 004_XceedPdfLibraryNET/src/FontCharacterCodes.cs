@@ -67,6 +67,9 @@ namespace Xceed.PdfLibrary.NET
             if( ReferenceEquals( fontCharacterCodes1.Data, fontCharacterCodes2.Data ) )
                 return true;
 
+            if( fontCharacterCodes1.Data == null || fontCharacterCodes2.Data == null )
+                return false;
+
             if( !fontCharacterCodes1.Data.SequenceEqual( fontCharacterCodes2.Data ) )
                 return false;
 
