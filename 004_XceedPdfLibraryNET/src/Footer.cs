@@ -22,8 +22,8 @@ namespace Xceed.PdfLibrary.NET
     }
 
     /// <summary>
-    /// CreateLoaded passes false, so a loaded footer is kept even if its definition's layout would
-    /// not fit.
+    /// CreateLoaded and MergeLoaded pass false, so a loaded footer is kept even if its definition's
+    /// layout would not fit.
     /// </summary>
     private Footer( Page page, HeaderFooterDefinition source, bool validateLayout ) : base( page, source )
     {
@@ -92,7 +92,7 @@ namespace Xceed.PdfLibrary.NET
     {
       // A merge result that is not a FooterDefinition becomes null, which the base constructor
       // rejects.
-      return new Footer( page, FooterDefinition.MergeLoaded( page, fragments ) as FooterDefinition );
+      return new Footer( page, FooterDefinition.MergeLoaded( page, fragments ) as FooterDefinition, false );
     }
 
     internal static void ValidateLayout( Page page, FooterDefinition definition )

@@ -21,7 +21,7 @@ namespace Xceed.PdfLibrary.NET
     }
 
     /// <summary>
-    /// Validation is skipped only on the CreateLoaded path.
+    /// Validation is skipped only on the CreateLoaded and MergeLoaded paths.
     /// </summary>
     private Header( Page page, HeaderFooterDefinition source, bool validateLayout ) : base( page, source )
     {
@@ -88,7 +88,7 @@ namespace Xceed.PdfLibrary.NET
     {
       // A merged definition that is not a HeaderDefinition becomes null, and the base constructor
       // throws.
-      return new Header( page, HeaderDefinition.MergeLoaded( page, fragments ) as HeaderDefinition );
+      return new Header( page, HeaderDefinition.MergeLoaded( page, fragments ) as HeaderDefinition, false );
     }
 
     internal static void ValidateLayout( Page page, HeaderDefinition definition )
