@@ -495,7 +495,7 @@ namespace Xceed.PdfLibrary.NET
                 IndirectObjectReferenceToken reference = token3 as IndirectObjectReferenceToken;
                 if (reference == null)
                     throw new InvalidDataException("form should be an indirect object reference.");
-                DictionaryToken dictionaryToken1 = this.m_pdfDocument.ObjectFinder.GetIndirectObject(reference.Data).Data as DictionaryToken;
+                DictionaryToken dictionaryToken1 = this.m_pdfDocument.ObjectFinder.GetIndirectObject(reference.Data)?.Data as DictionaryToken;
                 if (dictionaryToken1 == null)
                     throw new InvalidDataException("formFieldObjectToken must be a DictionaryToken.");
                 FormField formField = FormFieldCollection<T>.GetFormField(this.m_pdfDocument, reference.Data, dictionaryToken1.Data, dictionaryToken?.Data, pageCollection);
@@ -517,6 +517,8 @@ namespace Xceed.PdfLibrary.NET
                 throw new InvalidOperationException("FormField name can't be set to null.");
             if (!m_formFields.ContainsKey(e.OldName))
                 return;
+            if (e.NewName != e.OldName && m_formFields.ContainsKey(e.NewName))
+                throw new InvalidOperationException("A formField named " + e.NewName + " already exists.");
             m_formFields.Remove(e.OldName);
             m_formFields[e.NewName] = obj;
             int index = m_orderedFormFieldNames.IndexOf(e.OldName);
