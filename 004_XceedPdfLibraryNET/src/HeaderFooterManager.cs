@@ -536,7 +536,7 @@ namespace Xceed.PdfLibrary.NET
     /// style. "3" and "4" match 3 + index - 2, so that part becomes the page number with
     /// startNumber 3. "10" is neither sequential nor the run length 2, but it equals the document
     /// count, so it becomes the page count. The format is "Page {PageNumber} of {PageCount}", and
-    /// pageCountOverride ends as 2 because the run covers 2 of the 10 pages.
+    /// pageCountOverride stays null, so the field keeps showing the document's 10 pages.
     /// </summary>
     private static bool TryInferPageNumberFormat( IList<string> headerFooterTextValues, IList<int> pageIndexes, int documentPageCount, out string format, out int startNumber, out int startPageIndex, out int? pageCountOverride, out PageNumberStyle pageNumberStyle )
     {
@@ -664,7 +664,7 @@ namespace Xceed.PdfLibrary.NET
 
       // Even without any page-count part, a run shorter than the document gets its own length as
       // the override.
-      if( pageCountOverride.HasValue == false && ( pageCount != documentPageCount ) )
+      if( pageCountOverride.HasValue == false && ( pageCountPartIndexes.Count == 0 ) && ( pageCount != documentPageCount ) )
       {
         pageCountOverride = pageCount;
       }
