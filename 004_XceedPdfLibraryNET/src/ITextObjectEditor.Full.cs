@@ -87,8 +87,10 @@ namespace Xceed.PdfLibrary.NET
 
           // Characters come in logical order for left-to-right text and in visual order when any
           // character is right-to-left.
-          foreach( var currentCharacter in GetSegmentSearchOrder( characters ) )
+          var searchCharacters = GetSegmentSearchOrder( characters ).Select( character => Tuple.Create( character, textSegment.TextMatrix ) ).ToList();
+          for( int searchIndex = 0; searchIndex < searchCharacters.Count; searchIndex++ )
           {
+            var currentCharacter = searchCharacters[ searchIndex ].Item1;
             var currentValue = currentCharacter.Value;
 
             // Skip empty characters
@@ -113,7 +115,7 @@ namespace Xceed.PdfLibrary.NET
             if( currentCharacterString == target[ matchIndex ] )
             {
               matchIndex++;
-              matchPageCharacters.Add( Tuple.Create( currentCharacter, textSegment.TextMatrix ) );
+              matchPageCharacters.Add( searchCharacters[ searchIndex ] );
               matchPageCharacterBounds = Rectangle.Union( matchPageCharacterBounds, currentCharacter.Bounds );
 
               // If entire target string matches
@@ -144,7 +146,11 @@ namespace Xceed.PdfLibrary.NET
             else
             {
               // Any other mismatch discards the partial match and starts again from the first
-              // target character.
+              // target character at the partial match's second character, so the characters after
+              // it, the current one included, are searched again; "aab" is found in "aaab".
+              if( matchPageCharacters.Count > 0 )
+                searchCharacters.InsertRange( searchIndex + 1, matchPageCharacters.Skip( 1 ).Concat( new[] { searchCharacters[ searchIndex ] } ).ToList() );
+
               matchIndex = 0;
               matchPageCharacters.Clear();
               matchPageCharacterBounds = Rectangle.Empty;
