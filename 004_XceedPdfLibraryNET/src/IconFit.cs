@@ -194,9 +194,9 @@ namespace Xceed.PdfLibrary.NET
 				NameToken styleName = style as NameToken;
 				if (styleName != null)
 				{
-					// A Style of P is read as non-proportional scaling; any other name keeps
+					// A Style of A is read as non-proportional scaling; any other name keeps
 					// scaling proportional.
-					isProportionalScaling = styleName.Data != "P";
+					isProportionalScaling = styleName.Data != "A";
 				}
 			}
 
@@ -241,7 +241,11 @@ namespace Xceed.PdfLibrary.NET
 			dict[NameToken.FitBounds] = IsFitToBounds ? BooleanToken.True : BooleanToken.False;
 			if (!IsProportionalScaling)
 			{
-				dict[NameToken.Style] = new NameToken("P");
+				dict[NameToken.Style] = new NameToken("A");
+			}
+			else
+			{
+				dict.Remove(NameToken.Style);
 			}
 			dict[NameToken.Anchor] = new ArrayToken(new List<IToken>()
 			{
