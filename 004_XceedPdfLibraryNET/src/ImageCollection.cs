@@ -119,8 +119,8 @@ namespace Xceed.PdfLibrary.NET
     {
       var objects = new List<ObjectToken>();
 
-      // Distinct makes sure a definition shared by several images is written only once.
-      ImageDefinition[] imageDefinitions = m_images.Select( x => x.Source ).Distinct().ToArray();
+      // Keeping only the first occurrence of each definition instance makes sure a definition shared by several images is written only once.
+      ImageDefinition[] imageDefinitions = m_images.Select( x => x.Source ).Where( ( x, i ) => m_images.FindIndex( y => ReferenceEquals( y.Source, x ) ) == i ).ToArray();
       foreach( ImageDefinition definition in imageDefinitions )
         objects.AddRange( definition.Write( stream, page, saveOptions ) );
 
