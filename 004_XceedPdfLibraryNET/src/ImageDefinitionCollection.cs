@@ -81,7 +81,7 @@ namespace Xceed.PdfLibrary.NET
     }
 
     /// <summary>
-    /// Empties every page's image collection; the built list is left as it is.
+    /// Empties every page's image collection and drops the built list.
     /// </summary>
     public void Clear()
     {
@@ -89,6 +89,8 @@ namespace Xceed.PdfLibrary.NET
       {
         page.Images.Clear();
       }
+
+      this.Invalidate();
     }
 
     internal void Invalidate()
