@@ -27,6 +27,8 @@ namespace Xceed.PdfLibrary.NET
 
       if( opacity != 1 )
         Opacity = Image.NormalizeAlpha( opacity, 1 ).Value;
+      else
+        Opacity = 1;
 
       AlternateDescription = alternateDescription;
     }
