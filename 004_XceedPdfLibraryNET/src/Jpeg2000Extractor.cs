@@ -321,8 +321,8 @@ namespace Xceed.PdfLibrary.NET
 			//   [6..7]  Rsiz
 			//   [8..11] Xsiz   (reference grid width)
 			//   [12..15] Ysiz   (reference grid height)
-			//   [16..19] XOsiz  (tile X offset)
-			//   [20..23] YOsiz  (tile Y offset)
+			//   [16..19] XOsiz  (image area X offset)
+			//   [20..23] YOsiz  (image area Y offset)
 			//   [24..27] XTsiz  (tile width)
 			//   [28..31] YTsiz  (tile height)
 			//   [32..35] XTOsiz (tile grid X offset)
@@ -338,9 +338,9 @@ namespace Xceed.PdfLibrary.NET
 				return null;
 
 			// The 43-byte minimum guarantees that data[42], the first component's Ssiz byte,
-			// exists. Width and height are taken as the stored reference grid sizes Xsiz and Ysiz.
-			int xsiz = (int)BinaryPrimitives.ReadUInt32BigEndian(data.AsSubList(8));
-			int ysiz = (int)BinaryPrimitives.ReadUInt32BigEndian(data.AsSubList(12));
+			// exists. Width and height are the reference grid sizes minus the image offsets.
+			int xsiz = (int)(BinaryPrimitives.ReadUInt32BigEndian(data.AsSubList(8)) - BinaryPrimitives.ReadUInt32BigEndian(data.AsSubList(16)));
+			int ysiz = (int)(BinaryPrimitives.ReadUInt32BigEndian(data.AsSubList(12)) - BinaryPrimitives.ReadUInt32BigEndian(data.AsSubList(20)));
 			ushort csiz = BinaryPrimitives.ReadUInt16BigEndian(data.AsSubList(40));
 
 			// Bit depth from first component's Ssiz (offset 42).
