@@ -204,6 +204,23 @@ namespace Xceed.PdfLibrary.NET
     {
       // Adding, removing or resetting entries in Items can change which items are selected, so the
       // mirrors are rebuilt.
+      if( e.OldItems != null )
+      {
+        foreach( ListItem item in e.OldItems )
+        {
+          item.IsSelectedChanged -= ListItem_IsSelectedChanged;
+        }
+      }
+
+      if( e.NewItems != null )
+      {
+        foreach( ListItem item in e.NewItems )
+        {
+          item.IsSelectedChanged -= ListItem_IsSelectedChanged;
+          item.IsSelectedChanged += ListItem_IsSelectedChanged;
+        }
+      }
+
       this.SyncSelectedItems();
     }
 
@@ -617,7 +634,7 @@ namespace Xceed.PdfLibrary.NET
     /// </summary>
     private void SelectedItems_CollectionChanged( object sender, NotifyCollectionChangedEventArgs e )
     {
-      if( e.Action == NotifyCollectionChangedAction.Add )
+      if( e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace )
       {
         {
           ListItem listItem = e.NewItems[ 0 ] as ListItem;
@@ -643,7 +660,8 @@ namespace Xceed.PdfLibrary.NET
           }
         }
       }
-      else if( e.Action == NotifyCollectionChangedAction.Remove )
+      if( e.Action == NotifyCollectionChangedAction.Remove
+        || ( e.Action == NotifyCollectionChangedAction.Replace && !object.Equals( e.OldItems[ 0 ], e.NewItems[ 0 ] ) ) )
       {
         {
           ListItem listItem = e.OldItems[ 0 ] as ListItem;
