@@ -324,9 +324,9 @@ namespace Xceed.PdfLibrary.NET
       if(Math.Abs(denominator) < 1E-09)
         throw new InvalidOperationException("Matrix is not decomposable.");
 
-      // The X scale is the length of (ScaleX, SkewX). It divides the Y scale below, hence the
+      // The X scale is the length of (ScaleX, SkewY). It divides the Y scale below, hence the
       // second check.
-      double tmpDenominator = Math.Sqrt(ScaleX * ScaleX + SkewX * SkewX);
+      double tmpDenominator = Math.Sqrt(ScaleX * ScaleX + SkewY * SkewY);
       if(Math.Abs(tmpDenominator) < 1E-09)
         throw new InvalidOperationException("Matrix is not decomposable.");
 
@@ -334,7 +334,7 @@ namespace Xceed.PdfLibrary.NET
       // Its angle atan2(1, 0) yields sin 1 and cos 0 after six-decimal rounding, so the rotation
       // part matches Rotate(90).
       double newSy = denominator / tmpDenominator;
-      double newR = (ScaleX * SkewY + ScaleY * SkewX) / denominator;
+      double newR = (ScaleX * SkewX + SkewY * ScaleY) / denominator;
 
       double angle = Math.Atan2(SkewY, ScaleX);
 
@@ -343,7 +343,7 @@ namespace Xceed.PdfLibrary.NET
       double newCos = Math.Round(Math.Cos(angle), decimals);
 
       scaleMatrix = new Matrix(tmpDenominator, newSy, 0, 0, 0, 0);
-      shearMatrix = new Matrix(1, 1, 0, newR, 0, 0);
+      shearMatrix = new Matrix(1, 1, newR, 0, 0, 0);
       translationMatrix = new Matrix(1, 1, 0, 0, TranslateX, TranslateY);
       rotationMatrix = new Matrix(newCos, newCos, -newSin, newSin, 0, 0);
     }
