@@ -18,10 +18,10 @@ namespace Xceed.PdfLibrary.NET
       this.NameRecords = nameRecords;
       this.Data = data;
 
-      FontFamilyName = this.GetStringData( 1 ); // index 1 is the FontFamily Name
-      FontSubFamily = this.GetStringData( 2 ); // index 2 is the Font SubFamily
-      FullFontName = this.GetStringData( 4 ); // index 4 is the Full Font Name
-      PostScriptName = this.GetStringData( 6 ); // index 6 is the Post Script Name
+      FontFamilyName = this.GetStringData( 1 ); // name ID 1 is the FontFamily Name
+      FontSubFamily = this.GetStringData( 2 ); // name ID 2 is the Font SubFamily
+      FullFontName = this.GetStringData( 4 ); // name ID 4 is the Full Font Name
+      PostScriptName = this.GetStringData( 6 ); // name ID 6 is the Post Script Name
     }
 
     internal NameTable( TrueTypeFontTableRecord tableRecord, NameTable nameTable )
@@ -86,13 +86,21 @@ namespace Xceed.PdfLibrary.NET
 
     private string GetStringData( int id )
     {
-      if( id >= this.NameRecords.Length )
-        throw new ArgumentOutOfRangeException( "id" );
-      if( id >= this.Data.Length )
-        throw new ArgumentOutOfRangeException( "id" );
+      int index = -1;
+      int count = Math.Min( this.NameRecords.Length, this.Data.Length );
+      for( int i = 0; i < count; ++i )
+      {
+        if( this.NameRecords[ i ].NameId == id )
+        {
+          index = i;
+          break;
+        }
+      }
+      if( index < 0 )
+        return null;
      
-      PlatformId platformId = this.NameRecords[ id ].PlatformId;
-      ushort encodingId = this.NameRecords[ id ].EncodingId;
+      PlatformId platformId = this.NameRecords[ index ].PlatformId;
+      ushort encodingId = this.NameRecords[ index ].EncodingId;
 
       System.Text.Encoding encoding = StringHelper.Iso88591;
 
@@ -108,7 +116,7 @@ namespace Xceed.PdfLibrary.NET
           break;
       }
 
-      byte[] data = this.Data[ id ];
+      byte[] data = this.Data[ index ];
       return encoding.GetString( data );
     }
 
