@@ -512,13 +512,14 @@ namespace Xceed.PdfLibrary.NET
 
     /// <summary>
     /// Runs only while typing, not at commit. The pattern is not anchored, so a change passes if
-    /// any one of its characters is a digit, period or minus. Deletions, where event.change is
+    /// any one of its characters is a digit, period, minus or, with a comma decimal separator,
+    /// comma. Deletions, where event.change is
     /// empty, always pass.
     /// </summary>
     private string CreateKeyStrokeString()
     {
       return "if( !event.willCommit ){ "
-        + " var allowed = /[0-9\\.\\-]/; "
+        + " var allowed = /[0-9\\.\\-" + ( this.DecimalSeparator == DecimalSeparator.Comma ? "," : string.Empty ) + "]/; "
         + " if( event.change && !allowed.test( event.change ) ) "
         + " { "
         + "    event.rc = false; "
