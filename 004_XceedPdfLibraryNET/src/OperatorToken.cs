@@ -1,6 +1,6 @@
 /*
- * Represents a content-stream operator by its text, compared ordinally and written through
- * WriterHelper.EscapeText.
+ * Represents a content-stream operator by its text, compared ordinally and written as a bare
+ * keyword through WriterHelper.WriteText.
  */
 using System.IO;
 
@@ -37,9 +37,8 @@ namespace Xceed.PdfLibrary.NET
 
 		public void Write( Stream stream )
 		{
-			// Writes the escaped Data wrapped in parentheses, whereas ToString returns the bare
-			// text.
-			WriterHelper.WriteText( stream, "(" + WriterHelper.EscapeText( this.Data ) + ")" );
+			// Writes the bare Data as a keyword, the same text that ToString returns.
+			WriterHelper.WriteText( stream, this.Data );
 		}
 
 		internal static readonly OperatorToken R = new OperatorToken( "R" );
