@@ -257,6 +257,7 @@ namespace Xceed.PdfLibrary.NET
 		{
 			this.Characters = null;
 			this.OrderedCharacters = null;
+			this.OrderedCharacterIndexes = null;
 		}
 
 		/// <summary>
