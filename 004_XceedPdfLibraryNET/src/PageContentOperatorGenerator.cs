@@ -141,12 +141,13 @@ namespace Xceed.PdfLibrary.NET
         // Clipping can only be narrowed inside a saved state, so a different clip is applied by
         // restoring to the outer saved state and saving again before adding the new path. This
         // keeps clips from intersecting across items. If the item's clipping path is null while
-        // the tracked one is not, AppendClippingPath throws.
+        // the tracked one is not, the restore/save alone removes the clip.
         if( ( graphicsObject != null ) && ( graphicsObject.ClippingPath != this.State.CurrentClippingPath ) )
         {
           this.Append( RestoreGraphicStateOperator.Instance );
           this.Append( SaveGraphicStateOperator.Instance );
-          this.AppendClippingPath( graphicsObject.ClippingPath );
+          if( graphicsObject.ClippingPath != null )
+            this.AppendClippingPath( graphicsObject.ClippingPath );
         }
 
         // Each item's operators are appended after its scope and clip are in place, so they sit
