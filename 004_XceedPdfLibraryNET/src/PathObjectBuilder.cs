@@ -231,9 +231,10 @@ namespace Xceed.PdfLibrary.NET
 
     protected override IGraphicsState OnPathLineToOperator(PathLineToOperator op, IGraphicsState state)
     {
-      // No closed-subpath push happens here, unlike the curve handlers; the line extends the
-      // current subpath as it is.
+      // As in the curve handlers, a closed subpath is pushed first, so the line starts a new
+      // subpath at the closed subpath's start point.
       var position = State.CurrentTransformationMatrix.Multiply(op.Position).ToPageSpace(PageSpace);
+      PushCurrentSubpathIfClosed();
 
       CurrentSubpath = EnsureCurrentSubpathExists().LineTo(position);
       return state;
