@@ -3,8 +3,9 @@
  * arbitrary tokens are rebuilt recursively, with each dictionary's values cleaned first. After
  * that, the dictionary's appearance subdictionary loses its rollover and down entries and any
  * NeedAppearances key is dropped. Annotation-like dictionaries are then forced to be printable and
- * not NoView, with opacity 1 and Normal blend mode. The catalog and page entry points change the
- * dictionaries they are given, while CleanToken returns newly built tokens.
+ * neither NoView, Invisible, Hidden nor ToggleNoView, with opacity 1 and Normal blend mode. The
+ * catalog and page entry points change the dictionaries they are given, while CleanToken returns
+ * newly built tokens.
  */
 using System;
 using System.Collections.Generic;
@@ -177,9 +178,11 @@ namespace Xceed.PdfLibrary.NET
         }
       }
 
-      // Print is always set and NoView always cleared; all other bits of F are kept.
+      // Print is always set; NoView, Invisible, Hidden and ToggleNoView are always cleared; all
+      // other bits of F are kept.
       flags |= (int)AnnotationFlags.Print;
       flags &= ~(int)AnnotationFlags.NoView;
+      flags &= ~(int)( AnnotationFlags.Invisible | AnnotationFlags.Hidden | AnnotationFlags.ToggleNoView );
       dictionary[NameToken.AnnotationFlags] = new NumberToken(flags);
 
       IToken opacityToken;

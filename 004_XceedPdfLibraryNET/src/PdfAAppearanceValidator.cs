@@ -326,12 +326,12 @@ namespace Xceed.PdfLibrary.NET
       }
 
       int flags = (int)annotationFlags.Data;
-      // Normalization sets Print and clears NoView on this local copy only, so under it only
-      // Invisible or Hidden can hide an annotation.
+      // Normalization sets Print and clears NoView, Invisible and Hidden on this local copy only,
+      // as the cleaner does, so under it every annotation is visible.
       if( context.SaveOptions.PdfWriteCleanupOptions.NormalizeAnnotations )
       {
         flags |= (int)PdfAnnotationFlags.Print;
-        flags &= ~(int)PdfAnnotationFlags.NoView;
+        flags &= ~(int)( PdfAnnotationFlags.NoView | PdfAnnotationFlags.Invisible | PdfAnnotationFlags.Hidden );
       }
 
       return ( flags & (int)PdfAnnotationFlags.Invisible ) == 0
