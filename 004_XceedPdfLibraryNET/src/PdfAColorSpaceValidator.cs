@@ -611,9 +611,9 @@ namespace Xceed.PdfLibrary.NET
       IToken colorSpaceToken;
       if( !op.Dictionary.TryGetValue( NameToken.ColorSpace, out colorSpaceToken ) && !op.Dictionary.TryGetValue( NameToken.CS, out colorSpaceToken ) )
       {
-        // Only an explicit ImageMask true excuses a missing color space. An absent or false
-        // ImageMask entry adds the error.
-        bool? isMask = ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, NameToken.ImageMask );
+        // Only an explicit ImageMask (or its inline abbreviation IM) true excuses a missing color
+        // space. An absent or false entry adds the error.
+        bool? isMask = ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, NameToken.ImageMask ) ?? ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, new NameToken( "IM" ) );
         if( isMask == true )
           return PdfAColorFamily.None;
 
