@@ -15,6 +15,11 @@ namespace Xceed.PdfLibrary.NET
 {
   internal static class PdfAContentValidator
   {
+    // Form XObjects currently being walked on this thread, so a form that draws itself is not
+    // entered again.
+    [ThreadStatic]
+    private static HashSet<IndirectObjectReference> s_formXObjectsInProgress;
+
     internal static void Validate( PdfStandardValidationContext context, PdfAContentValidationRules rules )
     {
       bool evaluateColorSpaces = rules.HasFlag( PdfAContentValidationRules.ColorSpaces );
@@ -237,7 +242,18 @@ namespace Xceed.PdfLibrary.NET
       // Recurses with the form's own object reference as resource context, so names inside the
       // form resolve against its resources, and the colour family keeps accumulating into the
       // caller's value.
-      ValidateOperators( xObject.ObjectReference, formOperators, rules, validationContext, ref formXObjectGraphicsState, ref colorFamily );
+      if( s_formXObjectsInProgress == null )
+        s_formXObjectsInProgress = new HashSet<IndirectObjectReference>();
+      if( !s_formXObjectsInProgress.Add( xObject.ObjectReference ) )
+        return;
+      try
+      {
+        ValidateOperators( xObject.ObjectReference, formOperators, rules, validationContext, ref formXObjectGraphicsState, ref colorFamily );
+      }
+      finally
+      {
+        s_formXObjectsInProgress.Remove( xObject.ObjectReference );
+      }
     }
 
     /// <summary>
