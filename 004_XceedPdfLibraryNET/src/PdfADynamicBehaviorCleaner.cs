@@ -20,6 +20,14 @@ namespace Xceed.PdfLibrary.NET {
     /// </summary>
     internal static void CleanCatalogDictionary( PdfDocument document, IDictionary<NameToken, IToken> catalogDictionary ) {
       CleanOwnerDictionary( document, catalogDictionary );
+      IToken namesToken;
+      if( document != null && catalogDictionary != null
+        && catalogDictionary.TryGetValue( NameToken.Names, out namesToken ) == true
+        && namesToken is IndirectObjectReferenceToken ) {
+        IDictionary<NameToken, IToken> referencedNames = ResolveDictionary( document, namesToken );
+        if( referencedNames != null && referencedNames.ContainsKey( NameToken.JavaScript ) == true )
+          catalogDictionary[NameToken.Names] = new DictionaryToken( new Dictionary<NameToken, IToken>( referencedNames ) );
+      }
       RemoveJavaScriptNameTree( catalogDictionary );
       RemoveUnsupportedOpenAction( document, catalogDictionary );
     }
@@ -148,6 +156,11 @@ namespace Xceed.PdfLibrary.NET {
         return;
 
       if( IsDestinationToken( openActionToken ) == true )
+        return;
+
+      IndirectObjectReferenceToken openActionReference = openActionToken as IndirectObjectReferenceToken;
+      if( openActionReference != null && document != null
+        && IsDestinationToken( document.ObjectFinder.GetIndirectObject( openActionReference.Data )?.Data ) == true )
         return;
 
       if( IsAllowedAction( document, openActionToken ) == true )
