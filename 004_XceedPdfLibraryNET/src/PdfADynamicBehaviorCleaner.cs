@@ -250,6 +250,21 @@ namespace Xceed.PdfLibrary.NET {
       return IsAllowedAction( document, actionToken, new HashSet<IndirectObjectReference>() );
     }
 
+    /// <summary>
+    /// A missing Next passes; a single action or each action of an array must be allowed.
+    /// </summary>
+    private static bool IsAllowedNextAction( PdfDocument document, IDictionary<NameToken, IToken> actionDictionary, ISet<IndirectObjectReference> visited ) {
+      IToken nextToken;
+      if( actionDictionary.TryGetValue( NameToken.Next, out nextToken ) == false )
+        return true;
+
+      ArrayToken nextArray = nextToken as ArrayToken;
+      if( nextArray == null )
+        return IsAllowedAction( document, nextToken, visited );
+
+      return nextArray.Data.All( nextActionToken => IsAllowedAction( document, nextActionToken, visited ) );
+    }
+
     private static bool IsAllowedAction( PdfDocument document, IToken actionToken, ISet<IndirectObjectReference> visited ) {
       IndirectObjectReferenceToken indirectReference = actionToken as IndirectObjectReferenceToken;
       if( indirectReference != null ) {
@@ -280,11 +295,12 @@ namespace Xceed.PdfLibrary.NET {
       if( actionType == null )
         return false;
 
-      // Go-to, remote go-to and URI actions are accepted without looking at their other entries.
+      // Go-to, remote go-to and URI actions are accepted when every action in their Next entry
+      // is, without looking at their other entries.
       if( actionType.Equals( NameToken.GoTo )
         || actionType.Equals( NameToken.GoToR )
         || actionType.Equals( NameToken.Link_URI ) ) {
-        return true;
+        return IsAllowedNextAction( document, actionDictionary.Data, visited );
       }
 
       // Named actions pass only when their name is one of the four page-navigation names; a
@@ -294,7 +310,7 @@ namespace Xceed.PdfLibrary.NET {
         if( actionDictionary.Data.TryGetValue( NameToken.Action_Name, out nameToken ) == true ) {
           NameToken actionName = nameToken as NameToken;
           if( actionName != null )
-            return IsAllowedNamedAction( actionName );
+            return IsAllowedNamedAction( actionName ) && IsAllowedNextAction( document, actionDictionary.Data, visited );
         }
 
         return false;

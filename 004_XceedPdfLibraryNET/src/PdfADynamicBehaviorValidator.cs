@@ -250,6 +250,10 @@ namespace Xceed.PdfLibrary.NET
     /// </summary>
     private static void ValidateAction( IToken actionToken, string source, ISet<IndirectObjectReference> visited, PdfStandardValidationContext context )
     {
+      IndirectObjectReferenceToken actionReference = actionToken as IndirectObjectReferenceToken;
+      if( actionReference != null && visited.Contains( actionReference.Data ) )
+        return;
+
       IDictionary<NameToken, IToken> actionDictionary = ResolveDictionary( context.Document, actionToken, visited );
       if( actionDictionary == null )
         throw new InvalidOperationException( "PDF/A output found invalid action in " + source + "." );
@@ -260,6 +264,30 @@ namespace Xceed.PdfLibrary.NET
         || ( subtype = subtypeToken as NameToken ) == null )
       {
         throw new InvalidOperationException( "PDF/A output found action without a valid subtype in " + source + "." );
+      }
+
+      IToken nextToken;
+      if( actionDictionary.TryGetValue( NameToken.Next, out nextToken ) )
+      {
+        ArrayToken nextArray = nextToken as ArrayToken;
+        if( nextArray == null )
+        {
+          IndirectObjectReferenceToken nextReference = nextToken as IndirectObjectReferenceToken;
+          var nextObject = nextReference == null ? null : context.Document.ObjectFinder.GetIndirectObject( nextReference.Data );
+          nextArray = nextObject == null ? null : nextObject.Data as ArrayToken;
+        }
+
+        if( nextArray == null )
+        {
+          ValidateAction( nextToken, source, visited, context );
+        }
+        else
+        {
+          foreach( IToken nextActionToken in nextArray.Data )
+          {
+            ValidateAction( nextActionToken, source, visited, context );
+          }
+        }
       }
 
       if( subtype.Equals( NameToken.GoTo )
