@@ -118,6 +118,8 @@ namespace Xceed.PdfLibrary.NET
       }
 
       ValidateStream( xObject.StreamToken, "XObject '" + op.DrawObjectName + "'", validationContext );
+      if( xObject.StreamToken == null )
+        return;
 
       ImageObjectDictionary imageDictionary;
       if( ImageObjectDictionary.TryCreate( xObject.StreamToken.StreamDictionary, out imageDictionary ) )
