@@ -363,8 +363,9 @@ namespace Xceed.PdfLibrary.NET
 
       try
       {
-        // For a filename this opens a FileStream that truncates the file. That works even when
-        // saving over the source file, because the original bytes are already held in memory.
+        // For a filename this opens a FileStream that SaveCore truncates only once the output is
+        // complete. That works even when saving over the source file, because the original bytes
+        // are already held in memory.
         destinationStream = this.GetDocumentDestinationStream( out disposeDestinationStream );
         SaveCoreResult saveCoreResult = SaveCore( saveOptions, validationContext, destinationStream );
         LoadOptions reloadLoadOptions = m_loadOptions;
@@ -1302,7 +1303,7 @@ namespace Xceed.PdfLibrary.NET
       if( m_filename != null )
       {
         disposeDestinationStream = true;
-        return new FileStream( m_filename, FileMode.Create, FileAccess.Write );
+        return new FileStream( m_filename, FileMode.OpenOrCreate, FileAccess.Write );
       }
 
       if( m_stream != null && m_stream.CanSeek )
