@@ -264,7 +264,7 @@ namespace Xceed.PdfLibrary.NET
       // arithmetic.
       int result = 17;
       result = unchecked(31 * result + LineCapStyle.GetHashCode());
-      result = unchecked(31 * result + LineDashPattern.GetHashCode());
+      result = unchecked(31 * result + (LineDashPattern == null ? 0 : LineDashPattern.GetHashCode()));
       result = unchecked(31 * result + LineJoinStyle.GetHashCode());
       result = unchecked(31 * result + MiterLimit.GetHashCode());
       result = unchecked(31 * result + Paint.GetHashCode());
