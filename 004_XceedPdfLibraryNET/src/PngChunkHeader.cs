@@ -26,6 +26,6 @@ namespace Xceed.PdfLibrary.NET
 		internal bool IsCritical => char.IsUpper(ChunkType[0]);
 		internal bool IsPublic => char.IsUpper(ChunkType[1]);
 		internal bool IsRecognized => char.IsUpper(ChunkType[2]);
-		internal bool IsSafeToCopy => char.IsUpper(ChunkType[3]);
+		internal bool IsSafeToCopy => char.IsLower(ChunkType[3]);
 	}
 }
