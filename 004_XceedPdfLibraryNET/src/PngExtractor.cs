@@ -168,8 +168,8 @@ namespace Xceed.PdfLibrary.NET
             if (stream == null) throw new ArgumentNullException("stream");
 
             // Recorded before reading so error messages and the returned chunk point to the start
-            // of this chunk.
-            long position = stream.Position;
+            // of this chunk; a stream that cannot seek has no position, so -1 is recorded.
+            long position = stream.CanSeek ? stream.Position : -1;
 
             var headerData = new byte[8];
             if (stream.Read(headerData, 0, headerData.Length) != headerData.Length)
