@@ -15,7 +15,7 @@ namespace Xceed.PdfLibrary.NET
 			if (data == null)
 				throw new ArgumentNullException(nameof(data));
 
-			if ((startAt < 0) || (startAt >= data.Length))
+			if ((startAt < 0) || (startAt > data.Length) || ((startAt == data.Length) && (pixelCount > 0)))
 				throw new ArgumentOutOfRangeException(nameof(startAt));
 
 			if (pixelCount < 0)
@@ -27,7 +27,7 @@ namespace Xceed.PdfLibrary.NET
 			int scanLineOffset = GetScanLineOffset(pixelCount);
 			
 			Length = filterLineLength;
-			FilterType = (PngFilterType)data[startAt];
+			FilterType = scanLineOffset > 0 ? (PngFilterType)data[startAt] : default(PngFilterType);
 			ScanLine = new PngScanLine(
 				data, startAt: startAt + scanLineOffset, pixelCount: pixelCount,
 				bitDepth: bitDepth, colorType: colorType, palette: palette, transparentColor: transparentColor

@@ -17,7 +17,7 @@ namespace Xceed.PdfLibrary.NET
 			if (data == null)
 				throw new ArgumentNullException(nameof(data));
 
-			if ((startAt < 0) || (startAt >= data.Length))
+			if ((startAt < 0) || (startAt > data.Length) || ((startAt == data.Length) && (pixelCount > 0)))
 				throw new ArgumentOutOfRangeException(nameof(startAt));
 
 			if (pixelCount < 0)
