@@ -517,6 +517,9 @@ namespace Xceed.PdfLibrary.NET
               {
                 // This is an InDirectObjectReferenceToken
                 ObjectToken colorSpaceObject = m_pdfDocument.ObjectFinder.GetIndirectObject( indirectReference.Data );
+                if( colorSpaceObject == null )
+                  continue;
+
                 colorSpaceToken = colorSpaceObject.Data;
                 colorSpaceReference = colorSpaceObject.IndirectObjectReference;
               }
