@@ -533,6 +533,10 @@ namespace Xceed.PdfLibrary.NET
       else
       {
         var bookmarkTitle = SanitizeFilename(range.Bookmark.Title);
+        // Sections whose cleaned titles match get a one-based range suffix so each has its own file.
+        var selectedBookmarks = GetBookmarksForSplitting(document, options);
+        if (selectedBookmarks.Where((b, k) => k != rangeIndex && string.Equals(SanitizeFilename(b.Title), bookmarkTitle, StringComparison.OrdinalIgnoreCase)).Any())
+          bookmarkTitle += "_" + (rangeIndex + 1);
         outputPath = System.IO.Path.Combine(
           System.IO.Path.GetDirectoryName(options.OutputPath),
           System.IO.Path.GetFileNameWithoutExtension(options.OutputPath) + "_" + bookmarkTitle + ".pdf");
