@@ -167,9 +167,12 @@ namespace Xceed.PdfLibrary.NET
                 ? Math.Round( textSpacing - previousCharacter.Bounds.Width, 2 )
                 : 0;
 
+            var isNewLine = currentLeftDiff > minTextSize * TextExtractor.EndOfLineTrigger
+                || ( isLocationX_InOrder && currentCharacter.PdfLocation.X < previousCharacter.PdfLocation.X );
+
             // Skipping this when the previous character is a space prevents doubled spaces. The
             // height check stops a space being added across lines.
-            if( previousCharacter.Value != " " && vertSpacing < previousCharacter.Bounds.Height )
+            if( !isNewLine && previousCharacter.Value != " " && vertSpacing < previousCharacter.Bounds.Height )
             {
                 if( textSpacing
                     >= Math.Round( Math.Max( previousCharacter.Bounds.Width, currentCharacter.Bounds.Width )
@@ -179,8 +182,7 @@ namespace Xceed.PdfLibrary.NET
                 }
             }
 
-            if( currentLeftDiff > minTextSize * TextExtractor.EndOfLineTrigger
-                || ( isLocationX_InOrder && currentCharacter.PdfLocation.X < previousCharacter.PdfLocation.X ) ) //Different paragraph detected 
+            if( isNewLine ) //Different paragraph detected 
             {
                 CompleteLine( ref stringBuilder, ref lineBuilder, ref currentLineHighestPdfLocation );
 
