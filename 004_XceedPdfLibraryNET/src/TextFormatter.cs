@@ -759,7 +759,7 @@ namespace Xceed.PdfLibrary.NET
                 {
                     if (line.Count > 0)
                     {
-                        lines.Add(new TextLine(line, textLineMatrix));
+                        lines.Add(new TextLine(line, textLineMatrix, true));
                         line = new List<TextSegment>();
                     }
 
@@ -1104,7 +1104,10 @@ namespace Xceed.PdfLibrary.NET
                 // hard-break flag keeps justification off for this line.
                 if (segment.IsNewline)
                 {
-                    endPoint = endPoint.SetCutAt(new CharacterCodeLocation(segmentIndex, 0));
+                    if (CanLayoutAlongXAxis(isOutOfBoundsX, textOverflowX))
+                    {
+                        endPoint = endPoint.SetCutAt(new CharacterCodeLocation(segmentIndex, 0));
+                    }
                     endPoint = endPoint.SetNextLineStartAt(
                         new CharacterCodeLocation(segmentIndex + 1, 0));
                     crossedHardBreak = true;
