@@ -218,8 +218,8 @@ namespace Xceed.PdfLibrary.NET
 
     /// <summary>
     /// When the string is already mapped, returns its existing code without marking the map dirty.
-    /// Otherwise the new code is one more than the key the dictionary enumerates last (for example,
-    /// 0x41 gives 0x42), and the map becomes dirty. On an empty map, Last throws
+    /// Otherwise the new code is one more than the largest key (for example,
+    /// 0x41 gives 0x42), and the map becomes dirty. On an empty map, Max throws
     /// InvalidOperationException.
     /// </summary>
     internal int Add( string unicodeString )
@@ -227,7 +227,7 @@ namespace Xceed.PdfLibrary.NET
       int code;
       if( !this.TryGetUnicodeString( unicodeString, out code ) )
       {
-        code = m_map.Keys.Last() + 1;
+        code = m_map.Keys.Max() + 1;
         m_map.Add( code, unicodeString );
         m_isDirty = true;
       }
