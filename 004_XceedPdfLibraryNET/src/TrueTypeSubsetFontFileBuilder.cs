@@ -407,7 +407,7 @@ namespace Xceed.PdfLibrary.NET
       GlyphTable outGlyphTabel = GenerateOutputGlyphTable<T>( usedCharacters, m_tables );
 
       // We must follow the order of tag
-      var tablesList = m_tables.Values.OrderBy( record => record.TableRecord.Tag ).ToList();
+      var tablesList = m_tables.Values.OrderBy( record => record.TableRecord.Tag, StringComparer.Ordinal ).ToList();
       List<TrueTypeTable> result = new List<TrueTypeTable>();
 
       // The result holds the tables in the order they were written, which is also the order of the
@@ -554,6 +554,7 @@ namespace Xceed.PdfLibrary.NET
 
       // The sum is taken over the whole snapshot. Then the head table's checkSumAdjustment, at
       // offset 8 in the TrueType head table, is set to 0xB1B0AFBA minus that sum.
+      writtenBuffer = ( ( MemoryStream ) stream ).ToArray();
       UInt32 computedChecksum = TrueTypeTable.ComputeTableChecksum( writtenBuffer, 0, writtenBuffer.Length );
       const uint magicNum = 0xB1B0AFBA;
       uint newChecksum = magicNum - computedChecksum;
