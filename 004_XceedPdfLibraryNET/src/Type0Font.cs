@@ -30,6 +30,8 @@ namespace Xceed.PdfLibrary.NET
 		/// </summary>
 		private readonly BiMap<char, ushort> m_usedCharacters;
 
+		private readonly IToken m_encoding;
+
 		internal Type0Font(string fontPath, IndirectObjectReference reference)
 		{
 			FontDescriptor = new FontDescriptor(fontPath, reference);
@@ -72,6 +74,7 @@ namespace Xceed.PdfLibrary.NET
 			}
 
 			// Parsed fonts keep their original codes and are not given new characters.
+			fontDictionary.TryGetValue(NameToken.Encoding, out m_encoding);
 			IsReadOnly = true;
 		}
 
@@ -145,9 +148,10 @@ namespace Xceed.PdfLibrary.NET
 		{
 			// If the characterCode is not included in this font, it is a cid value, so try to directly find the cid value.
 			double characterWidth;
-			// The code is first tried as a key of the descendant widths, so a code that is itself
-			// a CID is answered directly.
-			if (m_cIdFont.Widths.TryGetValue(characterCode, out characterWidth))
+			// Unless this font assigned it, the code is first tried as a key of the descendant
+			// widths, so a code that is itself a CID is answered directly.
+			if ((m_usedCharacters == null || !m_usedCharacters.ValuesToKeys.ContainsKey((ushort)characterCode))
+				&& m_cIdFont.Widths.TryGetValue(characterCode, out characterWidth))
 			{
 				return m_cIdFont.GetWidthFromCode(characterCode);
 			}
@@ -201,14 +205,14 @@ namespace Xceed.PdfLibrary.NET
 
 			#region Build the main dictionary
 
-			// Identity-H makes each two-byte code equal its CID, which matches the codes
-			// GetBytesFromString emits.
+			// For a created font, Identity-H makes each two-byte code equal its CID, which matches
+			// the codes GetBytesFromString emits; a parsed font keeps its original encoding.
 			var type0FontDictionary = new Dictionary<NameToken, IToken>
 				{
 					{ NameToken.Type, NameToken.Font },
 					{ NameToken.Subtype, NameToken.Type0 },
 					{ NameToken.BaseFont, new NameToken(Name) },
-					{ NameToken.Encoding, new NameToken("Identity-H") },
+					{ NameToken.Encoding, m_encoding ?? new NameToken("Identity-H") },
 					{ NameToken.DescendantFonts, new ArrayToken(descendtFontsTokens) },
 					{ NameToken.ToUnicode, new IndirectObjectReferenceToken(toUnicodeCMap.ObjectReference)},
 				};
