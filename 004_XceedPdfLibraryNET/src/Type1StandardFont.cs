@@ -34,13 +34,13 @@ namespace Xceed.PdfLibrary.NET
       Name = FontStandardNameMapping[ standardFontType ];
       Widths = GetWidthsFromMetrics( Name );
 
-			// ZapfDingbats gets its own encoding and Symbol uses StandardEncoding; every other
+			// ZapfDingbats and Symbol each get their own encoding; every other
 			// standard font uses WinAnsiEncoding, whose name is also what Write puts in the
 			// Encoding entry.
 			if( standardFontType == StandardFontType.ZapfDingbats )
 				Encoding = ZapfDingbatsEncoding.Instance;
 			else if( standardFontType == StandardFontType.Symbol )
-				Encoding = StandardEncoding.Instance;
+				Encoding = SymbolEncoding.Instance;
 			else
 				Encoding = WinAnsiEncoding.Instance;
     }
@@ -74,9 +74,9 @@ namespace Xceed.PdfLibrary.NET
       Widths = GetWidthsFromMetrics( baseFontNameToken.Data );
 
       // StandardEncoding is only the fallback when Encoding is still null after the base
-      // constructor.
+      // constructor; Symbol, saved without an Encoding entry, falls back to its own.
       if( Encoding == null )
-        Encoding = StandardEncoding.Instance;
+        Encoding = baseFontNameToken.Data == "Symbol" ? (FontEncoding)SymbolEncoding.Instance : StandardEncoding.Instance;
     }
 
     internal override string SubType => SubTypeName;
@@ -191,6 +191,9 @@ namespace Xceed.PdfLibrary.NET
           { NameToken.BaseFont, new NameToken( Name ) },
           { NameToken.Encoding, new NameToken( Encoding.Name ) },
         };
+        // Symbol's own encoding has no PDF name: without an Encoding entry, readers use it.
+        if( Encoding is SymbolEncoding )
+          dict.Remove( NameToken.Encoding );
         var fontObjectToken = WriterHelper.WriteObjectToken( stream, ObjectReference, new DictionaryToken( dict ), saveOptions.WriteContext );
         objectTokens.Add( fontObjectToken );
       }

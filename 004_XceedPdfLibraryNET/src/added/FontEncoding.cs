@@ -145,6 +145,25 @@ namespace Xceed.PdfLibrary.NET
     protected override Dictionary<int, string> Table { get { return m_table ?? ( m_table = Type1StandardFont.GetBuiltInEncodingTable( "ZapfDingbats" ) ); } }
   }
 
+  // The Symbol font's built-in encoding: the codes and glyph names of its bundled metrics
+  // (Alpha, alpha, ...), which StandardEncoding's Latin names do not match.
+  internal class SymbolEncoding : FontEncoding
+  {
+    internal static readonly SymbolEncoding Instance = new SymbolEncoding();
+    private Dictionary<int, string> m_table;
+    private SymbolEncoding() : base( null ) { }
+    internal override string Name { get { return "SymbolEncoding"; } }
+    protected override Dictionary<int, string> Table { get { return m_table ?? ( m_table = Type1StandardFont.GetBuiltInEncodingTable( "Symbol" ) ); } }
+
+    // Text maps to the font's codes one to one, as Type1StandardFont.GetByteFromCharacter does:
+    // "a" is code 97, the glyph alpha.
+    internal override bool TryGetUnicode( int srcCode, out string unicode )
+    {
+      unicode = this.Table.ContainsKey( srcCode ) ? ( ( char )srcCode ).ToString() : string.Empty;
+      return unicode.Length > 0;
+    }
+  }
+
   // Identity-H: two-byte codes equal to CIDs; text is resolved through ToUnicode, not names.
   internal class IdentityH : FontEncoding
   {
