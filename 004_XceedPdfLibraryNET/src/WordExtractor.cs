@@ -197,7 +197,7 @@ namespace Xceed.PdfLibrary.NET
                 double verticalSpacing = Math.Round( Math.Abs( currentCharacter.PdfLocation.X - previousCharacter.PdfLocation.X ), 3 );
                 verticalSpacing = ( lineHasRtlCharacters == false ) ?
                                   ( ( Math.Round( previousCharacter.Bounds.Width, 3 ) < verticalSpacing ) ? Math.Round( verticalSpacing - previousCharacter.Bounds.Width, 2 ) : 0d ) :
-                                  ( ( Math.Round( currentCharacter.Bounds.Width, 3 ) < verticalSpacing ) ? Math.Round( verticalSpacing + currentCharacter.Bounds.Width, 2 ) : 0d );
+                                  ( ( Math.Round( currentCharacter.Bounds.Width, 3 ) < verticalSpacing ) ? Math.Round( verticalSpacing - currentCharacter.Bounds.Width, 2 ) : 0d );
 
                 // A boundary also needs the baseline offset to be smaller than the previous
                 // character's height; otherwise the result is false and the character joins the
