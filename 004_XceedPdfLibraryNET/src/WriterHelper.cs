@@ -596,7 +596,7 @@ namespace Xceed.PdfLibrary.NET
             var dictEntries = new Dictionary<NameToken, IToken>
             {
                 { NameToken.Size, new NumberToken(bytes.Length) },
-                { NameToken.Modified, new NumberToken(bytes.Length) },
+                { new NameToken("CheckSum"), new HexadecimalToken(ToHexAsciiBytes(MD5.Create().ComputeHash(bytes))) },
                 { NameToken.CreationDate, new StringToken(ToPdfDateString(attachment.CreationDate)) },
                 { NameToken.ModifiedDate, new StringToken(ToPdfDateString(attachment.ModifiedDate)) },
             };
