@@ -912,7 +912,7 @@ public sealed class Page : IGraphicsObjectAccumulator, IResourceCreator, IFontCr
 		// nothing to write.
 		if (m_isInitialized)
 		{
-			list.AddRange(Images.Write(stream, this, saveOptions));
+			list.AddRange(InternalImages.Write(stream, this, saveOptions));
 		}
 		list.AddRange(InternalWatermarks.Write(stream, saveOptions));
 		if (m_header != null)
