@@ -389,6 +389,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
       // Clearing the key first lets Dictionary.Add replace an existing entry instead of throwing
       // on a duplicate key.
+      if( m_borders.TryGetValue( borderType, out Border oldBorder ) )
+        oldBorder.PropertyChanged -= BorderChanged;
       m_borders.Remove( borderType );
 
       // The subscription is what lets later edits to this border reach listeners of the collection
@@ -432,10 +434,10 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
       if( sender is Border border && ( m_borders != null ) )
       {
-        // The side is found by value through Border.Equals rather than by reference, and its name
+        // The side is found by reference rather than by value through Border.Equals, and its name
         // is put in front of the border's property name, so a Color change on the left side is
         // raised as "Left.Color".
-        BorderType borderType = m_borders.FirstOrDefault( entry => entry.Value.Equals( border ) ).Key;
+        BorderType borderType = m_borders.FirstOrDefault( entry => object.ReferenceEquals( entry.Value, border ) ).Key;
         propertyName = borderType.ToString() + "." + propertyName;
       }
 
