@@ -386,7 +386,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       {
         valueFormattedText = new FormattedTextList() { new FormattedText( ( m_value as Guid? ).Value.ToString(), null ) };
       }
-      else if( m_value != null )
+      else if( m_value is string )
       {
         valueFormattedText = new FormattedTextList() { new FormattedText( m_value as string, null ) };
       }
@@ -473,8 +473,14 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     internal void SetValueInternal( object newValue )
     {
       m_updateStyleFromParent = false;
-      this.Value = newValue;
-      m_updateStyleFromParent = true;
+      try
+      {
+        this.Value = newValue;
+      }
+      finally
+      {
+        m_updateStyleFromParent = true;
+      }
     }
 
     #endregion Internal Methods
@@ -854,8 +860,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
     /// <summary>
     /// Finds the widest visual line across rich-text runs: run widths add up along a line, and a
-    /// newline inside a run can close it. When a non-final piece pushes the running total past the
-    /// widest so far, that total becomes the maximum and the count restarts. Example: "ab" (10 px)
+    /// newline inside a run can close it. When a non-final piece closes a line, a running total past
+    /// the widest so far becomes the maximum, and the count restarts. Example: "ab" (10 px)
     /// then "c\nde" with "c" 5 px and "de" 12 px gives 15 at the break, 12 left over, result 15.
     /// </summary>
     internal double MeasureMaxWidth()
@@ -879,9 +885,10 @@ namespace Xceed.Wpf.DataGrid.Workbooks
             if( ( formattedText.Text.Length ) == ( formattedText.Text.IndexOf( line ) ) + line.Length ||
                   ( ( formattedText.Text.IndexOf( line ) ) + line.Length < formattedText.Text.Length ) )
             {
-              if( ( splittedLines.IndexOf( line ) < ( splittedLines.Count() - 1 ) ) && ( totalLineMeasure > maxLineMeasure ) )
+              if( splittedLines.IndexOf( line ) < ( splittedLines.Count() - 1 ) )
               {
-                maxLineMeasure = totalLineMeasure;
+                if( totalLineMeasure > maxLineMeasure )
+                  maxLineMeasure = totalLineMeasure;
                 totalLineMeasure = 0;
               }
             }
@@ -926,12 +933,12 @@ namespace Xceed.Wpf.DataGrid.Workbooks
             var newTextOptions = new TextOptions( new Xceed.SystemDrawingCommon.Fonts.Font( fontFamily, Convert.ToSingle( textFont.Size ), fontStyle ) ) { Dpi = DefaultFontDPI };
             var fontRectangle = TextMeasurer.Measure( line, newTextOptions );
             var totalHeightLine = fontRectangle.Height;
+            if( totalHeightLine > totalLineMeasure )
+            {
+              totalLineMeasure = totalHeightLine;
+            }
             if( splittedLines.IndexOf( line ) < splittedLines.Count() - 1 ) // Manage if the line is the last or not 
             {
-              if( totalHeightLine > totalLineMeasure )
-              {
-                totalLineMeasure = totalHeightLine;
-              }
               maxLineMeasure += totalLineMeasure;
               totalLineMeasure = 0;
             }
