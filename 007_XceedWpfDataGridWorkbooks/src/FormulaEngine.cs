@@ -106,10 +106,11 @@ namespace Xceed.Wpf.DataGrid.Workbooks
             {
               // Text before '(' is a function name. GetValueFromFunction moves i to the matching
               // ')', so the loop resumes after the call, and the result is spliced in as text.
-              updatedFormula += GetValueFromFunction( worksheet, token, formula, ref i );
+              updatedFormula += GetValueFromFunction( tokenWorksheet, token, formula, ref i );
             }
 
             token = string.Empty;
+            tokenWorksheet = worksheet;
           }
           else if( operators.Contains( c ) ) //This is an operator, add token to variable closing the token.
           {
@@ -164,7 +165,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       }
 
       FormulaFunction existingFunction;
-      if( m_registeredFormulaFunctions.TryGetValue( formulaFunctionName, out existingFunction ) )
+      if( m_registeredFormulaFunctions.TryGetValue( formulaFunctionName.ToLower(), out existingFunction ) )
       {
         throw new InvalidDataException( "Formula function with name " + formulaFunctionName + " is already registered." );
       }
@@ -221,9 +222,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
           // UpdateToken leaves empty tokens, constants and other-sheet references as they are.
           string updatedToken = UpdateToken( tokenBuffer, startRowId, rowIncrement, startColumnId, columnIncrement, isReferencingOtherWorkSheet, isStartingRange, isEndingRange );
-          // CompareTo is an ordinal-culture string comparison of the updated range end against the
-          // raw start, not a cell-by-cell comparison.
-          if( ( isEndingRange ) && ( updatedToken.CompareTo( previousToken ) < 0 ) )
+          // The updated range end is compared against the raw start by column, then by row.
+          if( ( isEndingRange ) && ( FormulaEngine.CompareCellTokens( updatedToken, previousToken ) < 0 ) )
           {
             //It's impossible to have the end range before the start range
             int index = updatedFormula.LastIndexOf( previousToken );
@@ -253,6 +253,19 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       updatedFormula += UpdateToken( tokenBuffer, startRowId, rowIncrement, startColumnId, columnIncrement, isReferencingOtherWorkSheet, isStartingRange, isEndingRange );
 
       return updatedFormula;
+    }
+
+    private static int CompareCellTokens( string token1, string token2 )
+    {
+      CellAddressObject cell1 = CellAddressObject.Create( token1.Replace( "$", "" ) );
+      CellAddressObject cell2 = CellAddressObject.Create( token2.Replace( "$", "" ) );
+      if( ( cell1 == null ) || ( cell2 == null ) )
+        return token1.CompareTo( token2 );
+
+      if( cell1.ColumnId != cell2.ColumnId )
+        return cell1.ColumnId.CompareTo( cell2.ColumnId );
+
+      return cell1.RowId.CompareTo( cell2.RowId );
     }
 
     /// <summary>
@@ -588,8 +601,12 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       // starts.
       ColumnCellCollection columnCells = table.Worksheet.Columns[ column.StartCell.ColumnId ].Cells;
 
+      // The last row is the totals row when a column of the table has a total function or label.
+      bool hasTotalRow = table.Columns.Any( tableColumn => ( tableColumn.TotalRowFunction != TotalRowFunction.None ) || !string.IsNullOrEmpty( tableColumn.TotalRowLabel ) );
+      int lastRowId = hasTotalRow ? column.EndCell.RowId - 1 : column.EndCell.RowId;
+
       //Column can have empty headers but they will have values.
-      for( int i = column.StartCell.RowId + 1; i < column.EndCell.RowId; i++ )
+      for( int i = column.StartCell.RowId + 1; i <= lastRowId; i++ )
       {
         args.Add( System.Convert.ToDouble( columnCells[ i ].Value ) );
       }
@@ -603,6 +620,9 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     /// </summary>
     private double? EvaluateUpdatedFormula( string updatedFormula )
     {
+      if( string.IsNullOrEmpty( updatedFormula ) )
+        return null;
+
       // A leading binary operator, '%' or ')' has no left operand. A leading '-' or '+' is
       // allowed.
       if( new char[] { '%', '^', '*', '/', ')' }.Contains( updatedFormula[ 0 ] ) )
