@@ -234,53 +234,54 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     /// <summary>
     /// Returns the colour at position themeIndex in the theme, counting sysClr and srgbClr elements
     /// from 0 in document order after the clrScheme element. Throws InvalidDataException when the
-    /// reader runs out of nodes first, or when the element at that position has an empty val so the
+    /// clrScheme element ends first, or when the element at that position has an empty val so the
     /// method moves past it.
     /// </summary>
     internal static Color GetThemeColor( Package package, int themeIndex )
     {
-      XmlReader reader = XmlReader.Create( GetThemePart( package ).GetStream() );
-
-      if( reader.ReadToDescendant( "clrScheme", Workbook.DrawingNamespace.NamespaceName ) )
+      using( XmlReader reader = XmlReader.Create( GetThemePart( package ).GetStream(), new XmlReaderSettings { CloseInput = true } ) )
       {
-        int index = 0;
-        while( reader.Read() )
+        if( reader.ReadToDescendant( "clrScheme", Workbook.DrawingNamespace.NamespaceName ) )
         {
-          if( reader.NodeType == XmlNodeType.Element )
+          int index = 0;
+          while( reader.Read() )
           {
-            if( ( reader.LocalName == "sysClr" ) || ( reader.LocalName == "srgbClr" ) )
+            if( reader.NodeType == XmlNodeType.Element )
             {
-              // Example: with themeIndex 2, the third sysClr or srgbClr element is read; the
-              // counter still advances past the first two.
-              if( index == themeIndex )
+              if( ( reader.LocalName == "sysClr" ) || ( reader.LocalName == "srgbClr" ) )
               {
-                string colorValue = reader.GetAttribute( "val" );
-                if( !string.IsNullOrEmpty( colorValue ) )
+                // Example: with themeIndex 2, the third sysClr or srgbClr element is read; the
+                // counter still advances past the first two.
+                if( index == themeIndex )
                 {
-                  // A val that is not hexadecimal, such as a system colour name on sysClr, makes
-                  // int.Parse throw; the lastClr attribute is then parsed instead, and if that
-                  // fails too its exception leaves the method.
-                  try
+                  string colorValue = reader.GetAttribute( "val" );
+                  if( !string.IsNullOrEmpty( colorValue ) )
                   {
-                    return Color.FromArgb( int.Parse( colorValue, NumberStyles.HexNumber ) );
-                  }
-                  catch( Exception )
-                  {
-                    colorValue = reader.GetAttribute( "lastClr" );
-                    if( !string.IsNullOrEmpty( colorValue ) )
+                    // A val that is not hexadecimal, such as a system colour name on sysClr, makes
+                    // int.Parse throw; the lastClr attribute is then parsed instead, and if that
+                    // fails too its exception leaves the method.
+                    try
+                    {
                       return Color.FromArgb( int.Parse( colorValue, NumberStyles.HexNumber ) );
+                    }
+                    catch( Exception )
+                    {
+                      colorValue = reader.GetAttribute( "lastClr" );
+                      if( !string.IsNullOrEmpty( colorValue ) )
+                        return Color.FromArgb( int.Parse( colorValue, NumberStyles.HexNumber ) );
+                    }
                   }
                 }
+                ++index;
               }
-              ++index;
             }
+            if( reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "clrScheme" )
+              break;
           }
-          if( reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "clrScheme " )
-            break;
         }
-      }
 
-      throw new InvalidDataException( "Can't find themeIndex " + themeIndex.ToString() + " in themes." );
+        throw new InvalidDataException( "Can't find themeIndex " + themeIndex.ToString() + " in themes." );
+      }
     }
 
     /// <summary>
@@ -571,7 +572,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       XmlWriterSettings settings = new XmlWriterSettings
         {
           Indent = true,
-          IndentChars = " "
+          IndentChars = " ",
+          CloseOutput = true
         };
       using( XmlWriter w = XmlWriter.Create( outStream, settings ) )
       {
@@ -1199,7 +1201,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
                       case DataType.TimeSpan:
                         newCellValue = TimeSpan.Parse( newCellValue as string );
                         break;
-                      default:
+                      case DataType.Number:
                         newCellValue = Convert.ToDouble( newCellValue );
                         break;
                     }
