@@ -30,8 +30,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     private const int DefaultHeightMeasure = 15;
 
     /// <summary>
-    /// Suffix appended to the caller's name to form each shape id; Add and Clone increase it, and
-    /// Remove decreases it.
+    /// Suffix appended to the caller's name to form each shape id; Add and Clone increase it.
     /// </summary>
     private int m_generatedElement = 0;
     /// <summary>
@@ -156,7 +155,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     {
       // FileMode.Create replaces any existing content of the part.
       var stream = new Document.NET.PackagePartStream( legacyDrawingPackagePart.GetStream( System.IO.FileMode.Create, System.IO.FileAccess.Write ) );
-      var xmlWriterSettings = new XmlWriterSettings() { Indent = true, IndentChars = "  ", OmitXmlDeclaration = true };
+      var xmlWriterSettings = new XmlWriterSettings() { Indent = true, IndentChars = "  ", OmitXmlDeclaration = true, CloseOutput = true };
 
       using( var xmlWriter = XmlWriter.Create( stream, xmlWriterSettings ) )
       {
@@ -341,11 +340,11 @@ namespace Xceed.Wpf.DataGrid.Workbooks
               legacyShape.NotePart.BackgroundColor = ColorHelper.FromIndexedColor( int.Parse( value ) );
             }
           }
-          else
+          else if( fillColor != null )
           {
             // Otherwise a six-digit hex value gets an opaque "FF" alpha prefix before parsing. A
-            // nonzero parse result applies the colour from the original string. A zero result
-            // falls back to a colour-name lookup, which is applied unless its name is "0".
+            // nonzero parse result of the eight digits applies that colour. A zero result falls
+            // back to a colour-name lookup, which is applied unless its name is "0".
             string colorString = fillColor.Replace( "#", "" );
 
             if( colorString.Length == 6 )
@@ -353,13 +352,11 @@ namespace Xceed.Wpf.DataGrid.Workbooks
               colorString = "FF" + colorString;
             }
 
-            colorString = "#" + colorString;
-
             UInt32 argb = 0;
-            var temp = UInt32.TryParse( colorString.ToUpper(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out argb );
+            var temp = ( colorString.Length == 8 ) && UInt32.TryParse( colorString.ToUpper(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out argb );
             if( argb != 0 )
             {
-              legacyShape.NotePart.BackgroundColor = ColorHelper.ToColor( fillColor );
+              legacyShape.NotePart.BackgroundColor = ColorHelper.ToColor( colorString );
             }
             else
             {
@@ -383,7 +380,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
           // The autofit flag comes from the last textbox style read; a false value leaves the note
           // as it is.
-          if( isAutofit )
+          if( isAutofit && legacyShape.NotePart != null )
           {
             legacyShape.NotePart.IsAutoFit = true;
           }
@@ -418,13 +415,13 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         {
           var note = ( Note )annotation;
           legacyDrawingClone.m_listLegacyShapes.Add( keyValue.Key,
-                                                       new LegacyShape( annotations.Name + this.m_generatedElement++, note ) );
+                                                       new LegacyShape( annotations.Name + legacyDrawingClone.m_generatedElement++, note ) );
         }
         else
         {
           var comment = ( Comment )annotation;
           legacyDrawingClone.m_listLegacyShapes.Add( keyValue.Key,
-                                                       new LegacyShape( annotations.Name + this.m_generatedElement++, comment ) );
+                                                       new LegacyShape( annotations.Name + legacyDrawingClone.m_generatedElement++, comment ) );
         }
       }
 
@@ -432,15 +429,13 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     }
 
     /// <summary>
-    /// Null is ignored; otherwise the shape at the annotation's address is removed and the id
-    /// counter steps back by one.
+    /// Null is ignored; otherwise the shape at the annotation's address is removed.
     /// </summary>
     internal void Remove( Annotation annotation )
     {
       if( annotation == null )
         return;
       this.m_listLegacyShapes.Remove( annotation.CellReference.Address );
-      this.m_generatedElement--;
     }
 
     public IEnumerator<LegacyShape> GetEnumerator()
