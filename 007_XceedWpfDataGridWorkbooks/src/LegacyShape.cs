@@ -60,8 +60,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       xmlWriter.WriteAttributeString( "style", "position:absolute;"
                                                  + "margin-left:57pt;"
                                                  + "margin-top:.6pt;"
-                                                 + "width:" + ( NotePart != null ? HelperFunctions.ConvertToMeasure( NotePart.Size.GetEmuX(), Units.Point ) : 100.00 )
-                                                 + "pt;height:" + ( NotePart != null ? HelperFunctions.ConvertToMeasure( NotePart.Size.GetEmuY(), Units.Point ) : 60.00 )
+                                                 + "width:" + ( NotePart != null ? HelperFunctions.ConvertToMeasure( NotePart.Size.GetEmuX(), Units.Point ) : 100.00 ).ToString( System.Globalization.CultureInfo.InvariantCulture )
+                                                 + "pt;height:" + ( NotePart != null ? HelperFunctions.ConvertToMeasure( NotePart.Size.GetEmuY(), Units.Point ) : 60.00 ).ToString( System.Globalization.CultureInfo.InvariantCulture )
                                                  + "pt;" + ( NotePart != null ? ( NotePart.IsAutoFit ) ? "mso-wrap-style:square;" : ""
                                                                                   : "" ) + "z-index:1;"
                                                  + "visibility:" + ( annotation.IsShown ? "visible" : "hidden" ) );
