@@ -356,7 +356,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
         // Let's also clean the dictionary once everything is done
         m_tables.Remove( tableName );
-        m_tablePositions.Remove( tableName );
+        m_tablePositions.RemoveAll( name => string.Equals( name, tableName, StringComparison.OrdinalIgnoreCase ) );
       }
     }
 
@@ -378,7 +378,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
       // Let's clean the dictionary once everything is done
       m_tables.Remove( oldTableName );
-      m_tablePositions.Remove( oldTableName );
+      m_tablePositions.RemoveAll( name => string.Equals( name, oldTableName, StringComparison.OrdinalIgnoreCase ) );
 
       if( newName != null )
         this.Add( newName, newTable );
