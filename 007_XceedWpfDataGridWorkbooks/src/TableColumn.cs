@@ -55,6 +55,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           m_isDirty = true;
           // Passing the new value as nameOverride makes it replace whatever the header cell held.
           this.UpdateHeaderRow( m_showHeaderRow, value );
+          if( ( m_totalRowFunction != TotalRowFunction.None ) && ( m_totalRowFunction != TotalRowFunction.CustomFormula ) )
+            this.EndCell.Formula = "=SUBTOTAL(" + ( (int)m_totalRowFunction ) + "," + m_parentTable.Name + "[" + value.Replace( "#", "'#" ) + "])";
         }
       }
     }
@@ -101,7 +103,10 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           m_isDirty = true;
           // The function setter also reads the stored formula, so a custom formula and the
           // CustomFormula function can be set in either order and end with the same cell formula.
-          this.EndCell.Formula = ( m_totalRowFunction == TotalRowFunction.CustomFormula ) ? m_totalRowFormula : string.Empty;
+          if( m_totalRowFunction == TotalRowFunction.CustomFormula )
+            this.EndCell.Formula = m_totalRowFormula;
+          else if( m_totalRowFunction == TotalRowFunction.None )
+            this.EndCell.Formula = string.Empty;
         }
       }
     }
@@ -249,7 +254,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         TotalRowFormula = this.TotalRowFormula,
         TotalRowFunction = this.TotalRowFunction,
         TotalRowLabel = this.TotalRowLabel,
-        m_parentTable = this.ParentTable
+        m_parentTable = parentTable
       };
     }
 
