@@ -249,7 +249,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     {
       // The initializer sets formula, then function, then label, so the function picks up the
       // copied formula and the label is applied only when the copied function is None.
-      return new TableColumn( base.Worksheet, parentTable, this.Name, cellStart, cellEnd )
+      return new TableColumn( parentTable.Worksheet, parentTable, this.Name, cellStart, cellEnd )
       {
         TotalRowFormula = this.TotalRowFormula,
         TotalRowFunction = this.TotalRowFunction,

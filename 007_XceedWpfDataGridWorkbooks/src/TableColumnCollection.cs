@@ -83,7 +83,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
     internal TableColumnCollection Clone( Worksheet worksheet, Table parentTable )
     {
-      var tableColumnCollection = new TableColumnCollection( this.Worksheet );
+      var tableColumnCollection = new TableColumnCollection( worksheet );
       foreach( var pair in m_columns )
         tableColumnCollection.Add( pair.Value.Clone( parentTable, pair.Value.StartCell.Clone( worksheet ), pair.Value.EndCell.Clone( worksheet ) ) );
 
