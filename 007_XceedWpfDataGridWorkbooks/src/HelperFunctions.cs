@@ -318,8 +318,10 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     internal static string AddWorksheet( Package package, Worksheet worksheet )
     {
       PackagePart packagePart = package.CreatePart( new Uri( worksheet.UriString, UriKind.Relative ), SheetType, CompressionOption.Normal );
-      Stream outStream = new PackagePartStream( packagePart.GetStream( FileMode.Create, FileAccess.Write ) );
-      worksheet.Write( outStream );
+      using( Stream outStream = new PackagePartStream( packagePart.GetStream( FileMode.Create, FileAccess.Write ) ) )
+      {
+        worksheet.Write( outStream );
+      }
 
       PackagePart mainWorkbookPart = GetMainWorkbookPart( package );
       PackageRelationship packageRelationship = mainWorkbookPart.CreateRelationship( packagePart.Uri, TargetMode.Internal, WorksheetRelationType );
@@ -334,8 +336,10 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       string uriString = "/xl/tables/table" + table.Id.ToString() + ".xml";
 
       PackagePart packagePart = package.CreatePart( new Uri( uriString, UriKind.Relative ), TableType, CompressionOption.Normal );
-      Stream outStream = new PackagePartStream( packagePart.GetStream( FileMode.Create, FileAccess.Write ) );
-      table.Write( outStream );
+      using( Stream outStream = new PackagePartStream( packagePart.GetStream( FileMode.Create, FileAccess.Write ) ) )
+      {
+        table.Write( outStream );
+      }
       table.UriString = uriString;
 
       return GetTableRelationshipId( table );

@@ -848,9 +848,9 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         WriteSheetViews( xmlWriter );
         WriteColumns( xmlWriter );
         WriteSheetData( xmlWriter );
-        WriteConditionalFormatting( xmlWriter );
         WriteSheetProtection( xmlWriter );
         WriteMergeCells( xmlWriter );
+        WriteConditionalFormatting( xmlWriter );
         WriteHyperlinks( xmlWriter );
         WriteDrawing( xmlWriter );
         WriteAnnotations( xmlWriter );
@@ -1351,7 +1351,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
             }
             else
             {
-              if( columnVerification.IsSameValuesToWriteXml( column ) )
+              if( columnVerification.IsSameValuesToWriteXml( column ) && ( column.Id == maxId + 1 ) )
               {
                 maxId = column.Id;
               }
@@ -1509,11 +1509,13 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           {
             if( table.IsDirty() )
             {
-              Xceed.Document.NET.PackagePartStream tableStream = new Xceed.Document.NET.PackagePartStream( Workbook.Package.GetPart( tableUri ).GetStream( System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite ) );
-              // Truncating first means a shorter new table XML leaves none of the old bytes behind
-              // in the part.
-              tableStream.SetLength( 0 );
-              table.Write( tableStream );
+              using( Xceed.Document.NET.PackagePartStream tableStream = new Xceed.Document.NET.PackagePartStream( Workbook.Package.GetPart( tableUri ).GetStream( System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite ) ) )
+              {
+                // Truncating first means a shorter new table XML leaves none of the old bytes behind
+                // in the part.
+                tableStream.SetLength( 0 );
+                table.Write( tableStream );
+              }
             }
 
             relationshipId = HelperFunctions.GetTableRelationshipId( table );
