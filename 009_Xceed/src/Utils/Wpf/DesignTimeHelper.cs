@@ -202,6 +202,11 @@ namespace Xceed.Utils.Wpf
     /// </summary>
     string ExtractHelpSummary( ref string errorLog, string memberName )
     {
+      if( m_XMLDocumentation == null )
+      {
+        return string.Empty;
+      }
+
       // get the summary element value from the class element Element ID
       var valueElements = from topic in m_XMLDocumentation.Elements( "c" )
                   where ( string )topic.Attribute( "eid" ) == memberName && ( string )topic.Attribute( "tid" ) == "##SUMMARY"

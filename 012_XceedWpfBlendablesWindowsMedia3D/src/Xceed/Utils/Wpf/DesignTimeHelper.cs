@@ -220,6 +220,9 @@ namespace Xceed.Utils.Wpf
 		/// </summary>
 		private String ExtractHelpSummary(ref string errorLog, string memberName)
 		{
+			if(m_XMLDocumentation == null)
+				return string.Empty;
+
 			// A topic is a c element whose eid equals the key and whose tid marks it as the
 			// summary.
 			IEnumerable<XElement> topics = m_XMLDocumentation.Elements("c").Where(topic => ((string)topic.Attribute("eid") == memberName) && ((string)topic.Attribute("tid") == "##SUMMARY"));
