@@ -140,7 +140,7 @@ namespace Xceed.FileSystem.FluentAssertions
       {
         // With folder null, this passes only when the item has no parent at all.
         chain.ForCondition( parentFolder == folder );
-        chain.FailWith( "Expected {context:ParentFolder} to be a root folder, but it is a child of {0}.", parentFolder );
+        chain.FailWith( "Expected {context:ParentFolder} to be a root folder{reason}, but it is a child of {0}.", parentFolder );
       }
 
       // Which is the matched ancestor (null if none matched) when a folder is given, or the item's
@@ -171,7 +171,7 @@ namespace Xceed.FileSystem.FluentAssertions
       else
       {
         chain.ForCondition( parentFolder == folder );
-        chain.FailWith( "Expected {context:ParentFolder} to be a root folder, but it is a child of {0}.", parentFolder );
+        chain.FailWith( "Expected {context:ParentFolder} to be a root folder{reason}, but it is a child of {0}.", parentFolder );
       }
 
       // Which is the immediate parent, whether or not it matched.
