@@ -373,7 +373,7 @@ namespace Xceed.Wpf.DataGrid.VisualStudio.Design
         if( groupByControl != null )
         {
           ModelProperty allowGroupSortMP = groupByControl.Properties[
-            DesignTimeHelper.GetPropertyIdentifierFromDependencyProperty( ColumnManagerRow.AllowSortProperty ) ];
+            DesignTimeHelper.GetPropertyIdentifierFromDependencyProperty( GroupByControl.AllowSortProperty ) ];
 
           object value = ( allowGroupSortMP.IsSet ) ? allowGroupSortMP.Value.GetCurrentValue() : allowGroupSortMP.DefaultValue;
 
