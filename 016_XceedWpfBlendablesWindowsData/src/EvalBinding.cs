@@ -433,7 +433,7 @@ namespace Xceed.Wpf.Blendables.Windows.Data
           if( _evalBinding._trackErrors && _evalBinding._targetObject != null )
             UpdateEvaluationError( _evalBinding._targetObject.Target as DependencyObject, null );
           if( _evalBinding._trackErrors )
-            SimpleBinding.TraceOutput( _evalBinding.Expression + " = " + ret.ToString(), true );
+            SimpleBinding.TraceOutput( _evalBinding.Expression + " = " + ( ret == null ? "{null}" : ret.ToString() ), true );
         }
         catch( Exception e )
         {
