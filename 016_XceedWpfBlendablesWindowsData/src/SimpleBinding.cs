@@ -268,8 +268,9 @@ namespace Xceed.Wpf.Blendables.Windows.Data
         {
           // A converter or parameter missing from the path falls back to the binding's current
           // Converter and ConverterParameter values; the typecast always comes from the path.
-          IValueConverter converter = ( simplePath.Converter == null ) ? binding.Converter : simplePath.Converter;
-          object parameter = ( simplePath.ConverterParameter == null ) ? binding.ConverterParameter : simplePath.ConverterParameter;
+          SimpleBindingConverterArgs currentArgs = ( binding.Converter is SimpleBindingConverter ) ? binding.ConverterParameter as SimpleBindingConverterArgs : null;
+          IValueConverter converter = ( simplePath.Converter == null ) ? ( ( currentArgs != null ) ? currentArgs.Converter : binding.Converter ) : simplePath.Converter;
+          object parameter = ( simplePath.ConverterParameter == null ) ? ( ( currentArgs != null ) ? currentArgs.ConverterParameter : binding.ConverterParameter ) : simplePath.ConverterParameter;
           Type type = simplePath.Typecast;
 
           SimpleBinding.SetSimplePathConverter( binding, converter, parameter, type );
