@@ -1373,7 +1373,7 @@ namespace Xceed.Wpf.Blendables.Windows.Data
 			}
 
 			// A key equal to the empty string skips the lookup and goes straight to a placeholder.
-			if( string.Empty.CompareTo( resourceKey ) != 0 )
+			if( !( resourceKey is string ) || ( string.Empty.CompareTo( resourceKey ) != 0 ) )
 			{
 				retVal = ResolveResourceReference( resourceKey, parser );
 			}
