@@ -8,6 +8,7 @@ namespace Xceed.Installer.UI
   public abstract class LauncherBase : PageFunction<WizardContext>
   {
     private PageBase m_currentPage;
+    private NavigationService m_navigationService;
 
     protected LauncherBase( Window owner, InstallerContext installerContext )
     {
@@ -47,7 +48,8 @@ namespace Xceed.Installer.UI
     {
       base.Start();
 
-      this.NavigationService.Navigated += this.NavigationService_Navigated;
+      m_navigationService = this.NavigationService;
+      m_navigationService.Navigated += this.NavigationService_Navigated;
     }
 
     #endregion
@@ -67,6 +69,12 @@ namespace Xceed.Installer.UI
 
     protected void Page_Return( object sender, ReturnEventArgs<WizardContext> e )
     {
+      if( m_navigationService != null )
+      {
+        m_navigationService.Navigated -= this.NavigationService_Navigated;
+        m_navigationService = null;
+      }
+
       this.OnReturn( e );
       this.OnCompleted( new CompletedEventArgs( e.Result.Cancelled ) );
     }
