@@ -51,14 +51,15 @@ namespace Xceed.Installer.UI
       {
         // Start at the beginning.
         m_currentLauncher = new ConfigurationLauncher( this, m_installerContext );
+        m_currentLauncher.Completed += this.ConfigurationLauncher_Completed;
       }
       else
       {
         // Start at the installation progression.
         m_currentLauncher = new ProgressionLauncher( this, m_installerContext );
+        m_currentLauncher.Completed += this.ProgressionLauncher_Completed;
       }
 
-      m_currentLauncher.Completed += this.ConfigurationLauncher_Completed;
       contentFrame.Navigate( m_currentLauncher );
 
       this.Show();
