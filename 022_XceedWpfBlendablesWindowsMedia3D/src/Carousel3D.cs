@@ -579,12 +579,12 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
 
 		public Carousel3D()
 		{
-			// The layout starts at zero width and depth, the collapsed size; it is grown through
-			// the State callback or through ExpandedWidth and ExpandedDepth changes while
+			// The layout starts at the expanded size, matching the default State; it is resized
+			// through the State callback or through ExpandedWidth and ExpandedDepth changes while
 			// expanded.
 			_ellipseLayout = new EllipseLayout3D();
-			_ellipseLayout.Width = 0;
-			_ellipseLayout.Depth = 0;
+			_ellipseLayout.Width = this.ExpandedWidth;
+			_ellipseLayout.Depth = this.ExpandedDepth;
 
 			this.Layout = _ellipseLayout;
 		}
@@ -812,6 +812,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
 			if( this.State == Carousel3DState.Expanded )
 			{
 				// If we are in the expanded state, we can change the value without triggering an animation.
+				_ellipseLayout.BeginAnimation( EllipseLayout3D.DepthProperty, null );
 				_ellipseLayout.Depth = (double)e.NewValue;
 			}
 		}
@@ -821,6 +822,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
 			if( this.State == Carousel3DState.Expanded )
 			{
 				// If we are in the expanded state, we can change the value without triggering an animation.
+				_ellipseLayout.BeginAnimation( EllipseLayout3D.WidthProperty, null );
 				_ellipseLayout.Width = (double)e.NewValue;
 			}
 		}

@@ -37,8 +37,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         public event Carousel3DItemClickedEventHandler Carousel3DItemClicked;
 
         /// <summary>
-        /// The ellipse starts with zero width and depth and reaches ExpandedWidth and ExpandedDepth
-        /// through the State and Expanded size handlers.
+        /// The ellipse starts at ExpandedWidth and ExpandedDepth, matching the default State; the
+        /// State and Expanded size handlers resize it afterwards.
         /// </summary>
         public Carousel3D()
             : base()
@@ -48,8 +48,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 
             // We keep a reference to the EllipseLayout3D for quick access through code.
 
-            _ellipseLayout.Width = 0d;
-            _ellipseLayout.Depth = 0d;
+            _ellipseLayout.Width = this.ExpandedWidth;
+            _ellipseLayout.Depth = this.ExpandedDepth;
 
             Layout = _ellipseLayout;
             // The carousel is not yet in a visual tree during construction, so the search for its
@@ -1112,6 +1112,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         {
             if( State == Carousel3DState.Expanded )
             {
+                _ellipseLayout.BeginAnimation( EllipseLayout3D.DepthProperty, null );
                 _ellipseLayout.Depth = ( double )e.NewValue;
             }
         }
@@ -1120,6 +1121,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         {
             if( State == Carousel3DState.Expanded )
             {
+                _ellipseLayout.BeginAnimation( EllipseLayout3D.WidthProperty, null );
                 _ellipseLayout.Width = ( double )e.NewValue;
             }
         }
