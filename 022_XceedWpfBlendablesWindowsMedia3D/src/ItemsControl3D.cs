@@ -157,6 +157,9 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
           ( ( IItemVisual3DGenerator )e.OldValue ).RegenerationRequired -= new EventHandler( this.HandleItemModelGeneratorRegenerationRequired );
         }
 
+        if( this.ItemModelGenerator == null )
+          return;
+
         this.ItemModelGenerator.RegenerationRequired += new EventHandler( this.HandleItemModelGeneratorRegenerationRequired );
 
         if( _isInitialized )
@@ -292,6 +295,10 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
         // The method still runs while removed items remain with no visible items left, so the last
         // items can still animate out.
         if( _itemModelManager.VisibleItemCount == 0 && _itemModelManager.RemovedItemCount == 0 )
+          return;
+
+        // Without a layout there is nothing to place the items with.
+        if( this.Layout == null )
           return;
 
         // Any batch still counted as running is closed with its Completed event before the new

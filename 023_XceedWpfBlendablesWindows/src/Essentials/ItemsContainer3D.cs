@@ -573,6 +573,10 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       if( _itemModelManager.VisibleItemCount == 0 && _itemModelManager.RemovedItemCount == 0 )
         return;
 
+      // Without a layout there is nothing to place the items with.
+      if( _layout == null )
+        return;
+
       var visibleModels = new List<object>( _itemModelManager.VisibleItemCount );
       for( int i = 0; i < _itemModelManager.VisibleItemCount; i++ )
       {
