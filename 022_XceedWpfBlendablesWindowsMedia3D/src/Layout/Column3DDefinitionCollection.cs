@@ -129,8 +129,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		{
 			Column3DDefinition def = Definition3DBase.ValidateValue<Column3DDefinition>( value );
 
-			_definitions.Add( def );
 			def.OwnerLayout = this._ownerLayout;
+			_definitions.Add( def );
 			return ( _definitions.Count - 1 );
 		}
 
@@ -184,8 +184,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		public void CopyTo( Array array, int index )
 		{
-			int j = 0;
-			for( int i = index; i < _definitions.Count; i++, j++ )
+			int j = index;
+			for( int i = 0; i < _definitions.Count; i++, j++ )
 			{
 				array.SetValue( _definitions[ i ], j );
 			}

@@ -131,8 +131,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		public int Add( object value )
 		{
 			Layer3DDefinition fixedValue = Definition3DBase.ValidateValue<Layer3DDefinition>( value );
-			_definitions.Add( fixedValue );
 			fixedValue.OwnerLayout = OwnerLayout;
+			_definitions.Add( fixedValue );
 			return _definitions.Count - 1;
 		}
 

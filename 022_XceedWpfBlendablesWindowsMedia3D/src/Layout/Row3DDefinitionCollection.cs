@@ -129,12 +129,12 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
     public int Add( object value )
     {
-      // Validation happens first, so a rejected value never reaches the list; the row is stored
-      // before its owner is set, and the returned Count - 1 is the new row's index because Add
-      // appends.
+      // Validation happens first, so a rejected value never reaches the list; the owner is set
+      // before the row is stored, so a row owned by another grid throws and is not stored, and the
+      // returned Count - 1 is the new row's index because Add appends.
       Row3DDefinition validatedValue = Definition3DBase.ValidateValue< Row3DDefinition >( value );
-      _definitions.Add( validatedValue );
       validatedValue.OwnerLayout = _ownerLayout;
+      _definitions.Add( validatedValue );
       return _definitions.Count - 1;
     }
 
