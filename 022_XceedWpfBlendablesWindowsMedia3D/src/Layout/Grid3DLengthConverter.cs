@@ -50,9 +50,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 				// A plain number such as "2.5" becomes Pixel 2.5. Otherwise the text must
 				// contain '*'; every star is removed and the rest is parsed as a star value, so
-				// "3*" becomes 3 star. This double.TryParse overload uses the current culture's
-				// number format.
-				if( !double.TryParse( strValue, out val ) )
+				// "3*" becomes 3 star. Parsing uses the number format of the given culture.
+				if( !double.TryParse( strValue, NumberStyles.Float | NumberStyles.AllowThousands, culture, out val ) )
 				{
 					if( !strValue.Contains( "*" ) )
 					{
@@ -61,9 +60,15 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 					lengthType = Grid3DLengthType.Star;
 					strValue = strValue.Replace( "*", "" );
-					if( !double.TryParse( strValue, out val ) )
+					if( strValue.Trim().Length == 0 )
+						val = 1;
+					else if( !double.TryParse( strValue, NumberStyles.Float | NumberStyles.AllowThousands, culture, out val ) )
 						throw new ArgumentException( ExMsg.GetMessage( "InvalidGrid3DLengthFormat" ), "value" );
 				}
+			}
+			else
+			{
+				val = Convert.ToDouble( value, culture );
 			}
 
 			return new Grid3DLength( val, lengthType );
