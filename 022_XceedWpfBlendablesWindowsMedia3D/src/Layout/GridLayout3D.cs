@@ -25,11 +25,11 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		/// cell bounds are recalculated.
 		/// </summary>
 		public static readonly DependencyProperty DepthProperty =
-			DependencyProperty.Register( "Depth", typeof(double), typeof(GridLayout3D), new UIPropertyMetadata( 0.0 ) );
+			DependencyProperty.Register( "Depth", typeof(double), typeof(GridLayout3D), new UIPropertyMetadata( 0.0, ( d, e ) => ((GridLayout3D)d).InvalidateCellBounds() ) );
 		public static readonly DependencyProperty HeightProperty = 
-			DependencyProperty.Register( "Height", typeof(double), typeof(GridLayout3D), new UIPropertyMetadata( 0.0 ) );
+			DependencyProperty.Register( "Height", typeof(double), typeof(GridLayout3D), new UIPropertyMetadata( 0.0, ( d, e ) => ((GridLayout3D)d).InvalidateCellBounds() ) );
 		public static readonly DependencyProperty WidthProperty =
-			DependencyProperty.Register( "Width", typeof(double), typeof(GridLayout3D), new UIPropertyMetadata( 0.0 ) );
+			DependencyProperty.Register( "Width", typeof(double), typeof(GridLayout3D), new UIPropertyMetadata( 0.0, ( d, e ) => ((GridLayout3D)d).InvalidateCellBounds() ) );
 
 		/// <summary>
 		/// Attached to items: the zero-based column, row and layer of the item's starting cell;
