@@ -183,8 +183,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		public void CopyTo( Array array, int index )
 		{
-			int i = 0;
-			for( int j = index; j < _definitions.Count; j++ )
+			int i = index;
+			for( int j = 0; j < _definitions.Count; j++ )
 			{
 				array.SetValue( _definitions[ j ], i );
 				i++;
