@@ -105,16 +105,18 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
     {
       // A target equal to the last one accepted here is ignored, so repeated calls with the same
       // matrix do not reset the start point.
-      if( to == _previousMatrix )
+      if( _hasPreviousMatrix && to == _previousMatrix )
         return;
 
       _previousMatrix = to;
+      _hasPreviousMatrix = true;
 
       _to = to;
       _from = _currentValue;
       // Example: at clock progress 0.4 this stores 0.4, so a later tick at 0.7 yields a fraction
-      // of 0.3 for the new segment.
+      // of 0.3 / 0.6 = 0.5 for the new segment.
       _pastProgress = _clock.CurrentProgress.Value;
+      _progressMultiplier = _pastProgress < 1 ? 1.0 / ( 1.0 - _pastProgress ) : 1.0;
 
       _diffMatrix = GetDifferenceMatrix( _to, _from );
     }
@@ -183,10 +185,10 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
     }
 
 	/// <summary>
-	/// Last target accepted by SetNewToValue; being static, it is one value shared by every
-	/// instance of this class.
+	/// Last target accepted by SetNewToValue, kept per instance.
 	/// </summary>
-	private static Matrix3D _previousMatrix = Matrix3D.Identity;
+	private Matrix3D _previousMatrix = Matrix3D.Identity;
+	private bool _hasPreviousMatrix;
 
     /// <summary>
     /// Computes from plus difference times fraction for every element: with from OffsetX 0,
@@ -264,7 +266,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
       ApplyProgress( progress );
     }
     /// <summary>
-    /// Scales each tick's fraction; nothing in this class changes it from 1.0.
+    /// Scales each tick's fraction so a retargeted segment spans 0 to 1; it is 1.0 until
+    /// SetNewToValue runs.
     /// </summary>
     double _progressMultiplier = 1.0;
 
