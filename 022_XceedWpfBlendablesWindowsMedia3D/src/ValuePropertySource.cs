@@ -1,7 +1,7 @@
 /*
  * Lets a DependencyProperty and a value be configured once. ValuePropertySource then writes that
- * same value onto any model passed to it, converting it to the property's type with
- * Convert.ChangeType.
+ * same value onto any model passed to it; a value not already of the property's type is
+ * converted to it with Convert.ChangeType.
  */
 using System;
 using System.Windows;
@@ -60,9 +60,10 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
 
     internal override void SetPropertyValue( DependencyObject model, object sourceItem )
     {
-      // Property must be set first, and ChangeType throws when the value cannot be converted to
-      // PropertyType. sourceItem is not used, so every model gets the same value.
-      model.SetValue( this.Property, Convert.ChangeType( _value, this.Property.PropertyType ) );
+      // Property must be set first. A value of PropertyType is set as is; otherwise ChangeType
+      // throws when the value cannot be converted to PropertyType. sourceItem is not used, so
+      // every model gets the same value.
+      model.SetValue( this.Property, this.Property.PropertyType.IsInstanceOfType( _value ) ? _value : Convert.ChangeType( _value, this.Property.PropertyType ) );
     }
   }
 }
