@@ -94,7 +94,10 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
           Matrix3D.Identity :
           _topMostVisual3DAncestor.Transform.Value;
 
-      modelWorldMatrix.Append( hostTransformFromTopMostAncestor.Value );
+      modelWorldMatrix.Prepend( hostTransformFromTopMostAncestor.Value );
+
+      if( _camera == null )
+        return null;
 
       Point3D cameraPosition = _camera.Position;
       Vector3D cameraLookDirection = _camera.LookDirection;
@@ -130,11 +133,11 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
       //it avoids updating the device unnecessarily.
 
       bool listNeedsReparenting = false;
-      // Compares the input against the ascending, nearest-first array; the first mismatch is
-      // enough to build a new list.
+      // Compares the input against the ascending, nearest-first array read from its end; the first
+      // mismatch is enough to build a new list.
       for( int i = 0; i < numChildren; i++ )
       {
-        if( children[ i ] != sortedChildren[ i ] )
+        if( children[ i ] != sortedChildren[ numChildren - 1 - i ] )
         {
           listNeedsReparenting = true;
           break;
