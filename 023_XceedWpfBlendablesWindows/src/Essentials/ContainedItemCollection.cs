@@ -161,7 +161,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       if( this.CollectionChanged != null )
       {
         // The Replace args carry no index, only the old item and the new item.
-        NotifyCollectionChangedEventArgs eventArgs = new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Replace, oldItem, newItem );
+        NotifyCollectionChangedEventArgs eventArgs = new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Replace, newItem, oldItem );
         this.CollectionChanged( this, eventArgs );
       }
     }
