@@ -368,7 +368,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     }
     /// <summary>
     /// Same walk as GetElementFromPoint but returns the data item. The TreeViewItem test comes
-    /// first, so tree items give their Header even when the generator also knows them.
+    /// first, so tree items give their Header even when the generator also knows them, unless the
+    /// item is the TreeViewItem itself.
     /// </summary>
     private static object GetObjectFromPoint( ItemsControl box, Point point )
     {
@@ -383,7 +384,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         object tobj = box.ItemContainerGenerator.ItemFromContainer( element );
 
         TreeViewItem tvi = element as TreeViewItem;
-        if( tvi != null )
+        if( ( tvi != null ) && !ReferenceEquals( tobj, tvi ) )
         {
           return tvi.Header;
         }
@@ -695,7 +696,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
           {
             XmlElement elementDrop = GetObjectFromPoint( myItemsControl, e.GetPosition( myItemsControl ) ) as XmlElement;
             XmlDataProvider xmlDataProvider = myItemsControl.DataContext as XmlDataProvider;
-            if( xmlDataProvider != null )
+            if( ( xmlDataProvider != null ) && ( _remoteElement != null ) )
             {
               #region Drag and Drop
 
@@ -792,6 +793,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         RemoveDragOverlayElement();
       }
       _remoteElement = null;
+      _remoteElementCC = null;
       _overlayElement = null;
       _uiElement = null;
       _isDown = false;
@@ -821,8 +823,16 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       {
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
-        doc.LoadXml( metadata );
-        _remoteElement = doc.DocumentElement;
+        try
+        {
+          doc.LoadXml( metadata );
+          _remoteElement = doc.DocumentElement;
+        }
+        catch( XmlException )
+        {
+          _remoteElement = null;
+        }
+        _remoteElementCC = _remoteElement;
         cc.Content = _remoteElement;
       }
       else
@@ -832,9 +842,10 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         {
           object obj = e.Data.GetData( _myFormat2.Name );
 
-          // A ListBoxItem is rebuilt twice from its XAML, giving separate instances for the
-          // preview and for insertion, so neither is the container still held by the source list.
-          if( obj.GetType().Name == "ListBoxItem" )
+          // A ListBoxItem or TreeViewItem is rebuilt twice from its XAML, giving separate instances
+          // for the preview and for insertion, so neither is the container still held by the
+          // source list.
+          if( ( obj.GetType().Name == "ListBoxItem" ) || ( obj is TreeViewItem ) )
           {
             #region ListBoxItem
 
