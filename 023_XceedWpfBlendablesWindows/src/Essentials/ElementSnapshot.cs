@@ -112,6 +112,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 			}
 
 			// These watches are on this control's own Width and Height, not on the element's.
+			DependencyPropertyDescriptor.FromProperty( WidthProperty, typeof( FrameworkElement ) ).RemoveValueChanged( instance, instance.OnElementSizeChanged );
+			DependencyPropertyDescriptor.FromProperty( HeightProperty, typeof( FrameworkElement ) ).RemoveValueChanged( instance, instance.OnElementSizeChanged );
 			DependencyPropertyDescriptor.FromProperty( WidthProperty, typeof( FrameworkElement ) ).AddValueChanged( instance, instance.OnElementSizeChanged );
 			DependencyPropertyDescriptor.FromProperty( HeightProperty, typeof( FrameworkElement ) ).AddValueChanged( instance, instance.OnElementSizeChanged );
 		}
@@ -243,6 +245,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 			{
 				if( _dispatcherTimer != null )
 				{
+					_dispatcherTimer.Stop();
 					_dispatcherTimer.Tick -= this.DispatcherTimer_Tick;
 					_dispatcherTimer = null;
 				}
@@ -303,6 +306,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 		/// </summary>
 		public void CacheSnapshot()
 		{
+			if( this.Element == null )
+				return;
 			this.InvalidateContainedVisual();
 			if( !this.TakeSnapshot() )
 				return;
@@ -378,10 +383,10 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 			}
 
 			// A missing bitmap is retaken here; while _size is still zero nothing is drawn.
-			if( _bmp == null && !this.TakeSnapshot() )
+			if( this.Element == null )
 				return;
 
-			if( this.Element == null )
+			if( _bmp == null && !this.TakeSnapshot() )
 				return;
 
 			Point offset = this.GetLeftTopPoint();
