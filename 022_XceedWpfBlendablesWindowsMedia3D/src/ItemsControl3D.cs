@@ -229,6 +229,13 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
             this.AddItemModels( _items );
           }
         }
+        else
+        {
+          // Items makes a new empty collection on its next read; no change is left to synchronize.
+          _items = null;
+          _collectionChangeHelper = null;
+          _itemsNeedSynch = false;
+        }
 
         if( isInitialized )
         {

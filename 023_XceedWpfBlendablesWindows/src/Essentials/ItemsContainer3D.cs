@@ -423,6 +423,9 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       if( e.OldValue != null )
         ( ( IItemModelGenerator )e.OldValue ).RegenerationRequired -= this.HandleItemModelGeneratorRegenerationRequired;
 
+      if( this.ItemModelGenerator == null )
+        return;
+
       this.ItemModelGenerator.RegenerationRequired += this.HandleItemModelGeneratorRegenerationRequired;
 
       if( _itemModelManager.ActiveItemCount == 0 )
@@ -471,6 +474,13 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         // them through AttemptModelGeneration.
         if( this.ItemModelGenerator != null )
           AddItemModels( _items );
+      }
+      else
+      {
+        // Items makes a new empty collection on its next read; no change is left to synchronize.
+        _items = null;
+        _collectionChangeHelper = null;
+        _itemsNeedSynch = false;
       }
 
       if( isInitialized )
@@ -781,7 +791,11 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         this._layoutIndicatorsModel = this._layout.GetLayoutIndicators();
 
         if( this._layoutIndicatorsModel != null )
+        {
+          _childrenChangedBySelf = true;
           this.Children.Add( this._layoutIndicatorsModel );
+          _childrenChangedBySelf = false;
+        }
       }
     }
 
