@@ -25,7 +25,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials {
 		/// moment.
 		/// </summary>
 		public object GetItemModel( object item ) {
-			return Model3D.CloneCurrentValue();
+			Model3D model = Model3D;
+			return ( model == null ) ? null : model.CloneCurrentValue();
 		}
 
 		public event System.EventHandler RegenerationRequired;
