@@ -37,7 +37,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials {
 			// Anything System.Convert cannot turn into a double yields UnsetValue, so the binding
 			// uses its fallback instead of throwing.
 			try {
-				nValue = System.Convert.ToDouble( value );
+				nValue = System.Convert.ToDouble( value, culture );
 			} catch {
 				return DependencyProperty.UnsetValue;
 			}
