@@ -45,6 +45,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
       DependencyProperty.RegisterAttached( "IgnoreHit", typeof( bool ), typeof( HitManager3D ), new PropertyMetadata( false ) );
 
     readonly Viewport3D _managedViewport;
+    readonly FrameworkElement _eventSource;
     /// <summary>
     /// Scratch state for one hit test, cleared by HitTestPoint: the nearest interactive so far and
     /// the nearest ray hit of any kind so far.
@@ -77,6 +78,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
     private HitManager3D( Viewport3D viewport3D, FrameworkElement eventSource )
     {
       _managedViewport = viewport3D;
+      _eventSource = ( eventSource != null ) ? eventSource : viewport3D;
       if( eventSource == null )
       {
         _managedViewport.MouseLeftButtonDown += EventSourceMouseLeftButtonDown;
@@ -97,7 +99,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
       }
     }
 
-    public static void SetIgnoreHit( UIElement element, bool value )
+    public static void SetIgnoreHit( DependencyObject element, bool value )
     {
       if( element == null )
       {
@@ -132,7 +134,22 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D
 
     public static void UnregisterViewport3D( Viewport3D viewport3D )
     {
+      HitManager3D hitManager;
+      if( _activeHitManagers.TryGetValue( viewport3D, out hitManager ) )
+      {
+        hitManager.DetachHandlers();
+      }
       _activeHitManagers.Remove( viewport3D );
+    }
+
+    private void DetachHandlers()
+    {
+      _eventSource.MouseLeftButtonDown -= EventSourceMouseLeftButtonDown;
+      _eventSource.MouseLeftButtonUp -= EventSourceMouseLeftButtonUp;
+      _eventSource.MouseRightButtonDown -= EventSourceMouseRightButtonDown;
+      _eventSource.MouseRightButtonUp -= EventSourceMouseRightButtonUp;
+      _eventSource.MouseMove -= EventSourceMouseMove;
+      _eventSource.Drop -= EventSourceDrop;
     }
 
     public static void RegisterInteractive3D( Interactive3D interactive )
