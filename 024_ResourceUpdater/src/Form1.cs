@@ -587,6 +587,7 @@ namespace ResourceUpdater
 			this.txtConversionStatus.Clear();
 			this.pnlProduct.Controls.Clear();
 			this.pnlNewVersion.Controls.Clear();
+			this.pnlChkbox.Controls.Clear();
 			// pnlProduct is anchored top and bottom, so its height is the space taken by the
 			// previous rows. Subtracting it from the form and from pnlProducts shrinks the layout
 			// back to the empty list before rows are added again.
