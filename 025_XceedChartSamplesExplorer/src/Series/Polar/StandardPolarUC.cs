@@ -431,7 +431,7 @@ namespace Xceed.Chart.Samples.Explorer.Series.Polar
 			m_Polar.Markers.Width			= 2f;
 			m_Polar.Markers.Height			= 2f;
 
-			m_Polar.Angles.Add( 6.0 );
+			m_Polar.Angles.Add( 0.0 );
 			m_Polar.Angles.Add( 45.0 );
 			m_Polar.Angles.Add( 90.0 );
 			m_Polar.Angles.Add( 135.0 );
@@ -454,7 +454,7 @@ namespace Xceed.Chart.Samples.Explorer.Series.Polar
       this.DataLabelsFormatCombo.SelectedIndex = 0;
 			// Setting Value in code does not raise the Scroll event, so this only positions the
 			// thumb. The marker size stays as set above until the user scrolls.
-			this.MarkerSizeScroll.Value = (int) m_Polar.Markers.Width;
+			this.MarkerSizeScroll.Value = (int) ( m_Polar.Markers.Width * 20.0f );
 
 			this.AxisRoundToTickCheck.Checked	= true;
       this.AutoDepthCheck.Checked = true;
