@@ -527,7 +527,10 @@ To add a new watermark click on the ""Add"" button and select an image file (bmp
 			OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "*.BMP;*.PNG;*.JPG;*.GIF; *.TGA|*.BMP;*.PNG;*.JPG;*.GIF;*.TGA|All files (*.*)|*.*";
 			if ( dlg.ShowDialog() != DialogResult.OK )
+			{
+				dlg.Dispose();
 				return;
+			}
 
 			// A new watermark must be added to the chart and to the list box together to keep
 			// their indices aligned.
@@ -535,6 +538,7 @@ To add a new watermark click on the ""Add"" button and select an image file (bmp
 			wm.FillEffect.SetImage( dlg.FileName );
             m_ChartControl.Watermarks.Add( wm );
 			this.WatermarksListBox.Items.Add( dlg.FileName );
+			dlg.Dispose();
 			// Setting the selection raises SelectedIndexChanged, which already refreshes the
 			// controls; the explicit call that follows repeats the update.
 			this.WatermarksListBox.SelectedIndex = this.WatermarksListBox.Items.Count-1;
@@ -551,12 +555,13 @@ To add a new watermark click on the ""Add"" button and select an image file (bmp
 			// step.
 			m_ChartControl.Watermarks.RemoveAt( index );
 			this.WatermarksListBox.Items.RemoveAt( index );
-			// Aims to select the previous item. It is only applied when it falls below zero and
-			// items remain, in which case the first item is chosen.
+			// Selects the previous item while items remain; when it falls below zero the first
+			// item is chosen.
 			index--;
-			if ( index < 0 && this.WatermarksListBox.Items.Count != 0 )
-			{
+			if ( index < 0 )
 				index = 0;
+			if ( this.WatermarksListBox.Items.Count != 0 )
+			{
 				this.WatermarksListBox.SelectedIndex = index;
 			}
 			else
@@ -583,9 +588,9 @@ To add a new watermark click on the ""Add"" button and select an image file (bmp
 		private void UseCustomDimensionsCheckBox_CheckedChanged(object sender, System.EventArgs e)
 		{
 			// Width and height sliders are only usable while custom dimensions is checked.
+			UpdateWatermarkFromControls();
 			this.WidthScrollBar.Enabled = UseCustomDimensionsCheckBox.Checked;
 			this.HeightScrollBar.Enabled = UseCustomDimensionsCheckBox.Checked;
-			UpdateWatermarkFromControls();
 		}
 
 		private void WidthScrollBar_Scroll(object sender, System.Windows.Forms.ScrollEventArgs e)
