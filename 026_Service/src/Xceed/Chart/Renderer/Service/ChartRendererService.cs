@@ -2,6 +2,7 @@ using System;
 using System.ServiceProcess;
 using Xceed.Chart.Server.Service;
 using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
 
 namespace Xceed.Chart.Renderer.Service
@@ -78,11 +79,13 @@ namespace Xceed.Chart.Renderer.Service
 				if (m_HttpChannel == null)
 				{
 					m_HttpChannel = new HttpChannel( m_Manager.Port );
+					ChannelServices.RegisterChannel( m_HttpChannel );
 					RemotingConfiguration.RegisterWellKnownServiceType( typeof( ChartRendererServiceManagerRC ), "ChartRendererServiceManagerRC", WellKnownObjectMode.Singleton );					
 				}
 			}
 			catch( Exception )
 			{
+				throw;
 			}
 
 		}
