@@ -2,7 +2,7 @@ namespace Xceed.Grid.Samples
 {
   public class MainEntry
   {
-    [System.MTAThread]
+    [System.STAThread]
     [System.LoaderOptimizationAttribute (System.LoaderOptimization.SingleDomain)]
     private static void Main ()
     {
