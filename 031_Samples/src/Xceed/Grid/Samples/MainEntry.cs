@@ -7,7 +7,7 @@ namespace Xceed.Grid.Samples
     public class MainEntry
     {
         [System.LoaderOptimizationAttribute( System.LoaderOptimization.SingleDomain )]
-        [System.MTAThreadAttribute()]
+        [System.STAThreadAttribute()]
         private static void Main()
         {
             // The licence key is assigned before the demo starts, so no grid component is created
