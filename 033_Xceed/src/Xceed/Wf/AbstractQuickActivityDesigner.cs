@@ -187,7 +187,10 @@ namespace Xceed.Wf
           ActivityDesignerPaint.GetRoundedRectanglePath( backgroundRect, this.m_radius );
 
       e.Graphics.FillPath( brush, path );
-      e.Graphics.DrawPath( new System.Drawing.Pen( this.BorderColor ), path );
+      using( System.Drawing.Pen pen = new System.Drawing.Pen( this.BorderColor ) )
+        e.Graphics.DrawPath( pen, path );
+      brush.Dispose();
+      path.Dispose();
 
       // A clone is used because GenericTypographic is shared, and the alignment changes below
       // would otherwise leak into other drawing code.
@@ -210,11 +213,12 @@ namespace Xceed.Wf
             y + height - ( this.m_offset + ( textHeight * 2 ) ),
             XCEEDSize.Width, textHeight );
 
-        e.Graphics.DrawString(
-          AbstractQuickActivityDesigner.XCEED_MESSAGE,
-          e.AmbientTheme.BoldFont,
-          new SolidBrush( this.XCEED_MESSAGE_COLOR ),
-          XCEEDrectangle, format );
+        using( SolidBrush textBrush = new SolidBrush( this.XCEED_MESSAGE_COLOR ) )
+          e.Graphics.DrawString(
+            AbstractQuickActivityDesigner.XCEED_MESSAGE,
+            e.AmbientTheme.BoldFont,
+            textBrush,
+            XCEEDrectangle, format );
       }
 
       //Display the Function Type.     
@@ -229,11 +233,12 @@ namespace Xceed.Wf
             y + height - ( this.m_offset + textHeight ),
             functionSize.Width, textHeight );
 
-        e.Graphics.DrawString(
-          this.FunctionMessage,
-          e.AmbientTheme.BoldFont,
-          new SolidBrush( this.FunctionMessageColor ),
-          functionNameRectangle, format );
+        using( SolidBrush textBrush = new SolidBrush( this.FunctionMessageColor ) )
+          e.Graphics.DrawString(
+            this.FunctionMessage,
+            e.AmbientTheme.BoldFont,
+            textBrush,
+            functionNameRectangle, format );
       }
 
       //Display the product and function separator.
@@ -254,11 +259,12 @@ namespace Xceed.Wf
             textHeight );
 
         format.Alignment = StringAlignment.Center;
-        e.Graphics.DrawString(
-            AbstractQuickActivityDesigner.PRODUCT_FUNCTION_SEPARATOR,
-            e.AmbientTheme.BoldFont,
-            new SolidBrush( this.ProductMessageColor ),
-            productNameRectangle, format );
+        using( SolidBrush textBrush = new SolidBrush( this.ProductMessageColor ) )
+          e.Graphics.DrawString(
+              AbstractQuickActivityDesigner.PRODUCT_FUNCTION_SEPARATOR,
+              e.AmbientTheme.BoldFont,
+              textBrush,
+              productNameRectangle, format );
 
         // Restored so that the product name below is drawn right-aligned again, ending just before
         // the separator.
@@ -284,13 +290,15 @@ namespace Xceed.Wf
                       functionSize.Width + this.m_offset ),
             textHeight );
 
-        e.Graphics.DrawString(
-            this.ProductMessage,
-            e.AmbientTheme.BoldFont,
-            new SolidBrush( this.ProductMessageColor ),
-            productNameRectangle, format );
+        using( SolidBrush textBrush = new SolidBrush( this.ProductMessageColor ) )
+          e.Graphics.DrawString(
+              this.ProductMessage,
+              e.AmbientTheme.BoldFont,
+              textBrush,
+              productNameRectangle, format );
       }
 
+      format.Dispose();
 
       if( !string.IsNullOrEmpty( this.Text ) )
       {
