@@ -829,6 +829,7 @@ namespace Xceed.Wf.Ftp
       }
       catch
       {
+        throw;
       }
 
       // Runs the base activity's execution.
