@@ -38,7 +38,7 @@ namespace Xceed.Wf.Ftp
           baseErrors.Add( ValidationError.GetNotSetValidationError( AbstractFtpQuickActivity.HostnameProperty.Name ) );
         }
 
-        // An empty user name is reported as not set, unless the user name is bound.
+        // An empty user name is reported as a warning that an anonymous connection will be used, unless the user name is bound.
         if( string.IsNullOrEmpty( activity.Username ) && ( usernameBind == null ) )
         {
           string propertyName = AbstractFtpQuickActivity.UsernameProperty.Name;
@@ -46,7 +46,7 @@ namespace Xceed.Wf.Ftp
           propertyInformationMsgBuilder.Append( "Property " );
           propertyInformationMsgBuilder.Append( propertyName );
           propertyInformationMsgBuilder.Append( " wasn't set or bound, anonymous connection will be used" );
-          baseErrors.Add( ValidationError.GetNotSetValidationError( AbstractFtpQuickActivity.UsernameProperty.Name ) );
+          baseErrors.Add( new ValidationError( propertyInformationMsgBuilder.ToString(), 1, true, propertyName ) );
         }
         // Any failure while resolving the proxy settings is reported as a missing proxy
         // configuration rather than stopping validation.
@@ -96,7 +96,7 @@ namespace Xceed.Wf.Ftp
 
             // Valid ports range from 0 to 65535. The error uses number 1 and is raised as an
             // error, not a warning.
-            if( proxyClientConfiguration.Port < 0 || proxyClientConfiguration.Port > 65535 )
+            if( proxyClientConfiguration != null && ( proxyClientConfiguration.Port < 0 || proxyClientConfiguration.Port > 65535 ) )
             {
               var errorMessageBuilder = new StringBuilder();
               string propertyName = AbstractFtpQuickActivity.ProxyClientConfigurationProperty.Name;
