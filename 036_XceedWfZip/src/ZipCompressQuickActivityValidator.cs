@@ -64,7 +64,7 @@ namespace Xceed.Wf.Zip
               {
                 try
                 {
-                  sourceModulePath = ( string )sfxConfigurationBinding.GetRuntimeValue( zipCompressQuickActivity );
+                  sourceModulePath = ( ( Sfx.SfxConfiguration )sfxConfigurationBinding.GetRuntimeValue( zipCompressQuickActivity ) ).SourceModulePath;
                 }
                 catch( Exception )
                 {
