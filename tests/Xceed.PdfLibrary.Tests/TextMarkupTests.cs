@@ -27,4 +27,17 @@ public class TextMarkupTests
       Assert.Contains( "highlighted", markup.MarkedText );
     }
   }
+
+  [Fact]
+  public void FindTextRestartsInsideAPartialMatch()
+  {
+    Licenser.Unlock();
+    using( var doc = PdfDocument.Create( new MemoryStream() ) )
+    {
+      var page = doc.Pages[ 0 ];
+      page.AddText( "Order 1123 and 11120", new Point( 50, 50 ) );
+      Assert.Single( page.FindText( new TextSearchOptions( "123" ) ) );
+      Assert.Single( page.FindText( new TextSearchOptions( "1120" ) ) );
+    }
+  }
 }
