@@ -58,5 +58,17 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
       Assert.Equal( 0, sheet.Hyperlinks.Count );
       Assert.False( cell.IsHyperlinkBound() );
     }
+
+    [Fact]
+    public void ReplaceContent_NumberInsideText_ReplacesTheText()
+    {
+      var sheet = CreateSheet( new Workbook() );
+      sheet.Cells[ "A1" ].Value = "Room 1";
+
+      int count = HelperFunctions.ReplaceContent( 1d, 2d, new[] { sheet.Cells[ "A1" ] } );
+
+      Assert.Equal( 1, count );
+      Assert.Equal( "Room 2", sheet.Cells[ "A1" ].Value );
+    }
   }
 }

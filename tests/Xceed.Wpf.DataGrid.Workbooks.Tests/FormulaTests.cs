@@ -77,5 +77,24 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
       Assert.Equal( "=A9+1", engine.UpdateFormula( "=A7+1", 5, 2, 0, 0 ) );
       Assert.Equal( "=#REF!+B2", engine.UpdateFormula( "=A1+C2", 0, 0, 0, -1 ) );
     }
+
+    [Fact]
+    public void TableColumn_ArgumentTakesTheLastDataRow_ButNotTheTotalsRow()
+    {
+      var workbook = new Workbook();
+      var sheet = CreateSheet( workbook, "Sheet1" );
+      sheet.Cells[ "A1" ].Value = "Qty";
+      var column = sheet.Tables.Add( "Stock", "A1", "A4" ).Columns[ "Qty" ];
+      sheet.Cells[ "A2" ].Value = 1d;
+      sheet.Cells[ "A3" ].Value = 2d;
+      sheet.Cells[ "A4" ].Value = 4d;
+      var engine = new FormulaEngine( workbook );
+
+      Assert.Equal( 7d, engine.Evaluate( sheet, "=SUM(Stock[Qty])" ) );
+
+      column.TotalRowLabel = "Total";
+
+      Assert.Equal( 3d, engine.Evaluate( sheet, "=SUM(Stock[Qty])" ) );
+    }
   }
 }

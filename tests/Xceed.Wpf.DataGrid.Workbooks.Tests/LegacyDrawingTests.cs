@@ -42,5 +42,27 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
       Assert.False( readBack.Protection.Locked );
       Assert.True( readBack.Protection.LockText );
     }
+
+    [Fact]
+    public void Read_ShapesWithoutFillOrWithAHexFill_SetsTheHexColour()
+    {
+      var sheet = new Worksheet( new Workbook(), "Sheet1", 1, WorksheetVisibility.Visible );
+      var plain = new Note( sheet.Cells[ "A1" ] );
+      var yellow = new Note( sheet.Cells[ "B1" ] );
+      var drawing = new LegacyDrawing( sheet );
+      drawing.Add( plain, "_x0000_s" );
+      drawing.Add( yellow, "_x0000_s" );
+      string vml = "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\">"
+        + "<v:shape><x:ClientData ObjectType=\"Note\"><x:Anchor>1,15,0,2,3,15,4,16</x:Anchor><x:Row>0</x:Row><x:Column>0</x:Column></x:ClientData></v:shape>"
+        + "<v:shape fillcolor=\"#ffffe1\"><x:ClientData ObjectType=\"Note\"><x:Anchor>2,15,0,2,4,15,4,16</x:Anchor><x:Row>0</x:Row><x:Column>1</x:Column></x:ClientData></v:shape></xml>";
+
+      using( var reader = XmlReader.Create( new StringReader( vml ) ) )
+      {
+        drawing.Read( reader );
+      }
+
+      Assert.Null( plain.BackgroundColor );
+      Assert.Equal( unchecked( (int)0xFFFFFFE1 ), yellow.BackgroundColor.Value.ToArgb() );
+    }
   }
 }

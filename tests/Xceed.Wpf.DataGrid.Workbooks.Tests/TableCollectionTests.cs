@@ -36,5 +36,17 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
       Assert.Throws<InvalidDataException>( () => sheet.Tables.Remove( table ) );
       Assert.Equal( "Table1", sheet.Tables.Add( "A1", "A3" ).Name );
     }
+
+    [Fact]
+    public void Remove_WithOtherCase_KeepsIndexesInStep()
+    {
+      var sheet = new Worksheet( new Workbook(), "Sheet1", 1, WorksheetVisibility.Visible );
+      sheet.Tables.Add( "Sales", "A1", "A3" );
+      var costs = sheet.Tables.Add( "Costs", "C1", "C3" );
+
+      sheet.Tables.Remove( "SALES" );
+
+      Assert.Same( costs, sheet.Tables[ 0 ] );
+    }
   }
 }

@@ -79,5 +79,18 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
       Assert.Contains( "ref=\"A1:A3\" totalsRowCount=\"1\"", tableXml );
       Assert.Contains( "<autoFilter ref=\"A1:A2\"", tableXml );
     }
+
+    [Fact]
+    public void Save_OfEqualColumnsWithAGap_WritesOneRunForEach()
+    {
+      m_sheet.Columns[ 0 ].Width = 20d;
+      m_sheet.Columns[ 2 ].Width = 20d;
+      m_workbook.Save();
+
+      string sheetXml = ReadPart( "/xl/worksheets/sheet1.xml" );
+
+      Assert.Contains( "<col min=\"1\" max=\"1\"", sheetXml );
+      Assert.Contains( "<col min=\"3\" max=\"3\"", sheetXml );
+    }
   }
 }
