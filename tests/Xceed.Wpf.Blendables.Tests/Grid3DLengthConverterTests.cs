@@ -32,6 +32,33 @@ namespace Xceed.Wpf.Blendables.Tests
     }
 
     [Fact]
+    public void LoneStarIsOneStarShare()
+    {
+      Grid3DLength length = Convert( "*" );
+
+      Assert.Equal( Grid3DLengthType.Star, length.LengthType );
+      Assert.Equal( 1d, length.Value );
+    }
+
+    [Fact]
+    public void NumberIsReadInTheGivenCulture()
+    {
+      Grid3DLength length = ( Grid3DLength )new Grid3DLengthConverter().ConvertFrom( null, new CultureInfo( "de-DE" ), "2,5" );
+
+      Assert.Equal( Grid3DLengthType.Pixel, length.LengthType );
+      Assert.Equal( 2.5d, length.Value );
+    }
+
+    [Fact]
+    public void NumericValueIsFixedLength()
+    {
+      Grid3DLength length = ( Grid3DLength )new Grid3DLengthConverter().ConvertFrom( null, CultureInfo.InvariantCulture, 4 );
+
+      Assert.Equal( Grid3DLengthType.Pixel, length.LengthType );
+      Assert.Equal( 4d, length.Value );
+    }
+
+    [Fact]
     public void TextThatIsNoLengthIsRefused()
     {
       ArgumentException e = Assert.Throws<ArgumentException>( () => Convert( "wide" ) );
