@@ -174,4 +174,22 @@ public class CreateJobTests
       }
     }
   }
+
+  [Fact]
+  public void SymbolFontTextIsMeasuredSavedAndReloaded()
+  {
+    Licenser.Unlock();
+    var stream = new MemoryStream();
+    using( var doc = PdfDocument.Create( stream ) )
+    {
+      // Codes 97 and 98 are alpha and beta in the Symbol font's own encoding.
+      Font symbol = doc.Fonts.GetStandardFont( StandardFontType.Symbol );
+      doc.Pages[ 0 ].AddText( "ab", new Point( 50, 50 ), TextStyle.WithFont( symbol, 12 ) );
+      doc.Save();
+    }
+    using( var loaded = PdfDocument.Load( new MemoryStream( stream.ToArray() ) ) )
+    {
+      Assert.Contains( "ab", loaded.Pages[ 0 ].Text );
+    }
+  }
 }
