@@ -90,9 +90,8 @@ public class ParsingTests
 
   // A one-page document whose text is "Hand made", with a classic cross-reference table in two
   // subsections or with a cross-reference stream.
-  internal static byte[] HandMadePdf( bool useXRefStream, string trailerExtra = "" )
+  internal static byte[] HandMadePdf( bool useXRefStream, string trailerExtra = "", string content = "BT /F1 12 Tf 50 700 Td (Hand made) Tj ET" )
   {
-    string content = "BT /F1 12 Tf 50 700 Td (Hand made) Tj ET";
     string[] objects =
     {
       "<< /Type /Catalog /Pages 2 0 R >>",
@@ -144,6 +143,15 @@ public class ParsingTests
       Assert.Equal( 1, doc.Pages.Count );
       Assert.Contains( "Hand made", doc.Pages[ 0 ].Text );
     }
+  }
+
+  [Fact]
+  public void LineAfterClosedSubpathStartsANewSubpath()
+  {
+    Licenser.Unlock();
+    // After h, the l starts a new subpath at the closed triangle's start point.
+    using( var doc = PdfDocument.Load( new MemoryStream( HandMadePdf( false, "", "10 10 m 100 10 l 100 100 l h 150 150 l S" ) ) ) )
+      Assert.Single( doc.Pages[ 0 ].Paths );
   }
 
   [Fact]
