@@ -210,9 +210,9 @@ namespace Xceed.Wpf.Blendables.Windows.Futures
       // Emitters register for this event on their own elements with handledEventsToo set. They
       // start a new emission chain only when they are not already emitting, so raising the event
       // on every child does not double a running emitter.
-      foreach( UIElement orphan in this.Children )
+      foreach( UIElement child in this.Children )
       {
-        orphan.RaiseEvent( new RoutedEventArgs( ParticleEmitter.EmitParticlesEvent, orphan ) );
+        child.RaiseEvent( new RoutedEventArgs( ParticleEmitter.EmitParticlesEvent, child ) );
       }
     }
 
@@ -266,22 +266,22 @@ namespace Xceed.Wpf.Blendables.Windows.Futures
     /// </summary>
     protected override Size ArrangeOverride( Size arrangeSize )
     {
-      foreach( UIElement orphan in this.Children )
+      foreach( UIElement child in this.Children )
       {
-        bool emitParticles = ( bool )orphan.GetValue( ParticleCanvas.EmitParticlesProperty );
-        ParticleEmitter emitter = orphan.GetValue( ParticleCanvas.EmitterProperty ) as ParticleEmitter;
+        bool emitParticles = ( bool )child.GetValue( ParticleCanvas.EmitParticlesProperty );
+        ParticleEmitter emitter = child.GetValue( ParticleCanvas.EmitterProperty ) as ParticleEmitter;
 
         if( emitParticles )
         {
           if( emitter == null )
           {
-            emitter = this.AddEmitterForElement( orphan );
+            emitter = this.AddEmitterForElement( child );
           }
           emitter.InvalidateEmissionPoint();
         }
         else if( emitter != null )
         {
-          this.RemoveEmitterForElement( orphan, emitter );
+          this.RemoveEmitterForElement( child, emitter );
         }
       }
 
