@@ -1081,9 +1081,9 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
                 {
                     // Priority order alternates sides: index 0 gives 0, 1 gives +δ, 2 gives −δ, 3
                     // gives +2δ and 4 gives −2δ. With δ = 30, index 4 lands at −60 degrees.
-                    int chronologique = newIndex % 2 == 0 ? -1 : 1;
-                    int pid = ( chronologique == 1 ? newIndex + 1 : newIndex ) / 2;
-                    angle = MathUtils.DegreesToRadians( FrontLoadLayoutItemDeltaAngle ) * chronologique * pid;
+                    int side = newIndex % 2 == 0 ? -1 : 1;
+                    int stepCount = ( side == 1 ? newIndex + 1 : newIndex ) / 2;
+                    angle = MathUtils.DegreesToRadians( FrontLoadLayoutItemDeltaAngle ) * side * stepCount;
                 }
                 else
                 {
