@@ -900,14 +900,11 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
         /// </summary>
         protected override ModelVisual3D GetContainerModelVisual3D()
         {
-            ModelVisual3D modelVisual3D;
-
             Interactive3D interactive3D = new Interactive3D();
 
             interactive3D.Click += new ClickEventHandler( HandleCarouselItemClick );
-            modelVisual3D = interactive3D;
 
-            return modelVisual3D;
+            return interactive3D;
         }
 
         protected override void OnItemModelsGenerated()
