@@ -365,7 +365,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
                 // Even spacing divides the full circle by the count, so 4 models give π/2 per
                 // step. With zero models this gives infinity, but the loop never runs and an empty
                 // list comes back.
-                deltaAngle = ( 2.0 * Math.PI ) / ( double )models.Count;
+                deltaAngle = ( 2.0 * Math.PI ) / models.Count;
             }
             else
             {
