@@ -204,7 +204,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 				transformGroup.Children.Add( sc3d );
 				RotateTransform3D rty3d = new RotateTransform3D()
 				{
-					Rotation = new AxisAngleRotation3D( new Vector3D( 0, 1, 0 ), Canvas3D.GetRotation( model ) )
+					Rotation = new AxisAngleRotation3D( _positiveYAxis, Canvas3D.GetRotation( model ) )
 				};
 				transformGroup.Children.Add( rty3d );
 
@@ -212,7 +212,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 				// model's already turned X axis.
 				RotateTransform3D rtx3d = new RotateTransform3D()
 				{
-					Rotation = new AxisAngleRotation3D( new Vector3D( 1, 0, 0 ), Canvas3D.GetTilt( model ) ),
+					Rotation = new AxisAngleRotation3D( _positiveXAxis, Canvas3D.GetTilt( model ) ),
 				};
 				transformGroup.Children.Add( rtx3d );
 

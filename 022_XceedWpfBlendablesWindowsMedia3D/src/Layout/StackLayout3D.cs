@@ -23,7 +23,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
     /// </summary>
     public static readonly DependencyProperty StackDirectionProperty =
         DependencyProperty.Register( "StackDirection", typeof( Vector3D ), typeof( StackLayout3D ),
-                                    new UIPropertyMetadata( new Vector3D( 0, 1, 0 )) );
+                                    new UIPropertyMetadata( _positiveYAxis) );
 
     /// <summary>
     /// With no metadata, the default is 0, so items touch each other.
