@@ -100,7 +100,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
       return new StackLayout3D();
     }
 
-    private void CalculateStackSize( IList models, List< Rect3D > _bounds, ref Rect3D _totalStackSize, ref Rect3D _model3DRect )
+    private void CalculateStackSize( IList models, List< Rect3D > bounds, ref Rect3D totalStackSize, ref Rect3D model3DRect )
     {
       for( int i = 0; i < models.Count; i++ )
       {
@@ -108,25 +108,25 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
         // zero-sized default rect if it is the first.
         if( models[ i ] is Model3D )
         {
-          _model3DRect = ( models[ i ] as Model3D ).Bounds;
+          model3DRect = ( models[ i ] as Model3D ).Bounds;
         }
         else if( models[ i ] is Visual3D )
         {
-          _model3DRect = GetBounds( models[ i ] as Visual3D );
+          model3DRect = GetBounds( models[ i ] as Visual3D );
         }
 
-        _totalStackSize.SizeX += _model3DRect.SizeX;
-        _totalStackSize.SizeY += _model3DRect.SizeY;
-        _totalStackSize.SizeZ += _model3DRect.SizeZ;
+        totalStackSize.SizeX += model3DRect.SizeX;
+        totalStackSize.SizeY += model3DRect.SizeY;
+        totalStackSize.SizeZ += model3DRect.SizeZ;
 
-        _bounds.Add( _model3DRect );
+        bounds.Add( model3DRect );
       }
 
       // add the padding to the totalStackSize.
       double paddingSize = ( models.Count - 1 ) * this.ItemsPadding;
-      _totalStackSize.SizeX += paddingSize;
-      _totalStackSize.SizeY += paddingSize;
-      _totalStackSize.SizeZ += paddingSize;
+      totalStackSize.SizeX += paddingSize;
+      totalStackSize.SizeY += paddingSize;
+      totalStackSize.SizeZ += paddingSize;
     }
 
     /// <summary>
