@@ -4,7 +4,7 @@ using Xceed.Installer.Common;
 
 namespace Xceed.Installer.UI
 {
-  public class ProgressionLauncher : LauncherBase
+  public partial class ProgressionLauncher : LauncherBase
   {
     public ProgressionLauncher( Window owner, InstallerContext installerContext )
       : base( owner, installerContext )
