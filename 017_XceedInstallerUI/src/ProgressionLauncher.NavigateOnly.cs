@@ -17,9 +17,9 @@ namespace Xceed.Installer.UI
     {
       base.Start();
 
-      InstallationProgressionPage confirmationPage = new InstallationProgressionPage( this.Owner, this.InstallerContext );
-      confirmationPage.Return += this.Page_Return;
-      this.NavigationService.Navigate( confirmationPage );
+      InstallationProgressionPage progressionPage = new InstallationProgressionPage( this.Owner, this.InstallerContext );
+      progressionPage.Return += this.Page_Return;
+      this.NavigationService.Navigate( progressionPage );
     }
 
     #endregion
