@@ -512,21 +512,21 @@ namespace Xceed.Grid.Samples
     /// </summary>
     private void DataRowTemplate_EditCanceled( object sender, EventArgs e )
     {
-      DataRow temp = (DataRow)sender;
+      DataRow dataRow = (DataRow)sender;
 
-      if( this.ValidateQuantity( temp.Cells[ "Quantity" ], temp.Cells[ "Quantity" ].Value ) )
+      if( this.ValidateQuantity( dataRow.Cells[ "Quantity" ], dataRow.Cells[ "Quantity" ].Value ) )
       {
-        temp.Cells[ "Quantity" ].ResetErrorDescription();
+        dataRow.Cells[ "Quantity" ].ResetErrorDescription();
       }
 
-      if( this.ValidateUnitPrice( temp.Cells[ "UnitPrice" ], temp.Cells[ "UnitPrice" ].Value ) )
+      if( this.ValidateUnitPrice( dataRow.Cells[ "UnitPrice" ], dataRow.Cells[ "UnitPrice" ].Value ) )
       {
-        temp.Cells[ "UnitPrice" ].ResetErrorDescription();
+        dataRow.Cells[ "UnitPrice" ].ResetErrorDescription();
       }
 
-      if( this.ValidateDiscount( temp.Cells[ "Discount" ], temp.Cells[ "Discount" ].Value ) )
+      if( this.ValidateDiscount( dataRow.Cells[ "Discount" ], dataRow.Cells[ "Discount" ].Value ) )
       {
-        temp.Cells[ "Discount" ].ResetErrorDescription();
+        dataRow.Cells[ "Discount" ].ResetErrorDescription();
       }
     }
 
