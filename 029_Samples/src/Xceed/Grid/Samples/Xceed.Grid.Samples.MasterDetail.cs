@@ -772,9 +772,9 @@ namespace Xceed.Grid.Samples
 		{
 			// in this demo, we add all the columns we are going to use to the grid's header and populate it
 			// depending of the software we are actually wanting to emulate.
-			string test = e.Grid.ParentDataRow.Cells[ "Task" ].Value.ToString();
+			string taskName = e.Grid.ParentDataRow.Cells[ "Task" ].Value.ToString();
 
-			if( test == "Chores" )
+			if( taskName == "Chores" )
 			{
 				// let's emulate a calendar
 				// 1. change row's data template properties
@@ -832,7 +832,7 @@ namespace Xceed.Grid.Samples
 
 				dataRow.EndEdit();
 			}
-			else if( test == "GroceryList" )
+			else if( taskName == "GroceryList" )
 			{
 				// let's emulate a grocery list
 				// 1. create and populate the grid
