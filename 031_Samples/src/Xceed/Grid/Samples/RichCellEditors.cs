@@ -1520,7 +1520,7 @@ namespace Xceed.Grid.Samples
     {
       System.Windows.Forms.ProgressBar progressBar = ( System.Windows.Forms.ProgressBar )sender;
 
-      double progressBarValue = ( double )e.X;
+      double progressBarValue = e.X;
       double progressBarMaximum = progressBar.Width;
 
       // A zero width would make the division below yield infinity or NaN, so the click is ignored.
