@@ -193,7 +193,7 @@ namespace Xceed.Grid.Samples
             
 			// Supplier is added to the templates before category, so category groups sit inside
 			// supplier groups. GroupLevels[0] and [1] in the code report follow this order.
-			Group group1 = ( Group )new Group( "SupplierID" );
+			Group group1 = new Group( "SupplierID" );
 			SummaryRow summaryRow1 = new SummaryRow();
       
 			// The footer gives per-supplier sums of units in stock and units on order.
@@ -205,7 +205,7 @@ namespace Xceed.Grid.Samples
 			( ( SummaryCell )summaryRow1.Cells[ "UnitsInStock" ] ).TitleFormat = "Total:";
 			( ( SummaryCell )summaryRow1.Cells[ "UnitsOnOrder" ] ).StatFunction = StatFunction.Sum;
       
-			group1 = ( Group )new Group( "CategoryID" );
+			group1 = new Group( "CategoryID" );
 			this.gridControl1.GroupTemplates.Add( group1 );
       
       XceedGridContainer.SetGridStyle( this.gridControl1 );    
