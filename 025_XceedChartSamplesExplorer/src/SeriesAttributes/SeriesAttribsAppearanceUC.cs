@@ -300,16 +300,16 @@ namespace Xceed.Chart.Samples.Explorer.SeriesAttributes
 			m_ChartControl.Background.FillEffect.SetGradient( GradientStyle.Horizontal, GradientVariant.Variant1, System.Drawing.Color.LightSteelBlue, System.Drawing.Color.White );
 
 			// Display a label at the top of the control
-			ChartLabel l = m_ChartControl.Labels.AddHeader( "Series Appearance" );
-			l.TextProps.Backplane.Visible = true;
-			l.TextProps.Backplane.Style = BackplaneStyle.SmoothEdge;
-			l.TextProps.Backplane.Shadow.Type = ShadowType.Solid;
-			l.TextProps.Backplane.FillEffect.SetGradient( GradientStyle.Horizontal, GradientVariant.Variant1, System.Drawing.Color.White, System.Drawing.Color.LightSteelBlue );
-			l.TextProps.Backplane.Inflate = new SizeF( 2, 0 );
-			l.TextProps.HorzAlign = HorzAlign.Center;
-			l.TextProps.VertAlign = VertAlign.Center;
-			l.HorizontalMargin = 2;
-			l.VerticalMargin = 2;
+			ChartLabel header = m_ChartControl.Labels.AddHeader( "Series Appearance" );
+			header.TextProps.Backplane.Visible = true;
+			header.TextProps.Backplane.Style = BackplaneStyle.SmoothEdge;
+			header.TextProps.Backplane.Shadow.Type = ShadowType.Solid;
+			header.TextProps.Backplane.FillEffect.SetGradient( GradientStyle.Horizontal, GradientVariant.Variant1, System.Drawing.Color.White, System.Drawing.Color.LightSteelBlue );
+			header.TextProps.Backplane.Inflate = new SizeF( 2, 0 );
+			header.TextProps.HorzAlign = HorzAlign.Center;
+			header.TextProps.VertAlign = VertAlign.Center;
+			header.HorizontalMargin = 2;
+			header.VerticalMargin = 2;
 
 			// configure the first chart
 			m_Chart = m_ChartControl.Charts[ 0 ];

@@ -276,20 +276,20 @@ namespace Xceed.Chart.Samples.Explorer.Series.Polar
 			m_ChartControl.Background.FillEffect.SetGradient( GradientStyle.DiagonalUp, GradientVariant.Variant1, Color.LightSteelBlue, Color.White );
 			
 			// Label
-			ChartLabel l = m_ChartControl.Labels.AddHeader( "Filled Area Polar" );
-			l.TextProps.Backplane.Visible = false;
-			l.TextProps.FillEffect.Color = Color.DarkOrchid;
-			l.TextProps.Shadow.Type = ShadowType.Solid;
-			l.TextProps.Shadow.Offset = new PointF( 2.0F, 2.0F );
+			ChartLabel header = m_ChartControl.Labels.AddHeader( "Filled Area Polar" );
+			header.TextProps.Backplane.Visible = false;
+			header.TextProps.FillEffect.Color = Color.DarkOrchid;
+			header.TextProps.Shadow.Type = ShadowType.Solid;
+			header.TextProps.Shadow.Offset = new PointF( 2.0F, 2.0F );
 			// A half-transparent white shadow, offset by 2 pixels down and to the right, makes the
 			// header text stand out from the gradient background.
-			l.TextProps.Shadow.Color = Color.FromArgb( 128, 255, 255, 255);
+			header.TextProps.Shadow.Color = Color.FromArgb( 128, 255, 255, 255);
 			
-			l.TextProps.HorzAlign = HorzAlign.Center;
-			l.TextProps.VertAlign = VertAlign.Center;
+			header.TextProps.HorzAlign = HorzAlign.Center;
+			header.TextProps.VertAlign = VertAlign.Center;
 			
-			l.HorizontalMargin = 2.0f;
-			l.VerticalMargin = 2.0f;
+			header.HorizontalMargin = 2.0f;
+			header.VerticalMargin = 2.0f;
 
 			// Chart
 			m_Chart = m_ChartControl.Charts[ 0 ];
