@@ -858,7 +858,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         throw new NotSupportedException();
       }
       // Turns the cursor's 0-based column index into the column letters used in the references.
-      var columnIndex = CellHelper.ConvertNumberToLetter( cursor.ColumnIndex.Value );
+      var columnLetter = CellHelper.ConvertNumberToLetter( cursor.ColumnIndex.Value );
       var fieldRangeNames = new string[ formula.FieldNames.Length ];
       for( var i = 0; i < fieldRangeNames.Length; i++ )
       {
@@ -867,7 +867,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         {
           if( rowRange == null )
             continue;
-          builder.Append( columnIndex );
+          builder.Append( columnLetter );
           builder.Append( ( rowRange.StartIndex + 1 ).ToString( System.Globalization.CultureInfo.InvariantCulture ) );
           //<cell ref="E2:E2"> for a single cell
           //<cell ref="E2:E3"> for a range of cell
@@ -875,7 +875,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           if( rowRange.EndIndex != rowRange.StartIndex )
           {
             builder.Append( ":" );
-            builder.Append( columnIndex );
+            builder.Append( columnLetter );
             builder.Append( ( rowRange.EndIndex + 1 ).ToString( System.Globalization.CultureInfo.InvariantCulture ) );
           }
           builder.Append( "," );
