@@ -565,9 +565,9 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       /// </summary>
       private void RemoveGroup( ExportContext context, CollectionViewGroup group )
       {
-        var currentDetailLevel = context.DetailLevel;
-        var detailLevel = m_currentNode.Value.DetailLevel;
-        if( currentDetailLevel != detailLevel )
+        var detailLevel = context.DetailLevel;
+        var currentDetailLevel = m_currentNode.Value.DetailLevel;
+        if( detailLevel != currentDetailLevel )
           throw new ArgumentException( "The detail level was expected to be the same" );
         if( ( m_currentNode.Value as GroupTrackerNode ?? throw new InvalidOperationException( "A group node was expected" ) ).Group != group )
           throw new InvalidOperationException( "The group node does not target the expected group" );
@@ -601,9 +601,9 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
       private void RemoveDataItem( ExportContext context, object dataItem )
       {
-        var currentDetailLevel = context.DetailLevel;
-        var detailLevel = m_currentNode.Value.DetailLevel;
-        if( currentDetailLevel != detailLevel )
+        var detailLevel = context.DetailLevel;
+        var currentDetailLevel = m_currentNode.Value.DetailLevel;
+        if( detailLevel != currentDetailLevel )
           throw new ArgumentException( "The detail level was expected to be the same" );
         var dataItemTrackerNode = m_currentNode.Value as DataItemTrackerNode
           ?? throw new InvalidOperationException( "A data item node was expected" );
