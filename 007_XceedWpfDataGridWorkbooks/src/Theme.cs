@@ -29,7 +29,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
       // Only the first clrScheme in the document is used; without one, Name and Colors keep their
       // earlier values.
-      var clrScheme = themeDoc.Root.Descendants( XName.Get( "clrScheme", Workbook.MacroImplementationNamespaceElementName ) ).FirstOrDefault();
+      var clrScheme = themeDoc.Root.Descendants( XName.Get( "clrScheme", Workbook.DrawingMainNamespaceName ) ).FirstOrDefault();
       if( clrScheme != null )
       {
         // The name attribute is read unconditionally, so a clrScheme lacking it throws
@@ -57,7 +57,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       if( themeDoc == null )
         throw new ArgumentNullException( "themeDoc" );
 
-      var clrScheme = themeDoc.Root.Descendants( XName.Get( "clrScheme", Workbook.MacroImplementationNamespaceElementName ) ).FirstOrDefault();
+      var clrScheme = themeDoc.Root.Descendants( XName.Get( "clrScheme", Workbook.DrawingMainNamespaceName ) ).FirstOrDefault();
       if( clrScheme != null )
       {
         // SetAttributeValue with a null Name removes the attribute rather than writing an empty
@@ -91,17 +91,17 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       if( string.IsNullOrEmpty( elementName ) )
         throw new ArgumentNullException( "elementName" );
 
-      var colorElement = clrScheme.Element( XName.Get( elementName, Workbook.MacroImplementationNamespaceElementName ) );
+      var colorElement = clrScheme.Element( XName.Get( elementName, Workbook.DrawingMainNamespaceName ) );
       if( colorElement != null )
       {
-        var srgbColor = colorElement.Element( XName.Get( "srgbClr", Workbook.MacroImplementationNamespaceElementName ) );
+        var srgbColor = colorElement.Element( XName.Get( "srgbClr", Workbook.DrawingMainNamespaceName ) );
         if( srgbColor != null )
         {
           this.Colors.Add( themeColorType, ColorHelper.ToColor( srgbColor.Attribute( "val" ).Value ) );
         }
         else
         {
-          var systemColor = colorElement.Element( XName.Get( "sysClr", Workbook.MacroImplementationNamespaceElementName ) );
+          var systemColor = colorElement.Element( XName.Get( "sysClr", Workbook.DrawingMainNamespaceName ) );
           if( systemColor != null )
             this.Colors.Add( themeColorType, ColorHelper.ToColor( systemColor.Attribute( "lastClr" ).Value ) );
         }
@@ -120,13 +120,13 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       if( string.IsNullOrEmpty( elementName ) )
         throw new ArgumentNullException( "elementName" );
 
-      var colorElement = clrScheme.Element( XName.Get( elementName, Workbook.MacroImplementationNamespaceElementName ) );
+      var colorElement = clrScheme.Element( XName.Get( elementName, Workbook.DrawingMainNamespaceName ) );
       if( colorElement != null )
       {
         // Replace the previous color with the current one
         colorElement.RemoveAll();
 
-        var srgbClrElement = new XElement( XName.Get( "srgbClr", Workbook.MacroImplementationNamespaceElementName ),
+        var srgbClrElement = new XElement( XName.Get( "srgbClr", Workbook.DrawingMainNamespaceName ),
                                            new XAttribute( "val", ColorHelper.ToHex( this.Colors[ themeColorType ].Color, false ) ) );
 
         colorElement.Add( srgbClrElement );

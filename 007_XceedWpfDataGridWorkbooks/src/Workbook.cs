@@ -11,7 +11,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
   {
     internal static readonly XNamespace SpreadsheetMainNamespace = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
     // Theme colour schemes live in the DrawingML main namespace.
-    internal const string MacroImplementationNamespaceElementName = "http://schemas.openxmlformats.org/drawingml/2006/main";
+    internal const string DrawingMainNamespaceName = "http://schemas.openxmlformats.org/drawingml/2006/main";
     internal static readonly XNamespace v = "urn:schemas-microsoft-com:vml";
     internal static readonly XNamespace o = "urn:schemas-microsoft-com:office:office";
     internal static readonly XNamespace x = "urn:schemas-microsoft-com:office:excel";
