@@ -752,7 +752,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
 
       if( Value is List<FormattedText> )
       {
-        return ( this.MeasureMaxHeight() * 0.75 );
+        return ( this.MeasureMaxHeight() * HelperFunctions.PixelToPointFactor );
       }
 
       if( Character0Width == 0 )

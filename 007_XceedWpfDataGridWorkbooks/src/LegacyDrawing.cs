@@ -112,7 +112,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           // own, so fractional widths never lower the total.
           size += Math.Ceiling( HelperFunctions.ConvertWidthToPoint( column.Width, column.Style.Font ) );
         }
-        size += elementLeftover * 0.75;
+        size += elementLeftover * HelperFunctions.PixelToPointFactor;
         notePart.Size.SetEmuX( HelperFunctions.ConvertToEmu( Math.Round( size ), Units.Point ) );
       }
       else
@@ -127,7 +127,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           // Row heights are rounded up one by one, in the same way as column widths.
           size += Math.Ceiling( notePart.Worksheet.Rows[ i ].Height );
         }
-        size += elementLeftover * 0.75;
+        size += elementLeftover * HelperFunctions.PixelToPointFactor;
         notePart.Size.SetEmuY( HelperFunctions.ConvertToEmu( Math.Round( size ), Units.Point ) );
       }
     }
