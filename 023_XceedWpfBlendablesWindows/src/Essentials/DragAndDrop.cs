@@ -43,12 +43,12 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     static XmlElement _remoteElement;
     static object _originalElementCC;
     static object _remoteElementCC;
-    static DataFormat _myFormat;
+    static DataFormat _textFormat;
     /// <summary>
     /// Left null if looking up the "Object" format throws; every object-path check tests for null,
     /// so XML text drags keep working without it.
     /// </summary>
-    static DataFormat _myFormat2;
+    static DataFormat _objectFormat;
     private static ItemsControl _attachedElement;
     private static DropPreviewAdorner _overlayElement;
     /// <summary>
@@ -66,10 +66,10 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     static DragAndDrop()
     {
       new LicensingHelper().VerifyLicense();
-      _myFormat = DataFormats.GetDataFormat( "Text" );
+      _textFormat = DataFormats.GetDataFormat( "Text" );
       try
       {
-        _myFormat2 = DataFormats.GetDataFormat( "Object" );
+        _objectFormat = DataFormats.GetDataFormat( "Object" );
       }
       catch( Exception )
       {
@@ -329,13 +329,13 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       if( _originalElement != null )
       {
         string str = _originalElement.OuterXml;
-        doData.SetData( _myFormat.Name, str );
+        doData.SetData( _textFormat.Name, str );
       }
       else
       {
-        if( _myFormat2 != null )
+        if( _objectFormat != null )
         {
-          doData.SetData( _myFormat2.Name, _originalElementCC );
+          doData.SetData( _objectFormat.Name, _originalElementCC );
         }
       }
       return doData;
@@ -450,9 +450,9 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
     /// </summary>
     private static bool UpdateEffects( ItemsControl depobj, DragEventArgs e )
     {
-      if( !e.Data.GetDataPresent( _myFormat.Name ) )
+      if( !e.Data.GetDataPresent( _textFormat.Name ) )
       {
-        if( ( _myFormat2 == null ) || ( !e.Data.GetDataPresent( _myFormat2.Name ) ) )
+        if( ( _objectFormat == null ) || ( !e.Data.GetDataPresent( _objectFormat.Name ) ) )
         {
           e.Effects = DragDropEffects.None;
           return false;
@@ -817,7 +817,7 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       }
 
       ContentControl cc = new ContentControl();
-      string metadata = e.Data.GetData( _myFormat.Name ) as string;
+      string metadata = e.Data.GetData( _textFormat.Name ) as string;
 
       if( metadata != null )
       {
@@ -838,9 +838,9 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
       else
       {
         #region Adorner for drag of ListBox and ComboBox
-        if( _myFormat2 != null )
+        if( _objectFormat != null )
         {
-          object obj = e.Data.GetData( _myFormat2.Name );
+          object obj = e.Data.GetData( _objectFormat.Name );
 
           // A ListBoxItem or TreeViewItem is rebuilt twice from its XAML, giving separate instances
           // for the preview and for insertion, so neither is the container still held by the
@@ -862,8 +862,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
           }
           else
           {
-            cc.Content = e.Data.GetData( _myFormat2.Name );
-            _remoteElementCC = e.Data.GetData( _myFormat2.Name );
+            cc.Content = e.Data.GetData( _objectFormat.Name );
+            _remoteElementCC = e.Data.GetData( _objectFormat.Name );
           }
         }
         #endregion
