@@ -46,11 +46,11 @@ namespace Xceed.Wf.Ftp
       if( activity != null && activity.Parent != null )
       {
         // We are bound to "something".
-        ActivityBind b = activity.GetBinding( FtpReceiveQuickActivity.DestinationFolderProperty );
-        ActivityBind c = activity.GetBinding( AbstractFtpQuickActivity.FileFiltersProperty );
+        ActivityBind destinationFolderBinding = activity.GetBinding( FtpReceiveQuickActivity.DestinationFolderProperty );
+        ActivityBind fileFiltersBinding = activity.GetBinding( AbstractFtpQuickActivity.FileFiltersProperty );
 
         // Property "DestinationFolder" must be set or bound.
-        if( string.IsNullOrEmpty( activity.DestinationFolder ) && ( b == null ) )
+        if( string.IsNullOrEmpty( activity.DestinationFolder ) && ( destinationFolderBinding == null ) )
         {
           // A binding counts as set because its value is only known at run time.
           baseErrors.Add( ValidationError.GetNotSetValidationError( FtpReceiveQuickActivity.DestinationFolderProperty.Name ) );
@@ -60,7 +60,7 @@ namespace Xceed.Wf.Ftp
         // a binding.
         if( ( activity.FileFilters == null ) || ( activity.FileFilters.Length == 0 ) )
         {
-          if( c == null )
+          if( fileFiltersBinding == null )
           {
             baseErrors.Add( ValidationError.GetNotSetValidationError( AbstractFtpQuickActivity.FileFiltersProperty.Name ) );
           }

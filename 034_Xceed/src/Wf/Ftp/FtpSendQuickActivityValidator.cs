@@ -45,11 +45,11 @@ namespace Xceed.Wf.Ftp
       if( activity != null && activity.Parent != null )
       {
         // We are bound to "something".
-        ActivityBind b = activity.GetBinding( FtpSendQuickActivity.DestinationFolderProperty );
-        ActivityBind c = activity.GetBinding( AbstractFtpQuickActivity.FileFiltersProperty );
+        ActivityBind destinationFolderBinding = activity.GetBinding( FtpSendQuickActivity.DestinationFolderProperty );
+        ActivityBind fileFiltersBinding = activity.GetBinding( AbstractFtpQuickActivity.FileFiltersProperty );
 
         // Property "DestinationFolder" must be set or bound.
-        if( string.IsNullOrEmpty( activity.DestinationFolder ) && ( b == null ) )
+        if( string.IsNullOrEmpty( activity.DestinationFolder ) && ( destinationFolderBinding == null ) )
         {
           // A bound but empty value passes, since the binding supplies the folder at run time.
           baseErrors.Add( ValidationError.GetNotSetValidationError( FtpSendQuickActivity.DestinationFolderProperty.Name ) );
@@ -59,7 +59,7 @@ namespace Xceed.Wf.Ftp
         // filter or a binding.
         if( ( activity.FileFilters == null ) || ( activity.FileFilters.Length == 0 ) )
         {
-          if( c == null )
+          if( fileFiltersBinding == null )
           {
             baseErrors.Add( ValidationError.GetNotSetValidationError( AbstractFtpQuickActivity.FileFiltersProperty.Name ) );
           }
