@@ -115,18 +115,18 @@ namespace Xceed.Wf.Ftp.Proxy
     /// </summary>
     public override string ToString()
     {
-      string myString = string.Empty;
+      string displayText = string.Empty;
       if (!string.IsNullOrEmpty(this.Hostname))
       {
-        myString = this.Hostname + ":" + this.Port;
+        displayText = this.Hostname + ":" + this.Port;
 
         if (!string.IsNullOrEmpty(this.Username))
         {
-          myString += ", user = " + this.Username;
+          displayText += ", user = " + this.Username;
         }
       }
 
-      return myString;
+      return displayText;
     }
 
 
