@@ -177,11 +177,6 @@ namespace Xceed.Wf
                                             byte allfilesPercent,
                                             object userParams )
     {
-      // This info object is filled in but never read or passed on.
-      Xceed.FileSystem.ProgressionInfo progressionInfo = new Xceed.FileSystem.ProgressionInfo();
-      progressionInfo.Processed = currentFileBytesProcessed;
-      progressionInfo.Total = currentFileTotalBytes;
-
       QuickByteProgressionEventArgs eventArgs
          = new QuickByteProgressionEventArgs( currentFileName,
                                               currentFileBytesProcessed,
