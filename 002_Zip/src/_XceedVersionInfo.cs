@@ -10,7 +10,7 @@ internal class _XceedVersionInfo {
 	/// <summary>
 	/// Evaluates to "7.4.26614.9283".
 	/// </summary>
-	public const string Version = "7.4" + _XceedVersionInfoCommon.BuildRevision;
+	public const string Version = BaseVersion + _XceedVersionInfoCommon.BuildRevision;
 	public static readonly byte[] DMSMinVersion = { 7, 4 };
 	public static readonly byte[] UploadLatestVersion = { 3, 1 };
 	public static readonly byte[] UploadMinVersion = { 3, 1 };
