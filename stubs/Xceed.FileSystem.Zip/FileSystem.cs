@@ -12,12 +12,6 @@ namespace Xceed.FileSystem
   {
   }
 
-  public class ProgressionInfo
-  {
-    public long Processed { get; set; }
-    public long Total { get; set; }
-  }
-
   public class FileSystemEventsSession
   {
     public FileSystemEventsSession( FileSystemEvents events, object userData )

@@ -677,10 +677,6 @@ namespace Xceed.Wf.Ftp
       byte allfilesPercent,
       object userParams )
     {
-      ProgressionInfo currentFileProcessionInfo = new ProgressionInfo();
-      currentFileProcessionInfo.Processed = currentFileBytesProcessed;
-      currentFileProcessionInfo.Total = currentFileTotalBytes;
-
       var quickByteProgression
         = new QuickByteProgressionEventArgs(
           currentFileName,
