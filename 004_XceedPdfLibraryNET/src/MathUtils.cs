@@ -36,10 +36,10 @@ namespace Xceed.PdfLibrary.NET
             if (matrix == null)
                 return 0;
 
-            double d1 = System.Math.Sqrt(matrix.ScaleX * matrix.ScaleX + matrix.SkewY * matrix.SkewY);
-            double d2 = System.Math.Sqrt(matrix.SkewX * matrix.SkewX + matrix.ScaleY * matrix.ScaleY);
+            double xAxisLength = System.Math.Sqrt(matrix.ScaleX * matrix.ScaleX + matrix.SkewY * matrix.SkewY);
+            double yAxisLength = System.Math.Sqrt(matrix.SkewX * matrix.SkewX + matrix.ScaleY * matrix.ScaleY);
 
-            if (d1 < 1e-9 || d2 < 1e-9)
+            if (xAxisLength < 1e-9 || yAxisLength < 1e-9)
                 return 0;
 
             // A nonzero dot product of the two vectors means shear.

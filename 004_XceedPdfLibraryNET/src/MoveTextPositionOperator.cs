@@ -17,15 +17,15 @@ namespace Xceed.PdfLibrary.NET
       if( parameters.Count != 2 )
         throw new System.ArgumentException( "A Td MoveTextPositionOperator must have 2 parameters, ex : 21 5 Td.", "parameters" );
 
-      NumberToken numberToken1 = parameters[ 0 ] as NumberToken;
-      if( numberToken1 == null )
+      NumberToken xToken = parameters[ 0 ] as NumberToken;
+      if( xToken == null )
         throw new System.ArgumentException( "A Td MoveTextPositionOperator must contain a NumberToken for the x translation.", "parameters" );
 
-      NumberToken numberToken2 = parameters[ 1 ] as NumberToken;
-      if( numberToken2 == null )
+      NumberToken yToken = parameters[ 1 ] as NumberToken;
+      if( yToken == null )
         throw new System.ArgumentException( "A Td MoveTextPositionOperator must contain a NumberToken for the y translation.", "parameters" );
 
-      this.Translation = new Point( numberToken1.Data, numberToken2.Data );
+      this.Translation = new Point( xToken.Data, yToken.Data );
     }
 
     internal MoveTextPositionOperator( double dx, double dy )

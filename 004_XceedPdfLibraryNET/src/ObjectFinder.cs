@@ -89,8 +89,8 @@ namespace Xceed.PdfLibrary.NET
       // scanner seeks to that stream instead.
       if(offset < 0)
       {
-        var reference2 = new IndirectObjectReference(-offset, 0);
-        if(!m_crossReferenceTable.UsedIndirectObjectReferences.TryGetValue(reference2, out offset))
+        var objectStreamReference = new IndirectObjectReference(-offset, 0);
+        if(!m_crossReferenceTable.UsedIndirectObjectReferences.TryGetValue(objectStreamReference, out offset))
           return null;
       }
 
@@ -99,25 +99,25 @@ namespace Xceed.PdfLibrary.NET
       m_documentScanner.Seek(offset);
       m_documentScanner.MoveNextObject();
 
-      var objectToken2 = m_documentScanner.CurrentToken as ObjectToken;
-      if(objectToken2 != null)
+      var scannedObjectToken = m_documentScanner.CurrentToken as ObjectToken;
+      if(scannedObjectToken != null)
       {
-        var streamToken = objectToken2.Data as StreamToken;
+        var streamToken = scannedObjectToken.Data as StreamToken;
         if(streamToken != null)
         {
           // The parsed stream is the requested object itself, not a container, so it is cached and
           // returned without unpacking.
-          if(objectToken2.IndirectObjectReference.Equals(reference))
+          if(scannedObjectToken.IndirectObjectReference.Equals(reference))
           {
             // We found the indirect object do not look in the object stream object.
-            AddToCache(objectToken2);
-            return objectToken2;
+            AddToCache(scannedObjectToken);
+            return scannedObjectToken;
           }
 
           // An image stream is returned as it is, neither unpacked nor cached.
           if(ImageObjectDictionary.IsImageObjectDictionary(streamToken.StreamDictionary))
           {
-            return objectToken2;
+            return scannedObjectToken;
           }
 
           // Any other stream is treated as an object stream. A member is cached only when its
@@ -125,11 +125,11 @@ namespace Xceed.PdfLibrary.NET
           var streamObjects = GetStreamObjects(streamToken);
           if(streamObjects.Count > 0)
           {
-            foreach(var objectToken3 in streamObjects)
+            foreach(var streamObject in streamObjects)
             {
-              if(IsCurrentObjectStreamReference(objectToken3.IndirectObjectReference, objectToken2.IndirectObjectReference) && !m_cacheObjectTokens.ContainsKey(objectToken3.IndirectObjectReference))
+              if(IsCurrentObjectStreamReference(streamObject.IndirectObjectReference, scannedObjectToken.IndirectObjectReference) && !m_cacheObjectTokens.ContainsKey(streamObject.IndirectObjectReference))
               {
-                m_cacheObjectTokens.Add(objectToken3.IndirectObjectReference, objectToken3);
+                m_cacheObjectTokens.Add(streamObject.IndirectObjectReference, streamObject);
               }
             }
           }
@@ -137,7 +137,7 @@ namespace Xceed.PdfLibrary.NET
           {
             // With N missing or zero there are no members, so the stream itself is cached under
             // the requested reference.
-            m_cacheObjectTokens.Add(reference, objectToken2);
+            m_cacheObjectTokens.Add(reference, scannedObjectToken);
           }
 
           ObjectToken result;
@@ -152,10 +152,10 @@ namespace Xceed.PdfLibrary.NET
           // a different one.
           if(!m_cacheObjectTokens.ContainsKey(reference))
           {
-            m_cacheObjectTokens.Add(reference, objectToken2);
+            m_cacheObjectTokens.Add(reference, scannedObjectToken);
           }
 
-          return objectToken2;
+          return scannedObjectToken;
         }
       }
 

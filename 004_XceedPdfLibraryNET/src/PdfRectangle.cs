@@ -81,7 +81,7 @@ internal readonly struct PdfRectangle : IEquatable<PdfRectangle>
     }
   }
 
-  PdfRectangle(bool a)
+  PdfRectangle(bool empty)
   {
     X = double.NaN;
     Y = double.NaN;

@@ -57,18 +57,18 @@ namespace Xceed.PdfLibrary.NET
         internal override void Initialize(IndirectObjectReference objectReference, IDictionary<NameToken, IToken> dict)
         {
             base.Initialize(objectReference, dict);
-            IToken token1;
-            if (!dict.TryGetValue(NameToken.Appearance, out token1))
+            IToken appearanceToken;
+            if (!dict.TryGetValue(NameToken.Appearance, out appearanceToken))
                 return;
-            DictionaryToken dictionaryToken1 = token1 as DictionaryToken;
-            IToken token2;
-            if (dictionaryToken1 == null || !dictionaryToken1.Data.TryGetValue(NameToken.Normal, out token2))
+            DictionaryToken appearanceDictionary = appearanceToken as DictionaryToken;
+            IToken normalToken;
+            if (appearanceDictionary == null || !appearanceDictionary.Data.TryGetValue(NameToken.Normal, out normalToken))
                 return;
-            if (!(token2 is DictionaryToken dictionaryToken2))
+            if (!(normalToken is DictionaryToken normalAppearances))
                 return;
             // Takes the first appearance state other than Off in the dictionary's enumeration
             // order. A default pair means none was found, and the choice is left unchanged.
-            KeyValuePair<NameToken, IToken> keyValuePair = dictionaryToken2.Data.FirstOrDefault<KeyValuePair<NameToken, IToken>>((Func<KeyValuePair<NameToken, IToken>, bool>)(item => !item.Key.Equals((object)NameToken.Off)));
+            KeyValuePair<NameToken, IToken> keyValuePair = normalAppearances.Data.FirstOrDefault<KeyValuePair<NameToken, IToken>>((Func<KeyValuePair<NameToken, IToken>, bool>)(item => !item.Key.Equals((object)NameToken.Off)));
             if (keyValuePair.Equals(new KeyValuePair<NameToken, IToken>()))
                 return;
             this.m_buttonChoice = keyValuePair.Key.Data;

@@ -178,19 +178,19 @@ namespace Xceed.PdfLibrary.NET
             if( indirectObjectReference == null )
                 throw new ArgumentNullException( "indirectObjectReference" );
 
-            byte[] bytes4 = new byte[m_encryptionKey.Length + 5];
+            byte[] hashInput = new byte[m_encryptionKey.Length + 5];
             int position = m_encryptionKey.Length;
-            Buffer.BlockCopy( m_encryptionKey, 0, bytes4, 0, m_encryptionKey.Length );
-            bytes4[position++] = (byte)indirectObjectReference.ObjectNumber;
-            bytes4[position++] = (byte)( indirectObjectReference.ObjectNumber >> 8 );
+            Buffer.BlockCopy( m_encryptionKey, 0, hashInput, 0, m_encryptionKey.Length );
+            hashInput[position++] = (byte)indirectObjectReference.ObjectNumber;
+            hashInput[position++] = (byte)( indirectObjectReference.ObjectNumber >> 8 );
             // Rc4_128_KeyLength is 16, so this shift takes bits 16 to 23 of the object number.
-            bytes4[position++] = (byte)( indirectObjectReference.ObjectNumber >> Rc4_128_KeyLength );
-            bytes4[position++] = (byte)indirectObjectReference.Generation;
-            bytes4[position++] = (byte)( indirectObjectReference.Generation >> 8 );
+            hashInput[position++] = (byte)( indirectObjectReference.ObjectNumber >> Rc4_128_KeyLength );
+            hashInput[position++] = (byte)indirectObjectReference.Generation;
+            hashInput[position++] = (byte)( indirectObjectReference.Generation >> 8 );
 
             using( MD5 md5 = System.Security.Cryptography.MD5.Create() )
             {
-                md5.ComputeHash( bytes4 );
+                md5.ComputeHash( hashInput );
                 int computedLength = Math.Min( Rc4_128_KeyLength, m_encryptionKey.Length + 5 );
                 byte[] objectKey = new byte[computedLength];
                 Buffer.BlockCopy( md5.Hash, 0, objectKey, 0, computedLength );

@@ -134,10 +134,10 @@ namespace Xceed.PdfLibrary.NET
 
       // Follows only one level of indirection; the resolved object's data replaces data for the
       // checks below.
-      var indirectOdject = data as IndirectObjectReferenceToken;
-      if( indirectOdject != null )
+      var indirectObject = data as IndirectObjectReferenceToken;
+      if( indirectObject != null )
       {
-        data = objectFinder.GetIndirectObject( indirectOdject.Data ).Data;
+        data = objectFinder.GetIndirectObject( indirectObject.Data ).Data;
       }
 
       // 3rd alternate ColorSpace
@@ -154,10 +154,10 @@ namespace Xceed.PdfLibrary.NET
         var arrayToken = data as ArrayToken;
         if( arrayToken != null && arrayToken.Length > 0 )
         {
-          var nameToken2 = arrayToken[ 0 ] as NameToken;
-          if( nameToken2 != null )
+          var firstEntryName = arrayToken[ 0 ] as NameToken;
+          if( firstEntryName != null )
           {
-            name = nameToken2.Data;
+            name = firstEntryName.Data;
           }
           else
           {
