@@ -183,8 +183,8 @@ namespace Xceed.PdfLibrary.NET
             Buffer.BlockCopy( m_encryptionKey, 0, hashInput, 0, m_encryptionKey.Length );
             hashInput[position++] = (byte)indirectObjectReference.ObjectNumber;
             hashInput[position++] = (byte)( indirectObjectReference.ObjectNumber >> 8 );
-            // Rc4_128_KeyLength is 16, so this shift takes bits 16 to 23 of the object number.
-            hashInput[position++] = (byte)( indirectObjectReference.ObjectNumber >> Rc4_128_KeyLength );
+            // This shift takes bits 16 to 23 of the object number.
+            hashInput[position++] = (byte)( indirectObjectReference.ObjectNumber >> 16 );
             hashInput[position++] = (byte)indirectObjectReference.Generation;
             hashInput[position++] = (byte)( indirectObjectReference.Generation >> 8 );
 
