@@ -34,7 +34,7 @@ namespace Xceed.PdfLibrary.NET
             uint groupsNumber = trueTypeFontBytes.ReadUInt32();
 
             // Subtable header is 16 bytes, followed by 12 bytes per group.
-            if( 16UL + ( ( ulong )groupsNumber * 12UL ) > length )
+            if( 16UL + ( groupsNumber * 12UL ) > length )
                 throw new InvalidDataException( "The cmap format 12 group count exceeds the subtable length." );
 
             // The check above uses 64-bit arithmetic so a large count cannot overflow. A length of

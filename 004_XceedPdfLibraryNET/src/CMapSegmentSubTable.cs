@@ -121,7 +121,7 @@ namespace Xceed.PdfLibrary.NET
             // entrySelector ends as the largest e with 2^e not above segmentCount, capped at 15.
             // For 5 characters, segmentCount is 6 and the loop stops at e = 2, so SearchRange
             // becomes 8 and RangeShift becomes 12 - 8 = 4.
-            ushort entrySelector = ( ushort )0;
+            ushort entrySelector = 0;
             // log² of a number can be computed this way.
             while( ( ( 1 << ( entrySelector + 1 ) ) <= segmentCount ) && ( entrySelector < 15 ) )
             {

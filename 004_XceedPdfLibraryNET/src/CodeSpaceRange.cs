@@ -50,7 +50,7 @@ namespace Xceed.PdfLibrary.NET
             }
 
             byte[] activeBytes = bytes.Take( activeBytesLength ).ToArray();
-            int input = ( int )Font.ConvertBytesToInt( activeBytes );
+            int input = Font.ConvertBytesToInt( activeBytes );
             if( input < this.Start || input > this.End )
             {
                 return false;

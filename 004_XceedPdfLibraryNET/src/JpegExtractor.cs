@@ -160,7 +160,7 @@ namespace Xceed.PdfLibrary.NET
 						throw new InvalidOperationException(string.Format("The marker segment {0} is expected to specify the marker segment's length at position ({1}).", markerType, position));
 					// The 16-bit big-endian length follows the marker bytes; for example bytes 00
 					// 11 give 17.
-					int markerLength = (int)BinaryPrimitives.ReadUInt16BigEndian(data.AsSubList(position + 2, 2));
+					int markerLength = BinaryPrimitives.ReadUInt16BigEndian(data.AsSubList(position + 2, 2));
 
 					return new JpegMarkerSegment(position, markerType, markerLength);
 
@@ -261,9 +261,9 @@ namespace Xceed.PdfLibrary.NET
 				throw new ArgumentException(string.Format("The marker segment {0} is shorter than expected at position ({1}).", markerSegment.Marker, markerSegment.StartPosition));
 
 			byte precision = payload[0];
-			int height = (int)BinaryPrimitives.ReadUInt16BigEndian(payload.Slice(1, 2));
-			int width = (int)BinaryPrimitives.ReadUInt16BigEndian(payload.Slice(3, 2));
-			var colorType = GetColorType((byte)payload[5]);
+			int height = BinaryPrimitives.ReadUInt16BigEndian(payload.Slice(1, 2));
+			int width = BinaryPrimitives.ReadUInt16BigEndian(payload.Slice(3, 2));
+			var colorType = GetColorType(payload[5]);
 
 			m_imageHeader = new JpegImageHeader(width, height, precision, colorType);
 		}

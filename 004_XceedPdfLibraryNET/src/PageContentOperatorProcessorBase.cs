@@ -216,7 +216,7 @@ namespace Xceed.PdfLibrary.NET
     {
       if (this.TryRunOnCurrentObjectBuilder(op, ref state)) return state;
       // Pushes a scope without properties whose parent is the current scope.
-      this.CurrentScope = MarkedContentScope.Create(op.Name, (IToken)null, this.CurrentScope);
+      this.CurrentScope = MarkedContentScope.Create(op.Name, null, this.CurrentScope);
       return state;
     }
 

@@ -168,7 +168,7 @@ namespace Xceed.PdfLibrary.NET
         return new ArrayToken( filtersArrayToken.Data.Select( item =>
         {
           NameToken filterNameItem = item as NameToken;
-          return (IToken)((filterNameItem == null) ? item : new NameToken( NormalizeInlineImageFilterName( filterNameItem.Data ) ));
+          return (filterNameItem == null) ? item : new NameToken( NormalizeInlineImageFilterName( filterNameItem.Data ) );
         } ).ToList() );
       }
 

@@ -61,7 +61,7 @@ namespace Xceed.PdfLibrary.NET
 			{
 				// The low byte of the register XOR the input byte selects the table entry, which
 				// is combined with the register shifted right by eight.
-				var index = (uint) ((c ^ data[i]) & 0xff);
+				var index = (c ^ data[i]) & 0xff;
 				c = CrcLookup[index] ^ (c >> 8);
 			}
 			return new PngCrc32(c);

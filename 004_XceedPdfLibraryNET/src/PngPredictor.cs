@@ -109,7 +109,7 @@ namespace Xceed.PdfLibrary.NET
         /// </summary>
         private static byte GetPaethValue( byte a, byte b, byte c )
         {
-            var p = ( int )( a + b - c );
+            var p = a + b - c;
             var pa = Math.Abs( p - a );
             var pb = Math.Abs( p - b );
             var pc = Math.Abs( p - c );

@@ -293,7 +293,7 @@ namespace Xceed.PdfLibrary.NET
     internal override uint GetNumberFromGenericFlags()
     {
       // PushButton is always set, whatever flags were loaded.
-      ButtonFormFieldFlags flags = (ButtonFormFieldFlags)0;
+      ButtonFormFieldFlags flags = 0;
       if( IsReadOnly )
       {
         flags |= ButtonFormFieldFlags.ReadOnly;
@@ -322,7 +322,7 @@ namespace Xceed.PdfLibrary.NET
       return TextStyle.WithFontAndBrush(
         document.Fonts.GetStandardFont( StandardFontType.HelveticaBold ),
         12,// font size
-        (Pen)null,// pen color
+        null,// pen color
         Brushes.Black );
     }
 

@@ -68,7 +68,7 @@ namespace Xceed.PdfLibrary.NET
                 return;
             // Takes the first appearance state other than Off in the dictionary's enumeration
             // order. A default pair means none was found, and the choice is left unchanged.
-            KeyValuePair<NameToken, IToken> keyValuePair = normalAppearances.Data.FirstOrDefault<KeyValuePair<NameToken, IToken>>((Func<KeyValuePair<NameToken, IToken>, bool>)(item => !item.Key.Equals((object)NameToken.Off)));
+            KeyValuePair<NameToken, IToken> keyValuePair = normalAppearances.Data.FirstOrDefault<KeyValuePair<NameToken, IToken>>(item => !item.Key.Equals(NameToken.Off));
             if (keyValuePair.Equals(new KeyValuePair<NameToken, IToken>()))
                 return;
             this.m_buttonChoice = keyValuePair.Key.Data;
@@ -80,7 +80,7 @@ namespace Xceed.PdfLibrary.NET
             IToken appearanceState;
             // The option counts as checked only when both V and AS are names and V is not Off.
             if (dict.TryGetValue(NameToken.Value, out token) && token is NameToken nameToken && dict.TryGetValue(NameToken.AppearanceState, out appearanceState) && appearanceState is NameToken)
-                return !nameToken.Equals((object)NameToken.Off);
+                return !nameToken.Equals(NameToken.Off);
             return false;
         }
 
@@ -112,15 +112,15 @@ namespace Xceed.PdfLibrary.NET
                     this.ButtonChoice = this.Name.Replace(" ", "");
                 // AS and V both hold the choice when the option is checked, and both hold Off
                 // otherwise.
-                baseFormFieldDict[NameToken.AppearanceState] = this.IsChecked ? (IToken)new NameToken(this.ButtonChoice) : (IToken)NameToken.Off;
-                baseFormFieldDict[NameToken.Value] = this.IsChecked ? (IToken)new NameToken(this.ButtonChoice) : (IToken)NameToken.Off;
-                objectTokenList.AddRange((IEnumerable<ObjectToken>)this.WritePreRenderAppearance(stream, baseFormFieldDict, new NameToken(this.ButtonChoice), saveOptions, true));
+                baseFormFieldDict[NameToken.AppearanceState] = this.IsChecked ? new NameToken(this.ButtonChoice) : NameToken.Off;
+                baseFormFieldDict[NameToken.Value] = this.IsChecked ? new NameToken(this.ButtonChoice) : NameToken.Off;
+                objectTokenList.AddRange(this.WritePreRenderAppearance(stream, baseFormFieldDict, new NameToken(this.ButtonChoice), saveOptions, true));
                 this.AddTaggedPdfObjectReference(baseFormFieldDict, saveOptions);
-                ObjectToken objectToken = WriterHelper.WriteCleanObjectToken(stream, this.GetParentPage().Document, this.ObjectReference, (IToken)new DictionaryToken((IDictionary<NameToken, IToken>)baseFormFieldDict), saveOptions);
+                ObjectToken objectToken = WriterHelper.WriteCleanObjectToken(stream, this.GetParentPage().Document, this.ObjectReference, new DictionaryToken(baseFormFieldDict), saveOptions);
                 objectTokenList.Add(objectToken);
                 this.SetIsDirty(false);
             }
-            return (IList<ObjectToken>)objectTokenList;
+            return objectTokenList;
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Xceed.PdfLibrary.NET
 
         while( enumerator.MoveNext() )
         {
-          var c = ( X509Certificate2 )enumerator.Current;
+          var c = enumerator.Current;
 
           string current = NormalizeThumbprint( c.Thumbprint );
 

@@ -36,7 +36,7 @@ namespace Xceed.PdfLibrary.NET
                                                  ref long inputBytesPosition,
                                                  Dictionary<NameToken, IToken> streamDictionary)
         {
-            return GetNextToken(inputBytes, ref inputBytesPosition, streamDictionary, (IStreamTokenizerProbe)null);
+            return GetNextToken(inputBytes, ref inputBytesPosition, streamDictionary, null);
         }
 
         internal static StreamToken GetNextToken(byte[] inputBytes,
@@ -97,7 +97,7 @@ namespace Xceed.PdfLibrary.NET
             byte[] streamData;
 
             // Declared length
-            var bytesRemaining = (long)inputBytes.Length - inputBytesPosition;
+            var bytesRemaining = inputBytes.Length - inputBytesPosition;
             // bytesRemaining is measured after the line end, so a valid declared Length cannot
             // reach past the input.
             var declaredLength = ReadDeclaredLength(streamDictionary, bytesRemaining, resolvedIndirectLength, probe, out var declaredCount);
@@ -189,7 +189,7 @@ namespace Xceed.PdfLibrary.NET
                 if (!resolvedIndirectLength.HasValue)
                     return DeclaredLength.Absent;
 
-                return TryCheckDeclaredLength((double)resolvedIndirectLength.Value, bytesRemaining, probe, out declaredCount)
+                return TryCheckDeclaredLength(resolvedIndirectLength.Value, bytesRemaining, probe, out declaredCount)
                     ? DeclaredLength.Present
                     : DeclaredLength.Invalid;
             }

@@ -190,7 +190,7 @@ namespace Xceed.PdfLibrary.NET
     /// </summary>
     internal override uint GetNumberFromGenericFlags()
     {
-      TextBoxFormFieldFlags flags = ( TextBoxFormFieldFlags )0;
+      TextBoxFormFieldFlags flags = 0;
 
       if( this.IsReadOnly )
         flags |= TextBoxFormFieldFlags.ReadOnly;

@@ -181,7 +181,7 @@ namespace Xceed.PdfLibrary.NET
         NameRecord nameRecord = nameRecords[ i ];
 
         ulong actualOffset = baseOffset + nameRecord.Offset;
-        if( ( actualOffset + (ulong) nameRecord.Length ) > (ulong) trueTypeFontBytes.Length )
+        if( ( actualOffset + nameRecord.Length ) > (ulong) trueTypeFontBytes.Length )
           return null;
 
         trueTypeFontBytes.Seek( (uint) actualOffset );

@@ -121,7 +121,7 @@ namespace Xceed.PdfLibrary.NET
       {
         // For example, an sCapHeight of 1467 at 2048 units per em gives 716.3, which is returned
         // as 716.
-        return Math.Round( ( m_os2Table is OS2_V2Table ? ( double ) ( ( OS2_V2Table ) m_os2Table ).SCapHeight : ( double ) m_os2Table.STypoAscender ) * this.Scale );
+        return Math.Round( ( m_os2Table is OS2_V2Table ? ( ( OS2_V2Table ) m_os2Table ).SCapHeight : m_os2Table.STypoAscender ) * this.Scale );
       }
     }
 
