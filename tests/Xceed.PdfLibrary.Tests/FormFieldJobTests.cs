@@ -120,9 +120,9 @@ public class FormFieldJobTests
     }
 
     int exitCode;
-    string check2 = RunTool( "qpdf", "--check {0}", stream.ToArray(), out exitCode );
-    if( check2 != null )
-      Assert.True( exitCode == 0, check2 );
+    string qpdfCheck = RunTool( "qpdf", "--check {0}", stream.ToArray(), out exitCode );
+    if( qpdfCheck != null )
+      Assert.True( exitCode == 0, qpdfCheck );
   }
 
   [Fact]
