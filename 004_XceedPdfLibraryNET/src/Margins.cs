@@ -28,7 +28,7 @@ namespace Xceed.PdfLibrary.NET
     {
       get
       {
-        return new Margins( 28.0 );
+        return new Margins( Page.DefaultMargin );
       }
     }
 

@@ -824,7 +824,7 @@ namespace Xceed.PdfLibrary.NET
 
 			fontResources[new NameToken(resourceMappingName)] = new IndirectObjectReferenceToken(effectiveFont.ObjectReference);
 
-			double lineHeight = (textStyle.FontSize * 1.2);
+			double lineHeight = (textStyle.FontSize * ParagraphStyle.SingleLineSpacing);
 			List<double> lineWidths = linesToRender.Select(line => Page.CalculateTextWidth(line.ToCharArray().ToList(), textStyle)).ToList();
 			Point textStartPosition = TextBoxBaseFormField.GetPositionFromAlignment(HorizontalAlignment.Left, 0, availableTextBounds, textStyle);
 			double baseLineY = Bounds.Height - availableTextBounds.Top - availableTextBounds.Height + textStartPosition.Y + (((linesToRender.Count - 1) * lineHeight) / 2);
