@@ -1,5 +1,5 @@
 /*
- * Text content model written from its callers (TextObjectBuilder, TextFormatter, ITextObjectEditor,
+ * Text content model written from its callers (TextObjectBuilder, TextFormatter, TextObjectTransformer,
  * ShowTextWithPositioningOperator, PageContentOperatorGenerator): a TextObject is one BT..ET block
  * holding text segments and marked-content points in stream order; a TextSegmentObject is one show
  * operator with the text matrices and style in force before it; a TextStringObject is one string
