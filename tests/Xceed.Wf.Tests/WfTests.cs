@@ -42,6 +42,14 @@ public class WfTests
   }
 
   [Fact]
+  public void FtpWithoutUserNameIsOnlyWarnedOfAnAnonymousConnection()
+  {
+    var activity = new FtpSendQuickActivity { Hostname = "h", Username = "", DestinationFolder = "/in", FileFilters = new[] { "*" } };
+    new CompositeActivity().Add( activity );
+    Assert.True( ActivityValidator.ValidateActivity( activity ).Single().IsWarning );
+  }
+
+  [Fact]
   public void FtpProxyWithoutHostIsReported()
   {
     var activity = new FtpGetContentsQuickActivity { Hostname = "h", UseProxyClient = true };
