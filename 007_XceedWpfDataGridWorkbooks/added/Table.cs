@@ -82,6 +82,14 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     internal int Id { get; private set; }
 
     /// <summary>
+    /// A column with a total row function or label makes the range's last row the total row.
+    /// </summary>
+    internal bool HasTotalRow
+    {
+      get { return this.Columns.Any( column => ( column.TotalRowFunction != TotalRowFunction.None ) || !string.IsNullOrEmpty( column.TotalRowLabel ) ); }
+    }
+
+    /// <summary>
     /// Writes the table part: the range, the autofilter of a table with a header row, one
     /// tableColumn per column (ids from 1) and the style. Example: a header table on A1:B3 with
     /// style TableStyleLight9 writes ref="A1:B3", autoFilter ref="A1:B3" and two columns. A column
@@ -104,7 +112,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
           xmlWriter.WriteAttributeString( "ref", reference );
         if( !this.ShowHeaderRow )
           xmlWriter.WriteAttributeString( "headerRowCount", "0" );
-        bool hasTotalRow = this.Columns.Any( column => ( column.TotalRowFunction != TotalRowFunction.None ) || !string.IsNullOrEmpty( column.TotalRowLabel ) );
+        bool hasTotalRow = this.HasTotalRow;
         if( hasTotalRow )
           xmlWriter.WriteAttributeString( "totalsRowCount", "1" );
 

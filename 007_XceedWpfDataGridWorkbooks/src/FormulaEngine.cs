@@ -601,9 +601,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
       // starts.
       ColumnCellCollection columnCells = table.Worksheet.Columns[ column.StartCell.ColumnId ].Cells;
 
-      // The last row is the totals row when a column of the table has a total function or label.
-      bool hasTotalRow = table.Columns.Any( tableColumn => ( tableColumn.TotalRowFunction != TotalRowFunction.None ) || !string.IsNullOrEmpty( tableColumn.TotalRowLabel ) );
-      int lastRowId = hasTotalRow ? column.EndCell.RowId - 1 : column.EndCell.RowId;
+      // The last row is the totals row when the table has one.
+      int lastRowId = table.HasTotalRow ? column.EndCell.RowId - 1 : column.EndCell.RowId;
 
       //Column can have empty headers but they will have values.
       for( int i = column.StartCell.RowId + 1; i <= lastRowId; i++ )
