@@ -15,11 +15,6 @@ namespace Xceed.PdfLibrary.NET
 {
   internal static class PdfAContentValidator
   {
-    // Form XObjects currently being walked on this thread, so a form that draws itself is not
-    // entered again.
-    [ThreadStatic]
-    private static HashSet<IndirectObjectReference> s_formXObjectsInProgress;
-
     internal static void Validate( PdfStandardValidationContext context, PdfAContentValidationRules rules )
     {
       bool evaluateColorSpaces = rules.HasFlag( PdfAContentValidationRules.ColorSpaces );
@@ -242,9 +237,7 @@ namespace Xceed.PdfLibrary.NET
       // Recurses with the form's own object reference as resource context, so names inside the
       // form resolve against its resources, and the colour family keeps accumulating into the
       // caller's value.
-      if( s_formXObjectsInProgress == null )
-        s_formXObjectsInProgress = new HashSet<IndirectObjectReference>();
-      if( !s_formXObjectsInProgress.Add( xObject.ObjectReference ) )
+      if( !validationContext.FormXObjectsInProgress.Add( xObject.ObjectReference ) )
         return;
       try
       {
@@ -252,7 +245,7 @@ namespace Xceed.PdfLibrary.NET
       }
       finally
       {
-        s_formXObjectsInProgress.Remove( xObject.ObjectReference );
+        validationContext.FormXObjectsInProgress.Remove( xObject.ObjectReference );
       }
     }
 

@@ -1,9 +1,9 @@
 /*
  * Holds the state for one validation run. It keeps the document, the options and the target PDF
  * version, a result that collects error messages, and the collections that validators fill while
- * walking the document: character codes per font, annotation normal appearance streams, and
- * associated file references. Errors pass through AddError into the one result object, which
- * callers read once validation ends.
+ * walking the document: character codes per font, annotation normal appearance streams,
+ * associated file references and the form XObjects being walked. Errors pass through AddError
+ * into the one result object, which callers read once validation ends.
  */
 using System;
 using System.Collections.Generic;
@@ -25,6 +25,7 @@ namespace Xceed.PdfLibrary.NET
       UsedCharacterCodesByFont = new Dictionary<Font, ISet<int>>();
       AnnotationNormalAppearanceStreams = new List<KeyValuePair<IndirectObjectReference, StreamToken>>();
       AssociatedFileReferences = new HashSet<IndirectObjectReference>();
+      FormXObjectsInProgress = new HashSet<IndirectObjectReference>();
     }
 
     internal IList<KeyValuePair<IndirectObjectReference, StreamToken>> AnnotationNormalAppearanceStreams
@@ -38,6 +39,15 @@ namespace Xceed.PdfLibrary.NET
     }
 
     internal PdfDocument Document
+    {
+      get;
+    }
+
+    /// <summary>
+    /// Form XObjects whose content is being walked, so a form that draws itself is not entered
+    /// again.
+    /// </summary>
+    internal ISet<IndirectObjectReference> FormXObjectsInProgress
     {
       get;
     }
