@@ -164,6 +164,7 @@ namespace Xceed.PdfLibrary.NET
 		internal static readonly NameToken Image_Height = new NameToken( "Height" );
 		internal static readonly NameToken Image_SMaskInData = new NameToken( "SMaskInData" );
 		internal static readonly NameToken ImageMask = new NameToken( "ImageMask" );
+		internal static readonly NameToken InlineImageMask = new NameToken( "IM" );
 		internal static readonly NameToken SoftMaskSubtype = new NameToken( "S" );
 		internal static readonly NameToken SoftMaskGroup = new NameToken( "G" );
 		internal static readonly NameToken BackdropColor = new NameToken( "BC" );

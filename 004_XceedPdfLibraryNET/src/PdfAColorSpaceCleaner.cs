@@ -563,7 +563,7 @@ namespace Xceed.PdfLibrary.NET
           // An inline stencil mask is kept, rebuilt from a copy of its dictionary without color
           // space keys. Any other inline image is kept only when its color space passes, and is
           // removed entirely otherwise.
-          bool imageMask = ( ObjectDictionaryHelper.GetBooleanOrNull( inlineImageOperator.Dictionary, NameToken.ImageMask ) ?? ObjectDictionaryHelper.GetBooleanOrNull( inlineImageOperator.Dictionary, new NameToken( "IM" ) ) ).GetValueOrDefault();
+          bool imageMask = ( ObjectDictionaryHelper.GetBooleanOrNull( inlineImageOperator.Dictionary, NameToken.ImageMask ) ?? ObjectDictionaryHelper.GetBooleanOrNull( inlineImageOperator.Dictionary, NameToken.InlineImageMask ) ).GetValueOrDefault();
           if( imageMask )
           {
             var imageDictionary = new Dictionary<NameToken, IToken>( inlineImageOperator.Dictionary );

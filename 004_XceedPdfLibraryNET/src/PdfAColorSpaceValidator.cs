@@ -613,7 +613,7 @@ namespace Xceed.PdfLibrary.NET
       {
         // Only an explicit ImageMask (or its inline abbreviation IM) true excuses a missing color
         // space. An absent or false entry adds the error.
-        bool? isMask = ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, NameToken.ImageMask ) ?? ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, new NameToken( "IM" ) );
+        bool? isMask = ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, NameToken.ImageMask ) ?? ObjectDictionaryHelper.GetBooleanOrNull( op.Dictionary, NameToken.InlineImageMask );
         if( isMask == true )
           return PdfAColorFamily.None;
 
