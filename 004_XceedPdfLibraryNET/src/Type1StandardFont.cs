@@ -139,11 +139,16 @@ namespace Xceed.PdfLibrary.NET
     }
 
     /// <summary>
-    /// Linear search for the metric entry whose character code equals the character's numeric
-    /// value: 'A' (65) finds the entry with code 65. Returns 0 when no entry matches.
+    /// The font's encoding gives the code of the glyph named for the character: 'é' is 233 in
+    /// WinAnsiEncoding. A character the encoding does not name, such as 'a' for Symbol's alpha,
+    /// falls back to the metric entry whose built-in code equals its numeric value. Returns 0 when
+    /// neither matches.
     /// </summary>
     internal override byte GetByteFromCharacter( char character )
     {
+      if( Encoding != null && Encoding.TryGetUnicode( character.ToString(), out int code ) )
+        return (byte)code;
+
       var kvp = GetFontMetrics( Name ).Characters.FirstOrDefault( keyValuePair => keyValuePair.Value.Code == character );
       if( kvp.Equals( default( KeyValuePair<string, FontStandardMetricsCharacter> ) ) )
         return 0;

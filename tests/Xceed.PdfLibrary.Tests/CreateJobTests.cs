@@ -49,6 +49,7 @@ public class CreateJobTests
 
         Font bold = doc.Fonts.GetStandardFont( StandardFontType.HelveticaBold );
         first.AddText( "Title text", new Point( 50, 50 ), TextStyle.WithFont( bold, 20 ) );
+        first.AddText( "Café à la carte", new Point( 50, 80 ), TextStyle.WithFont( bold, 12 ) );
         LayoutResult wrapped = first.AddText( "one two three four five six seven eight", new Rectangle( 50, 100, 80, 200 ) );
         Assert.True( wrapped.NumberOfLinesWritten > 1 );
         first.AddParagraph( "Centered", 200, null, new ParagraphStyle( ParagraphHorizontalAlignment.Center ) );
@@ -80,6 +81,7 @@ public class CreateJobTests
           Assert.Equal( 792, loaded.Pages[ 1 ].PageSettings.Width );
           Page page = loaded.Pages[ 0 ];
           Assert.Contains( "Title text", page.Text );
+          Assert.Contains( "Café à la carte", page.Text );
           Assert.Contains( "eight", page.Text );
           // A4 margins are even, so centred text sits around the middle of the 595-point width.
           Rectangle centered = page.FindText( new TextSearchOptions( "Centered" ) ).Single().Bounds;
@@ -94,6 +96,7 @@ public class CreateJobTests
       if( text != null )
       {
         Assert.Contains( "Title text", text );
+        Assert.Contains( "Café à la carte", text );
         Assert.Contains( "overflowing", text );
         if( File.Exists( DejaVuSans ) )
           Assert.Contains( "Embedded font", text );
