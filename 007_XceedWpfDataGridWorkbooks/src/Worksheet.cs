@@ -49,7 +49,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     private List<WorksheetRelationshipData> m_relationshipsData;
     /// <summary>
     /// Outer XML of each conditionalFormatting element met by Read, written back verbatim by
-    /// WriteConditionalFormatting and then cleared.
+    /// WriteConditionalFormatting on every save.
     /// </summary>
     private List<string> m_tempConditionnalFormatting;
     /// <summary>
@@ -1393,8 +1393,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     }
 
     /// <summary>
-    /// Replays each stored fragment unchanged. The list is cleared afterwards, so a later Write on
-    /// the same sheet emits no conditional formatting unless Read runs again.
+    /// Replays each stored fragment unchanged. The list is kept, so a later Write on the same sheet
+    /// emits the same conditional formatting.
     /// </summary>
     private void WriteConditionalFormatting( XmlWriter xmlWriter )
     {
@@ -1406,12 +1406,10 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         XmlReader reader = XmlReader.Create( new StringReader( conditionalFormattingData ) );
         xmlWriter.WriteNode( reader, true );
       }
-
-      m_tempConditionnalFormatting.Clear();
     }
 
     /// <summary>
-    /// Same replay-then-clear rule as WriteConditionalFormatting, for the extension lists.
+    /// Same replay rule as WriteConditionalFormatting, for the extension lists.
     /// </summary>
     private void WriteExtLst( XmlWriter xmlWriter )
     {
@@ -1423,8 +1421,6 @@ namespace Xceed.Wpf.DataGrid.Workbooks
         XmlReader reader = XmlReader.Create( new StringReader( extLstData ) );
         xmlWriter.WriteNode( reader, true );
       }
-
-      m_tempExtLst.Clear();
     }
 
     /// <summary>

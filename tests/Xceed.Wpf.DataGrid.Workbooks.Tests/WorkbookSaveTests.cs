@@ -81,6 +81,21 @@ namespace Xceed.Wpf.DataGrid.Workbooks.Tests
     }
 
     [Fact]
+    public void Save_OfALoadedSheetTwice_KeepsItsConditionalFormattingEachTime()
+    {
+      const string sheetXml = "<worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData/>"
+        + "<conditionalFormatting sqref=\"A1:A5\"><cfRule type=\"dataBar\" priority=\"1\"/></conditionalFormatting></worksheet>";
+      m_sheet.Read( System.Xml.XmlReader.Create( new StringReader( sheetXml ) ) );
+
+      m_workbook.Save();
+      Assert.Contains( "sqref=\"A1:A5\"", ReadPart( "/xl/worksheets/sheet1.xml" ) );
+      // Mono's package does not empty the stream that it creates into.
+      m_stream.SetLength( 0 );
+      m_workbook.Save();
+      Assert.Contains( "sqref=\"A1:A5\"", ReadPart( "/xl/worksheets/sheet1.xml" ) );
+    }
+
+    [Fact]
     public void Save_OfEqualColumnsWithAGap_WritesOneRunForEach()
     {
       m_sheet.Columns[ 0 ].Width = 20d;
