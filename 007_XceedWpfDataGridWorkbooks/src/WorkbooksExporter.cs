@@ -29,8 +29,8 @@ namespace Xceed.Wpf.DataGrid.Workbooks
   {
     /// <summary>
     /// Largest number of row ranges one formula may reference. GenerateFormulaString throws
-    /// NotSupportedException above this, and WriteFormulaToCell then writes "#N/A". For example, a
-    /// group whose rows fall into 256 separate runs gets "#N/A".
+    /// NotSupportedException above this or with no range, and WriteFormulaToCell then writes "#N/A".
+    /// For example, a group whose rows fall into 256 separate runs gets "#N/A".
     /// </summary>
     private const int MaxFormulaParameterCount = 255;
     /// <summary>
@@ -813,7 +813,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     }
 
     /// <summary>
-    /// In formula mode, a NotSupportedException (too many ranges) becomes "#N/A". Otherwise the
+    /// In formula mode, a NotSupportedException (too many ranges, or none) becomes "#N/A". Otherwise the
     /// static value is written: the combined label text for Before or After, else the raw
     /// StatValue.
     /// </summary>
@@ -853,7 +853,7 @@ namespace Xceed.Wpf.DataGrid.Workbooks
     private static string GenerateFormulaString( ExportContext context, RowTracker rowTracker, Cursor cursor, Formula formula )
     {
       var rowRanges = rowTracker.GetRowRanges( context ).ToList();
-      if( rowRanges.Count > MaxFormulaParameterCount )
+      if( rowRanges.Count == 0 || rowRanges.Count > MaxFormulaParameterCount )
       {
         throw new NotSupportedException();
       }
