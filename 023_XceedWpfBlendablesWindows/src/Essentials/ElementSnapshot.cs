@@ -557,10 +557,10 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 		}
 
 		/// <summary>
-		/// Pixel size is the last arranged size rounded up plus the overflow: 100.4 by 50 with 5 on
-		/// every side gives 111 by 60. Returns false before any non-zero arrange. Pixels are
-		/// counted at SnapshotDPI, so at 192 the drawn image is 55.5 by 30 device-independent
-		/// units.
+		/// Pixel size is the last arranged size rounded up plus the overflow, scaled from 96 to
+		/// SnapshotDPI: 100.4 by 50 with 5 on every side gives 111 by 60, and 222 by 120 at 192,
+		/// both drawn as 111 by 60 device-independent units. Returns false before any non-zero
+		/// arrange.
 		/// </summary>
 		private bool TakeSnapshot()
 		{
@@ -568,8 +568,8 @@ namespace Xceed.Wpf.Blendables.Windows.Essentials
 				return false;
 
 			_bmp = new RenderTargetBitmap(
-				( int )Math.Ceiling( _size.Width ) + this.GetOverflowWidth(),
-				( int )Math.Ceiling( _size.Height ) + this.GetOverflowHeight(),
+				( int )Math.Ceiling( ( Math.Ceiling( _size.Width ) + this.GetOverflowWidth() ) * this.SnapshotDPI / 96d ),
+				( int )Math.Ceiling( ( Math.Ceiling( _size.Height ) + this.GetOverflowHeight() ) * this.SnapshotDPI / 96d ),
 				 this.SnapshotDPI,
 				 this.SnapshotDPI,
 				 PixelFormats.Pbgra32 );
