@@ -1,8 +1,8 @@
 /*
  * Keeps the column definitions of one GridLayout3D in a list and exposes them through both the
- * generic and non-generic list interfaces. Both Add methods stamp the owning layout onto the
- * definition, which Definition3DBase allows only once, so adding a definition that already has an
- * owner throws. The remaining members forward to the list, and the non-generic ones cast their
+ * generic and non-generic list interfaces. Both Add methods, both Insert methods and both indexer
+ * setters stamp the owning layout onto the definition, which Definition3DBase allows only once, so
+ * adding a definition that already has an owner throws. The remaining members forward to the list, and the non-generic ones cast their
  * argument to Column3DDefinition first.
  */
 using System;
@@ -39,6 +39,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		public void Insert( int index, Column3DDefinition item )
 		{
+			item.OwnerLayout = _ownerLayout;
 			_definitions.Insert( index, item );
 		}
 
@@ -55,6 +56,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 			}
 			set
 			{
+				value.OwnerLayout = _ownerLayout;
 				_definitions[ index ] = value;
 			}
 		}
@@ -136,7 +138,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		/// <summary>
 		/// These non-generic members cast directly, so a value of another type throws
-		/// InvalidCastException, while null is passed on to the list.
+		/// InvalidCastException, while Contains, IndexOf and Remove pass null on to the list.
 		/// </summary>
 		public bool Contains( object value )
 		{
@@ -150,7 +152,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		public void Insert( int index, object value )
 		{
-			_definitions.Insert( index, ( Column3DDefinition ) value );
+			this.Insert( index, ( Column3DDefinition )value );
 		}
 
 		public bool IsFixedSize
@@ -174,7 +176,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 			}
 			set
 			{
-				_definitions[ index ] = ( Column3DDefinition )value;
+				this[ index ] = ( Column3DDefinition )value;
 			}
 		}
 

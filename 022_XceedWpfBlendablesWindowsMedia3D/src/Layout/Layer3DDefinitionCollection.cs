@@ -1,7 +1,7 @@
 /*
  * Holds the layer definitions of one GridLayout3D in a list and exposes that list through both the
- * generic and non-generic list interfaces. Items added through either Add overload are given the
- * owning grid as their OwnerLayout, which ties them to that layout.
+ * generic and non-generic list interfaces. Items added through either Add or Insert overload or
+ * an indexer setter are given the owning grid as their OwnerLayout, which ties them to that layout.
  */
 using System;
 using System.Collections;
@@ -38,6 +38,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		public void Insert( int index, Layer3DDefinition item )
 		{
+			item.OwnerLayout = OwnerLayout;
 			_definitions.Insert( index, item );
 		}
 
@@ -54,6 +55,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 			}
 			set
 			{
+				value.OwnerLayout = OwnerLayout;
 				_definitions[ index ] = value;
 			}
 		}
@@ -152,7 +154,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		public void Insert( int index, object value )
 		{
-			_definitions.Insert( index, (Layer3DDefinition)value );
+			this.Insert( index, ( Layer3DDefinition )value );
 		}
 
 		public bool IsFixedSize
@@ -173,7 +175,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 			}
 			set
 			{
-				_definitions[ index ] = (Layer3DDefinition)value;
+				this[ index ] = ( Layer3DDefinition )value;
 			}
 		}
 

@@ -1,7 +1,7 @@
 /*
- * Holds the row definitions of a GridLayout3D in a plain list. Both Add overloads set each new
- * row's OwnerLayout to that grid, so rows added that way know their layout. Insert and the indexer
- * setters store the row without touching OwnerLayout, and removal does not clear it. Apart from
+ * Holds the row definitions of a GridLayout3D in a plain list. Both Add overloads, both Insert
+ * overloads and the indexer setters set each new row's OwnerLayout to that grid, so rows know their
+ * layout; removal does not clear it. Apart from
  * Add(object), which validates through Definition3DBase.ValidateValue, the non-generic members
  * cast directly, so a value of another type raises InvalidCastException.
  */
@@ -41,6 +41,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
     public void Insert( int index, Row3DDefinition item )
     {
+      item.OwnerLayout = _ownerLayout;
       _definitions.Insert( index, item );
     }
 
@@ -57,6 +58,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
       }
       set
       {
+        value.OwnerLayout = _ownerLayout;
         _definitions[ index ] = value;
       }
     }
@@ -152,7 +154,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
     public void Insert( int index, object value )
     {
-      _definitions.Insert( index, ( Row3DDefinition )value );
+      this.Insert( index, ( Row3DDefinition )value );
     }
 
     public bool IsFixedSize
@@ -177,7 +179,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
       }
       set
       {
-        _definitions[ index ] = ( Row3DDefinition )value;
+        this[ index ] = ( Row3DDefinition )value;
       }
     }
 
