@@ -206,8 +206,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		/// <summary>
 		/// Each definitions collection is created on first access and given this grid, so
-		/// definitions added through it get their OwnerLayout; the layout calculation reads these
-		/// backing fields directly.
+		/// definitions added through it get their OwnerLayout; the layout calculation creates them
+		/// through these properties too, then reads the backing fields.
 		/// </summary>
 		Column3DDefinitionCollection _column3DDefinitions;
 
@@ -657,8 +657,8 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		/// <summary>
 		/// Clears the flag first and centres the grid box on the origin, so Width 10 spans X from
 		/// -5 to 5. The column, row and layer slabs must be computed before CalculateCellBounds,
-		/// which intersects them. All three definition collections must already exist, because
-		/// their backing fields are read directly.
+		/// which intersects them. Each slab calculation reads its collection through the property,
+		/// which creates it if it was never accessed.
 		/// </summary>
 		private void CalculateAllCellBounds()
 		{
@@ -676,15 +676,15 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 
 		/// <summary>
 		/// Rebuilds the cache from scratch, so each combination of column, layer and row is added
-		/// once and Dictionary.Add never meets a duplicate key. If any axis has no definitions, the
-		/// cache stays empty and any later cell lookup fails.
+		/// once and Dictionary.Add never meets a duplicate key. An axis without definitions counts
+		/// as one cell spanning the whole grid on that axis.
 		/// </summary>
 		private void CalculateCellBounds()
 		{
 			_cellBounds.Clear();
 			int i = 0, j = i, k = i;
 
-			int columnCount = _column3DDefinitions.Count, layerCount = _layer3DDefinitions.Count, rowCount = _row3DDefinitions.Count; 
+			int columnCount = Math.Max( 1, _column3DDefinitions.Count ), layerCount = Math.Max( 1, _layer3DDefinitions.Count ), rowCount = Math.Max( 1, _row3DDefinitions.Count ); 
 			for( i = 0; i < columnCount; i++ )
 			{
 				for( j = 0; j < layerCount; j++ )
@@ -708,7 +708,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		private void CalculateColumnBounds()
 		{
 			double sizeStar = 0, sizeForStars = this.Width;
-			int c = _column3DDefinitions.Count;
+			int c = this.Column3DDefinitions.Count;
 
 			Column3DDefinition column;
 			for( int i = 0; i < c; i++ )
@@ -770,7 +770,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		private void CalculateLayerBounds()
 		{
 			double sizeStar = 0, sizeForStars = this.Depth;
-			int c = _layer3DDefinitions.Count;
+			int c = this.Layer3DDefinitions.Count;
 
 			Layer3DDefinition layer;
 			for( int i = 0; i < c; i++ )
@@ -835,7 +835,7 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 		private void CalculateRowBounds()
 		{
 			double sizeStar = 0, sizeForStars = this.Height;
-			int c = _row3DDefinitions.Count;
+			int c = this.Row3DDefinitions.Count;
 
 			Row3DDefinition row;
 			for( int i = 0; i < c; i++ )
@@ -899,10 +899,13 @@ namespace Xceed.Wpf.Blendables.Windows.Media3D.Layout
 			cellId.Row = row;
 
 			// Rect3D.Intersect changes newBounds in place, so after both calls it holds the box
-			// shared by the column, layer and row slabs, which is the cell.
-			Rect3D newBounds = _column3DDefinitions[column].Bounds;
-			newBounds.Intersect( _layer3DDefinitions[layer].Bounds );
-			newBounds.Intersect( _row3DDefinitions[row].Bounds );
+			// shared by the column, layer and row slabs, which is the cell. An axis without
+			// definitions leaves the whole grid box on that axis.
+			Rect3D newBounds = _column3DDefinitions.Count > 0 ? _column3DDefinitions[column].Bounds : _bounds;
+			if( _layer3DDefinitions.Count > 0 )
+				newBounds.Intersect( _layer3DDefinitions[layer].Bounds );
+			if( _row3DDefinitions.Count > 0 )
+				newBounds.Intersect( _row3DDefinitions[row].Bounds );
 
 			_cellBounds.Add( cellId, newBounds );
 		}
