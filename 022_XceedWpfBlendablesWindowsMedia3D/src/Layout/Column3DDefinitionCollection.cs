@@ -2,8 +2,8 @@
  * Keeps the column definitions of one GridLayout3D in a list and exposes them through both the
  * generic and non-generic list interfaces. Both Add methods, both Insert methods and both indexer
  * setters stamp the owning layout onto the definition, which Definition3DBase allows only once, so
- * adding a definition that already has an owner throws. The remaining members forward to the list, and the non-generic ones cast their
- * argument to Column3DDefinition first.
+ * adding a definition that already has an owner throws. The remaining members forward to the
+ * list, and the non-generic ones cast their argument to Column3DDefinition first.
  */
 using System;
 using System.Collections;

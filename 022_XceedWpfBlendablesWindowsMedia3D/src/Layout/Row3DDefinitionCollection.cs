@@ -1,9 +1,9 @@
 /*
  * Holds the row definitions of a GridLayout3D in a plain list. Both Add overloads, both Insert
  * overloads and the indexer setters set each new row's OwnerLayout to that grid, so rows know their
- * layout; removal does not clear it. Apart from
- * Add(object), which validates through Definition3DBase.ValidateValue, the non-generic members
- * cast directly, so a value of another type raises InvalidCastException.
+ * layout; removal does not clear it. Apart from Add(object), which validates through
+ * Definition3DBase.ValidateValue, the non-generic members cast directly, so a value of another
+ * type raises InvalidCastException.
  */
 using System;
 using System.Collections;
